@@ -1,0 +1,116 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Same checksum-guarded value holder as DATA_PROTECT. A checksum mismatch yields 0.
+/// </summary>
+public class DataType
+{
+	private int		_int;
+	private float	_float;
+	private long	_long;
+
+	private string	__PREFIX__ = "";
+	private string	__SUFFIX__ = "";
+	private string	_int_checksum = "";
+	private string	_float_checksum = "";
+	private string	_long_checksum = "";
+	
+	public DataType()
+	{
+		// The per-instance salt comes from the time of construction.
+		__PREFIX__ = DateTime.Now.ToString("yyyy:MM:dd");
+		__SUFFIX__ = DateTime.Now.ToString("HH:mm:ss.fff");
+
+		INT   = 0;
+		FLOAT = 0f;
+		LONG  = 0;
+	}
+
+	public DataType( int n )
+	{
+		__PREFIX__ = DateTime.Now.ToString("yyyy:MM:dd");
+		__SUFFIX__ = DateTime.Now.ToString("HH:mm:ss.fff");
+
+		INT   = n;
+		FLOAT = 0f;
+		LONG  = 0;
+	}
+
+	public DataType( float n )
+	{
+		__PREFIX__ = DateTime.Now.ToString("yyyy:MM:dd");
+		__SUFFIX__ = DateTime.Now.ToString("HH:mm:ss.fff");
+
+		INT   = 0;
+		FLOAT = n;
+		LONG  = 0;
+	}
+
+	public DataType( long n )
+	{
+		__PREFIX__ = DateTime.Now.ToString("yyyy:MM:dd");
+		__SUFFIX__ = DateTime.Now.ToString("HH:mm:ss.fff");
+
+		INT   = 0;
+		FLOAT = 0f;
+		LONG  = n;
+	}
+
+	public int INT
+	{
+		get{
+			// Every read recomputes the SHA1 and compares it with the checksum stored at the last
+			// set.
+			string	_genuine_checksum = Crypt.SHA1_HASH(__PREFIX__ + _int.ToString() + __SUFFIX__);
+			if( _genuine_checksum.Equals(_int_checksum) ){
+				return	_int;
+			}else{
+				//この段階でインチキ検知をして、不正リキャストされたとしても防ぐべきDATAの取得を０にして置く
+				return	0;
+			}
+		}
+		set{
+			_int = value;
+			_int_checksum = Crypt.SHA1_HASH(__PREFIX__ + _int.ToString() + __SUFFIX__);
+		}
+	}
+
+	public float FLOAT
+	{
+		get{
+			string	_genuine_checksum = Crypt.SHA1_HASH(__PREFIX__ + _float.ToString() + __SUFFIX__);
+			if( _genuine_checksum.Equals(_float_checksum) ){
+				return	_float;
+			}else{
+				//この段階でインチキ検知をして、不正リキャストされたとしても防ぐべきDATAの取得を０にして置く
+				return	0;
+			}
+		}
+		set{
+			_float = value;
+			_float_checksum = Crypt.SHA1_HASH(__PREFIX__ + _float.ToString() + __SUFFIX__);
+		}
+	}
+
+	public long LONG
+	{
+		get{
+			string	_genuine_checksum = Crypt.SHA1_HASH(__PREFIX__ + _long.ToString() + __SUFFIX__);
+			if( _genuine_checksum.Equals(_long_checksum) ){
+				return	_long;
+			}else{
+				return	0;
+			}
+		}
+		set{
+			_long = value;
+			_long_checksum = Crypt.SHA1_HASH(__PREFIX__ + _long.ToString() + __SUFFIX__);
+		}
+	}
+
+	private void ExitApp()
+	{
+		Extern.GoTitleScene();
+	}
+}
