@@ -1,0 +1,110 @@
+// The host's part of the player: starts the first scene, runs frames, and turns typed commands into taps, drags and screen dumps.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public class Host
+{
+	public const int SettleFrames = 60;
+	readonly TextWriter m_Out;
+
+	public Host(TextWriter output)
+	{
+		m_Out = output;
+		Engine.Reset();
+		Engine.SceneLoaded += name => m_Out.WriteLine("scene " + name);
+		WebHosts.Served += (req, res) => m_Out.WriteLine("server " + req.Method + " " + req.Url + " -> " + res.Status);
+		Scenes.Register();
+	}
+
+	public void Start()
+	{
+		if (Engine.Scenes.Contains("Logo")) Engine.OpenScene("Logo");
+		else m_Out.WriteLine("no scene: the Logo scene's scripts are not in the build");
+		Frames(SettleFrames);
+	}
+
+	public void Frames(int n)
+	{
+		for (int i = 0; i < n && !Application.QuitRequested; i++) Engine.Frame();
+	}
+
+	// Runs one typed command; false when the player is to stop.
+	public bool Command(string line)
+	{
+		string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return true;
+		switch (words[0])
+		{
+			case "tap" when words.Length == 2: Tap(words[1]); break;
+			case "drag" when words.Length == 3: Drag(words[1], words[2]); break;
+			case "frames" when words.Length == 2 && int.TryParse(words[1], out int n): Frames(n); break;
+			case "screen": Screen(); break;
+			case "quit": return false;
+			default: m_Out.WriteLine("commands: tap NAME, drag NAME NAME, frames N, screen, quit"); break;
+		}
+		return !Application.QuitRequested;
+	}
+
+	GameObject Find(string name)
+	{
+		GameObject go = Engine.Find(name);
+		if (go == null) m_Out.WriteLine("no active object " + name);
+		return go;
+	}
+
+	// A UIButton's onClick, else the OnClick message of a script on the object, else a press and release at its position.
+	public void Tap(string name)
+	{
+		GameObject go = Find(name);
+		if (go == null) return;
+		UIButton button = go.GetComponent<UIButton>();
+		if (button != null && button.onClick.Count > 0) button.SendMessage("OnClick");
+		else if (go.GetComponents<MonoBehaviour>().Any(c => c.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null))
+			go.SendMessage("OnClick");
+		else
+		{
+			Input.Press(go.transform.position);
+			Engine.Frame();
+			Input.Release(go.transform.position);
+		}
+		Frames(SettleFrames);
+	}
+
+	public void Drag(string from, string to)
+	{
+		GameObject a = Find(from), b = Find(to);
+		if (a == null || b == null) return;
+		Vector3 p = a.transform.position, q = b.transform.position;
+		Input.Press(p);
+		Engine.Frame();
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.Move(Vector3.Lerp(p, q, i / 10f));
+			Engine.Frame();
+		}
+		Input.Release(q);
+		Frames(SettleFrames);
+	}
+
+	// The current scene, then the active buttons, labels and colliders with their texts.
+	public void Screen()
+	{
+		m_Out.WriteLine("scene: " + Engine.CurrentScene);
+		foreach (GameObject go in Engine.ActiveObjects())
+		{
+			UIButton button = go.GetComponent<UIButton>();
+			UILabel label = go.GetComponent<UILabel>();
+			if (button != null) m_Out.WriteLine("button " + go.name + (button.isEnabled ? "" : " (disabled)") + Text(go));
+			else if (label != null) m_Out.WriteLine("label " + go.name + ": " + label.text);
+			else if (go.GetComponent<Collider2D>() != null || go.GetComponent<BoxCollider>() != null) m_Out.WriteLine("collider " + go.name + Text(go));
+		}
+	}
+
+	static string Text(GameObject go)
+	{
+		UILabel label = go.GetComponentInChildren<UILabel>();
+		return label == null || string.IsNullOrEmpty(label.text) ? "" : ": " + label.text;
+	}
+}
