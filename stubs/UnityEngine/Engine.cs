@@ -89,7 +89,7 @@ namespace UnityEngine
 
 		public static IEnumerable<GameObject> ActiveObjects() { return AllObjects().Where(g => g.activeInHierarchy); }
 
-		internal static GameObject Find(string name)
+		public static GameObject Find(string name)
 		{
 			if (name.Contains('/'))
 			{
