@@ -992,3 +992,10 @@ public class StageOpen
         ID = id;
     }
 }
+
+public enum STAGE_OPEN_TYPE
+{
+	STUFF,
+	CUSTOMER,
+	EVENT
+}

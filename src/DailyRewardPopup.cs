@@ -387,3 +387,11 @@ public class DailyRewardPopup : MonoBehaviour
         }
     }
 }
+
+// A daily bonus entry's IsNew: not yet, today's, already received.
+public enum NEW_TYPE
+{
+	NONE = 0,
+	TODAY = 1,
+	END = 2
+}

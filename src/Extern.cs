@@ -459,3 +459,14 @@ public class Extern
 		} 
 	}
 }
+
+// Sent to the server as "market".
+public enum MARKET
+{
+	NONE,
+	ANDROID
+}
+
+public enum LOCAL_PUSH
+{
+}

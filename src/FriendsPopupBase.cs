@@ -331,3 +331,10 @@ public class FriendsPopupBase : MonoBehaviour
 		Destroy(this.gameObject);
 	}
 }
+
+public enum FriendsPopupKind
+{
+	GIFT_SEND = 0,
+	GIFT_RECEIVE = 1,
+	INVITE = 2
+}

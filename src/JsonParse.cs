@@ -3020,3 +3020,41 @@ public class JsonParse : MonoBehaviour
 
     }
 }
+
+// Keys of the setting table's platform_correction; Config.PLATFORM is one of these numbers.
+public enum Platforms
+{
+	ANDROID,
+	IOS
+}
+
+public enum LocalMailSendCase
+{
+	STAGE,
+	ACHIVES
+}
+
+public enum NoneAreaItemKind
+{
+	RankingItem
+}
+
+// LoadScenario needs an episode entry for every member except NONE.
+public enum EpisodeTypes
+{
+	NONE
+}
+
+// LoadBowlImage needs a bowl image entry for every member except NONE.
+public enum ProductItems
+{
+	NONE
+}
+
+public enum InteriorItems
+{
+}
+
+public enum AchivementItems
+{
+}

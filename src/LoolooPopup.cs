@@ -606,3 +606,10 @@ public class LoolooPopup : MonoBehaviour {
 		KochavaManager.Instance.SendEvent ("Looloo", kdata);
 	}
 }
+
+// Sent to the server as the PUPPY "type"; DogPopup sends 0, 1 and 3 for the dog.
+public enum PetPlayTypes
+{
+	Looloo_10000 = 2,
+	Looloo_FREE = 4
+}

@@ -135,3 +135,10 @@ public class LuckMan : MonoBehaviour
         SetLuckManMotion(LUCKMAN_MOTION.TOUCH);
     }
 }
+
+public enum LUCKMAN_MOTION
+{
+	WAIT,
+	TOUCH,
+	FREE
+}

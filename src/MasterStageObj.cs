@@ -174,3 +174,12 @@ public class MasterStageObj : MonoBehaviour
 		}
 	}
 }
+
+public enum MASTER_STAGE_ICON_MOTION
+{
+	ON,
+	OFF,
+	ON_START,
+	CHALLENGE,
+	OFF_LOCK
+}

@@ -677,3 +677,12 @@ public class OpenThemaPopup : MonoBehaviour
         Destroy(this.gameObject);
     }
 }
+
+// Sent to the server as "open_type": the area's price Open1..Open4.
+public enum AreaBuyTypes
+{
+	AREA_BUY_1 = 1,
+	AREA_BUY_2 = 2,
+	AREA_BUY_3 = 3,
+	AREA_BUY_4 = 4
+}

@@ -1138,3 +1138,10 @@ public class OptionPopup : MonoBehaviour
         CMPGDPRUtils.Instance.setGDPRAgreedAdStayInformed(false);
     }
 }
+
+public enum FACEBOOK_ID_STATE
+{
+	NONE,
+	MATCH,
+	NEW_ID
+}

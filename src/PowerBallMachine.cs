@@ -294,3 +294,21 @@ public class PowerBallMachine : MonoBehaviour
         m_ShowBallList.Clear();
     }
 }
+
+public enum POWERBALL_MACHINE_MOTION
+{
+	IN,
+	START,
+	BALL_1,
+	BALL_2,
+	BALL_3,
+	BALL_4,
+	OUT
+}
+
+public enum BALLBOX_MOTION
+{
+	IN,
+	WAIT,
+	OUT
+}

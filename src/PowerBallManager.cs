@@ -1163,3 +1163,23 @@ public class PowerBallManager : MonoBehaviour
         }
     }
 }
+
+public enum WINNING_TABLE_MOTION
+{
+	HI_1,
+	HI_2,
+	WAIT,
+	ZERO,
+	ONE,
+	TWO,
+	THREE,
+	FOUR
+}
+
+// Sent to the server as the spin "kind" and read back from its reply.
+public enum SPIN_KIND
+{
+	FREE,
+	COIN,
+	TICKET
+}

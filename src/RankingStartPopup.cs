@@ -463,7 +463,7 @@ public class RankingStartPopup : MonoBehaviour
                 {
                     if (m_ItemsEnabled[i] == true)
                     {
-                        if (m_InGameItemStruct[i].Area != Area.NONE )
+                        if (m_InGameItemStruct[i].Area != AreaItems.NONE )
                         {
                             nCheckAllCoin += m_InGameItemStruct[i].Price;
                         }

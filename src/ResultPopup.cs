@@ -1118,3 +1118,10 @@ public class ResultPopup : MonoBehaviour
 		VirtualServer.Instance.PushPacket(req);
 	}
 }
+
+public enum BOX_MOTION
+{
+	WAIT,
+	OPEN,
+	REWARD
+}

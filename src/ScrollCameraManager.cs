@@ -372,3 +372,10 @@ public class ScrollCameraManager : MonoBehaviour
         m_CameraPos = gameObject.transform.position;
     }
 }
+
+public enum CAMERA_DIR
+{
+	STOP,
+	LEFT,
+	RIGHT
+}

@@ -63,7 +63,7 @@ public class Sound : MonoBehaviour
 		}
 	}
 
-	public static Sound Play(SND idx, bool bgm, bool ranking = false)
+	public static Sound Play(SND idx, bool bgm = false, bool ranking = false)
 	{
 		Sound sound = null; 
 		//setting json情報(TrueならON)
@@ -140,4 +140,11 @@ public class Sound : MonoBehaviour
 	{
 		m_Audio.pitch = speed;
 	}
+}
+
+public enum SOUND_STAGE
+{
+	STOP,
+	PLAY,
+	PAUSE
 }

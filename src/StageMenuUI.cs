@@ -959,3 +959,10 @@ public class StageMenuUI : MonoBehaviour
         }
     }
 }
+
+// UpgradePopup.Init's tab index.
+public enum UPGRADE_TAP_KIND
+{
+	KITCHEN = 0,
+	INTERIOR = 1
+}

@@ -684,3 +684,10 @@ public class UserMoneyUI : MonoBehaviour
         _NumberCoin.Init(ModelManager.Instance.GetUserData().Coin);
     }
 }
+
+public enum ENERGY_MOTION
+{
+	wait,
+	play,
+	touch
+}

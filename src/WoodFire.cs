@@ -145,3 +145,10 @@ public class WoodFire : MonoBehaviour
         }
     }
 }
+
+public enum WOODFIRE_MOTION
+{
+	PLAY,
+	READY,
+	FIRE
+}

@@ -304,3 +304,14 @@ public class WorldChar : MonoBehaviour
         m_MoveCnt = 0;
     }
 }
+
+// EndWorldCharMotion and DoneMove pick a motion by number: 1-2 GOOD/HAPPY, 3 MOVE, 4-6 WAIT_0..2.
+public enum WORLD_CHAR_MOTION
+{
+	GOOD = 1,
+	HAPPY = 2,
+	MOVE = 3,
+	WAIT_0 = 4,
+	WAIT_1 = 5,
+	WAIT_2 = 6
+}

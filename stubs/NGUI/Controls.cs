@@ -270,3 +270,9 @@ public class UICamera : MonoBehaviour
 		return Mathf.Abs(p.x - c.x) <= Mathf.Abs(s.x) / 2f && Mathf.Abs(p.y - c.y) <= Mathf.Abs(s.y) / 2f;
 	}
 }
+
+// A text input field: holds the typed value.
+public class UIInput : MonoBehaviour
+{
+	public string value = "";
+}

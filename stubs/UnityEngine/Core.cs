@@ -63,10 +63,13 @@ namespace UnityEngine
 
 	public enum RuntimePlatform { WindowsEditor, IPhonePlayer, Android, WebGLPlayer }
 
+	public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Spanish = 34, Unknown = 42 }
+
 	public static class Application
 	{
 		static string s_DataPath;
 		public static RuntimePlatform platform = RuntimePlatform.Android;
+		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static bool isEditor { get { return false; } }
 		public static bool QuitRequested { get; private set; }
 		public static event Action<string> UrlOpened;

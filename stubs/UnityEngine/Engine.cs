@@ -17,6 +17,7 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
 		static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
 		static string s_PendingScene;
+		static readonly List<Action> s_Posted = new List<Action>();
 		public static int FrameCount { get; private set; }
 		public static float FrameTime = 1f / 30f;
 		public static string CurrentScene { get; private set; } = "";
@@ -40,6 +41,7 @@ namespace UnityEngine
 			s_DestroyQueue.Clear();
 			s_Started.Clear();
 			s_PendingScene = null;
+			s_Posted.Clear();
 			CurrentScene = "";
 			FrameCount = 0;
 			Time.Reset();
@@ -47,6 +49,9 @@ namespace UnityEngine
 			Random.Reset();
 			Application.Reset();
 		}
+
+		// Runs at the start of the next frame, as a message from the device arrives.
+		public static void Post(Action action) { s_Posted.Add(action); }
 
 		public static void RegisterScene(string name, Action build) { s_Scenes[name] = build; }
 		public static IEnumerable<string> Scenes { get { return s_Scenes.Keys; } }
@@ -371,6 +376,11 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.BeginFrame(FrameTime);
+			foreach (Action a in s_Posted.ToArray())
+			{
+				s_Posted.Remove(a);
+				a();
+			}
 			foreach (Component c in LiveComponents(true).ToArray())
 				if (Runs(c) && s_Started.Add((MonoBehaviour)c)) Call(c, "Start");
 			foreach (Component c in LiveComponents(true).ToArray())

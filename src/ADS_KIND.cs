@@ -1,0 +1,6 @@
+public enum ADS_KIND
+{
+	TV,
+	NEON_SIGN,
+	PROMOTION
+}

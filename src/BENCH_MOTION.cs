@@ -1,0 +1,5 @@
+public enum BENCH_MOTION
+{
+	WAIT,
+	TOUCH
+}

@@ -1,0 +1,5 @@
+public enum BowlItems
+{
+	None = 0,
+	B_13001 = 13001
+}

@@ -1,0 +1,4 @@
+public enum DOUGH_BOWL_GOODS
+{
+	NONE
+}

@@ -1,0 +1,6 @@
+public enum DOUGH_BOWL_MOTION
+{
+	WAIT,
+	DANGER,
+	END
+}

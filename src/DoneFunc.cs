@@ -1,0 +1,3 @@
+using SimpleJSON;
+
+public delegate void DoneFunc(JSONNode output, Errors error);

@@ -1,0 +1,5 @@
+public enum EncodingType
+{
+	Base64,
+	Rijndael
+}

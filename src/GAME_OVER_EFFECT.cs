@@ -1,0 +1,4 @@
+public enum GAME_OVER_EFFECT
+{
+	TIME_OVER
+}

@@ -1,0 +1,5 @@
+public enum GoodsType
+{
+	NONE,
+	Combine
+}

@@ -1,0 +1,9 @@
+public enum GuestFaceTypes
+{
+	idle,
+	pokerface,
+	star2,
+	angry,
+	cry,
+	surprised
+}

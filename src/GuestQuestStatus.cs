@@ -1,0 +1,6 @@
+public enum GuestQuestStatus
+{
+	NoQuest,
+	NotEnought,
+	Complete
+}

@@ -1,0 +1,9 @@
+public enum HashItems
+{
+	USER,
+	AREAS,
+	QUEST,
+	STAGES,
+	MSTAGES,
+	ITEMS
+}

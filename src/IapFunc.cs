@@ -1,0 +1,3 @@
+using SimpleJSON;
+
+public delegate void IapFunc(JSONNode json);

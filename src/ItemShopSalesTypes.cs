@@ -1,0 +1,6 @@
+public enum ItemShopSalesTypes
+{
+	NONE,
+	SALE,
+	SOLD_OUT
+}

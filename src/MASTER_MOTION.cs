@@ -1,0 +1,5 @@
+public enum MASTER_MOTION
+{
+	GOOD,
+	TIME
+}

@@ -1,0 +1,11 @@
+public enum MoneyTypes
+{
+	None,
+	Coin,
+	Gem,
+	Energy,
+	Tiara,
+	Ticket,
+	FreeEngrgy,
+	Heart
+}

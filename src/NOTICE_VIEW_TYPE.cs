@@ -1,0 +1,5 @@
+public enum NOTICE_VIEW_TYPE
+{
+	ALWAYS,
+	ONCE
+}

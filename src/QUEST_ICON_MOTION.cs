@@ -1,0 +1,5 @@
+public enum QUEST_ICON_MOTION
+{
+	PROCEEDING,
+	COMPLETE
+}

@@ -1,0 +1,7 @@
+public enum RankingRunningState
+{
+	NONE,
+	LOCK,
+	PLAY,
+	REWARD
+}

@@ -1,0 +1,5 @@
+public enum SOUND_TYPE
+{
+	BGM,
+	EFFECT
+}

@@ -1,0 +1,5 @@
+public enum STUFF_TYPE
+{
+	SPINE,
+	TK2DSPRITE
+}

@@ -1,0 +1,6 @@
+public enum SaleState
+{
+	None,
+	Sale,
+	SoldOut
+}

@@ -1,0 +1,7 @@
+public enum ScenarioTapKind
+{
+	// Index of the scenario popup tab.
+	Episode = 0,
+	Photo = 1,
+	Visitor = 2
+}

@@ -1,0 +1,12 @@
+public enum SettingType
+{
+	Database,
+	FaceBookSendCoolTime,
+	FaceBookSendCount,
+	MaxEnergy,
+	EnergyChargingTime,
+	MasterPerfectScore,
+	MasterGoodScore,
+	AdsCoolTime,
+	SleepTime
+}

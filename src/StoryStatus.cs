@@ -1,0 +1,7 @@
+public enum StoryStatus
+{
+	NONE,
+	CLOSE,
+	OPEN,
+	NEW
+}

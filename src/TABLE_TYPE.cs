@@ -1,0 +1,6 @@
+public enum TABLE_TYPE
+{
+	NONE,
+	FIRST,
+	SECOND
+}

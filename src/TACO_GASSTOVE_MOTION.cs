@@ -1,0 +1,4 @@
+public enum TACO_GASSTOVE_MOTION
+{
+	OFF
+}

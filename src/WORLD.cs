@@ -1,0 +1,6 @@
+public enum WORLD
+{
+	NONE,
+	FIRST_WORLD,
+	SECOND_WORLD
+}
