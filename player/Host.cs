@@ -1,7 +1,9 @@
 // The host's part of the player: starts the first scene, runs frames, and turns typed commands into taps, drags and screen dumps.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public class Host
@@ -16,18 +18,32 @@ public class Host
 		Engine.SceneLoaded += name => m_Out.WriteLine("scene " + name);
 		WebHosts.Served += (req, res) => m_Out.WriteLine("server " + req.Method + " " + req.Url + " -> " + res.Status);
 		Scenes.Register();
+		AndroidActivity.Install();
+		Servers.CdnServer.Register();
 	}
 
 	public void Start()
 	{
-		if (Engine.Scenes.Contains("Logo")) Engine.OpenScene("Logo");
-		else m_Out.WriteLine("no scene: the Logo scene's scripts are not in the build");
+		Engine.OpenScene("Logo");
 		Frames(SettleFrames);
 	}
 
 	public void Frames(int n)
 	{
-		for (int i = 0; i < n && !Application.QuitRequested; i++) Engine.Frame();
+		for (int i = 0; i < n && !Application.QuitRequested; i++) Frame();
+	}
+
+	static readonly FieldInfo s_Popups = typeof(PopupUIManager).GetField("m_PopupList", BindingFlags.Instance | BindingFlags.NonPublic);
+	readonly HashSet<GameObject> m_Shown = new HashSet<GameObject>();
+
+	// One frame, then each popup that the popup stack took since the last one.
+	void Frame()
+	{
+		Engine.Frame();
+		var manager = (PopupUIManager)UnityEngine.Object.FindObjectOfType(typeof(PopupUIManager));
+		if (manager == null) return;
+		foreach (GameObject popup in (List<GameObject>)s_Popups.GetValue(manager))
+			if (popup != null && m_Shown.Add(popup)) m_Out.WriteLine("popup " + popup.name);
 	}
 
 	// Runs one typed command; false when the player is to stop.
@@ -66,7 +82,7 @@ public class Host
 		else
 		{
 			Input.Press(go.transform.position);
-			Engine.Frame();
+			Frame();
 			Input.Release(go.transform.position);
 		}
 		Frames(SettleFrames);
@@ -78,11 +94,11 @@ public class Host
 		if (a == null || b == null) return;
 		Vector3 p = a.transform.position, q = b.transform.position;
 		Input.Press(p);
-		Engine.Frame();
+		Frame();
 		for (int i = 1; i <= 10; i++)
 		{
 			Input.Move(Vector3.Lerp(p, q, i / 10f));
-			Engine.Frame();
+			Frame();
 		}
 		Input.Release(q);
 		Frames(SettleFrames);

@@ -5,33 +5,49 @@ using UnityEngine;
 
 public static class Scenes
 {
-	// Each root: its name and the component types it carries; a scene is registered when all its scripts are in the build.
-	public static readonly Dictionary<string, (string name, string[] components)[]> Table = new Dictionary<string, (string, string[])[]>
+	// Each root: its name and the component types it carries.
+	public static readonly Dictionary<string, (string name, Type[] components)[]> Table = new Dictionary<string, (string, Type[])[]>
 	{
+		{ "Logo", Roots(("LogoManager", new[] { typeof(LogoManager) })) },
+		{ "ObnenixTitle", Roots(("ObnenixTitleManager", new[] { typeof(ObnenixTitleManager) })) },
+		{ "FirstIntro", Roots(("FirstIntro", new[] { typeof(FirstIntro) })) },
+		{ "SecondIntro", Roots(("SecondIntro", new[] { typeof(SecondIntro) })) },
+		{ "FirstWorld", World() },
+		{ "SecondWorld", World() },
+		{ "CircleStage", Roots(("CycleStageManager", new[] { typeof(CycleStageManager) }), ("NormalStage", new Type[0]), ("MasterStage", new Type[0])) },
+		{ "Game", Roots(("ThemeManager", new[] { typeof(ThemeManager) })) },
+		{ "RankingLobby", Roots(("RankingLobbyManager", new[] { typeof(RankingLobbyManager) })) },
+		{ "Resume", Roots(("ResumeManager", new[] { typeof(ResumeManager) })) },
 	};
+
+	// Every scene has the NGUI root and the main camera beside its own roots.
+	static (string, Type[])[] Roots(params (string, Type[])[] own)
+	{
+		var roots = new List<(string, Type[])> { ("UI Root", new[] { typeof(UIPanel) }), ("Main Camera", new[] { typeof(Camera) }) };
+		roots.AddRange(own);
+		return roots.ToArray();
+	}
+
+	// The world's camera scrolls the map.
+	static (string, Type[])[] World()
+	{
+		return new (string, Type[])[] { ("UI Root", new[] { typeof(UIPanel) }), ("Main Camera", new[] { typeof(Camera), typeof(ScrollCameraManager) }), ("WorldManager", new[] { typeof(WorldManager) }) };
+	}
 
 	public static void Register()
 	{
 		foreach (var scene in Table)
 		{
 			var roots = scene.Value;
-			Type[][] types = Array.ConvertAll(roots, r => Array.ConvertAll(r.components, Find));
-			if (Array.Exists(types, t => Array.Exists(t, x => x == null))) continue;
 			Engine.RegisterScene(scene.Key, () =>
 			{
-				for (int i = 0; i < roots.Length; i++)
+				foreach (var root in roots)
 				{
-					var go = new GameObject(roots[i].name);
-					if (roots[i].name == "Main Camera") go.tag = "MainCamera";
-					foreach (Type t in types[i]) go.AddComponent(t);
+					var go = new GameObject(root.name);
+					if (root.name == "Main Camera") go.tag = "MainCamera";
+					foreach (Type t in root.components) go.AddComponent(t);
 				}
 			});
 		}
-	}
-
-	static Type Find(string name)
-	{
-		try { return Resources.FindType(name); }
-		catch (InvalidOperationException) { return null; }
 	}
 }

@@ -29,8 +29,8 @@ namespace UnityEngine
 		public bool enabled = true;
 		public int sortingOrder;
 		public string sortingLayerName = "Default";
-		public Material material;
-		public Material sharedMaterial;
+		public Material material = new Material(Shader.Find("Sprites/Default"));
+		public Material sharedMaterial = new Material(Shader.Find("Sprites/Default"));
 	}
 
 	public class MeshRenderer : Renderer { }
