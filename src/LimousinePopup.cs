@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Notice shown when the limousine is tapped while the way to the second world is still closed.
 /// </summary>
-public class LimousinePopup : MonoBehaviour
+public class LimousinePopup : MessagePopup
 {
 	#region Singleton
 	static LimousinePopup _instance = null;
@@ -24,92 +24,13 @@ public class LimousinePopup : MonoBehaviour
 			return _instance;
 		}
 	}
-	void OnDestroy()
+	protected override void OnDestroy()
 	{
 		_instance = null;
-		m_objPopup = null;
+		base.OnDestroy();
 	}
 	#endregion
 
-	GameObject m_objPopup;
-	UIWidget m_widgetBg;
-	bool m_bClose = false;
-
-	public void Init()
-	{
-		m_bClose = false;
-
-		PopupUIManager.Instance.AddPopup(gameObject);
-		CreatePopup();
-
-		if (m_widgetBg != null)
-		{
-			PopupUIManager.Instance.StartOpenShow_GrowEdge(m_widgetBg.gameObject, gameObject, "EndOpen");
-		}
-	}
-
-	void EndOpen() { }
-
-	void CreatePopup()
-	{
-		m_objPopup = Instantiate(Resources.Load("Over100/WorldUI/LimousinePopup")) as GameObject;
-		GameObject objParent = GameObject.Find("UI Root");
-		m_objPopup.transform.parent = objParent.transform;
-		m_objPopup.transform.localScale = new Vector3(1f, 1f, 1f);
-
-		UIWidget[] widgets = m_objPopup.GetComponentsInChildren<UIWidget>();
-		foreach (UIWidget widget in widgets)
-		{
-			if (widget.name.Equals("Back"))
-			{
-				m_widgetBg = widget;
-				break;
-			}
-		}
-
-		UILabel[] labels = m_objPopup.GetComponentsInChildren<UILabel>();
-		foreach (UILabel label in labels)
-		{
-			if (label.name.Equals("MsgLabel"))
-			{
-				label.trueTypeFont = Config.Instance.FONT;
-				label.text = Extern.GetMsg("LIMOUSINE_LOCK");
-			}
-		}
-
-		UIButton[] buttons = m_objPopup.GetComponentsInChildren<UIButton>();
-		foreach (UIButton button in buttons)
-		{
-			if (button.name.Equals("OkBtn") || button.name.Equals("CloseBtn"))
-			{
-				button.onClick.Add(new EventDelegate(ClickClose));
-			}
-		}
-	}
-
-	void ClickClose()
-	{
-		if (m_bClose)
-			return;
-		m_bClose = true;
-
-		Sound.Play(SND.SELECT_BT_SND);
-
-		PopupUIManager.Instance.RemoveObject(gameObject);
-
-		if (m_widgetBg != null)
-		{
-			PopupUIManager.Instance.StartCloseShow_GrowEdge(m_widgetBg.gameObject, gameObject, "Release");
-		}
-		else
-		{
-			Release();
-		}
-	}
-
-	void Release()
-	{
-		Destroy(m_objPopup);
-		Destroy(gameObject);
-	}
+	protected override string ViewPath { get { return "Over100/WorldUI/LimousinePopup"; } }
+	protected override string Message { get { return Extern.GetMsg("LIMOUSINE_LOCK"); } }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Explains the master mode; opened by the info button of the stage menu while the master mode is
 /// on.
 /// </summary>
-public class MasterModeInfoPopup : MonoBehaviour
+public class MasterModeInfoPopup : MessagePopup
 {
 	#region Singleton
 	static MasterModeInfoPopup _instance = null;
@@ -25,92 +25,13 @@ public class MasterModeInfoPopup : MonoBehaviour
 			return _instance;
 		}
 	}
-	void OnDestroy()
+	protected override void OnDestroy()
 	{
 		_instance = null;
-		m_objPopup = null;
+		base.OnDestroy();
 	}
 	#endregion
 
-	GameObject m_objPopup;
-	UIWidget m_widgetBg;
-	bool m_bClose = false;
-
-	public void Init()
-	{
-		m_bClose = false;
-
-		PopupUIManager.Instance.AddPopup(gameObject);
-		CreatePopup();
-
-		if (m_widgetBg != null)
-		{
-			PopupUIManager.Instance.StartOpenShow_GrowEdge(m_widgetBg.gameObject, gameObject, "EndOpen");
-		}
-	}
-
-	void EndOpen() { }
-
-	void CreatePopup()
-	{
-		m_objPopup = Instantiate(Resources.Load("Over100/StageUI/MasterModeInfoPopup")) as GameObject;
-		GameObject objParent = GameObject.Find("UI Root");
-		m_objPopup.transform.parent = objParent.transform;
-		m_objPopup.transform.localScale = new Vector3(1f, 1f, 1f);
-
-		UIWidget[] widgets = m_objPopup.GetComponentsInChildren<UIWidget>();
-		foreach (UIWidget widget in widgets)
-		{
-			if (widget.name.Equals("Back"))
-			{
-				m_widgetBg = widget;
-				break;
-			}
-		}
-
-		UILabel[] labels = m_objPopup.GetComponentsInChildren<UILabel>();
-		foreach (UILabel label in labels)
-		{
-			if (label.name.Equals("MsgLabel"))
-			{
-				label.trueTypeFont = Config.Instance.FONT;
-				label.text = Extern.GetMsg("MASTER_MODE_INFO");
-			}
-		}
-
-		UIButton[] buttons = m_objPopup.GetComponentsInChildren<UIButton>();
-		foreach (UIButton button in buttons)
-		{
-			if (button.name.Equals("OkBtn") || button.name.Equals("CloseBtn"))
-			{
-				button.onClick.Add(new EventDelegate(ClickClose));
-			}
-		}
-	}
-
-	void ClickClose()
-	{
-		if (m_bClose)
-			return;
-		m_bClose = true;
-
-		Sound.Play(SND.SELECT_BT_SND);
-
-		PopupUIManager.Instance.RemoveObject(gameObject);
-
-		if (m_widgetBg != null)
-		{
-			PopupUIManager.Instance.StartCloseShow_GrowEdge(m_widgetBg.gameObject, gameObject, "Release");
-		}
-		else
-		{
-			Release();
-		}
-	}
-
-	void Release()
-	{
-		Destroy(m_objPopup);
-		Destroy(gameObject);
-	}
+	protected override string ViewPath { get { return "Over100/StageUI/MasterModeInfoPopup"; } }
+	protected override string Message { get { return Extern.GetMsg("MASTER_MODE_INFO"); } }
 }
