@@ -2,13 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// A popup with one message: the view's "Back" widget grows open, "MsgLabel" shows the message and
-/// "OkBtn" or "CloseBtn" closes it. Each message popup names its view and its message.
+/// "OkBtn" or "CloseBtn" closes it, then runs the callback given to Init, if any. Each message popup
+/// names its view and its message.
 /// </summary>
 public abstract class MessagePopup : MonoBehaviour
 {
 	protected GameObject m_objPopup;
 	UIWidget m_widgetBg;
 	bool m_bClose = false;
+	PopupCallBackFunc m_CallBackFunc = null;
 
 	protected abstract string ViewPath { get; }
 	protected abstract string Message { get; }
@@ -20,7 +22,13 @@ public abstract class MessagePopup : MonoBehaviour
 
 	public void Init()
 	{
+		Init(null);
+	}
+
+	public void Init(PopupCallBackFunc callBack)
+	{
 		m_bClose = false;
+		m_CallBackFunc = callBack;
 
 		PopupUIManager.Instance.AddPopup(gameObject);
 		CreatePopup();
@@ -80,6 +88,11 @@ public abstract class MessagePopup : MonoBehaviour
 
 		PopupUIManager.Instance.RemoveObject(gameObject);
 		Close();
+
+		if (m_CallBackFunc != null)
+		{
+			m_CallBackFunc();
+		}
 	}
 
 	protected virtual void Close()
