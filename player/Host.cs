@@ -9,17 +9,19 @@ using UnityEngine;
 public class Host
 {
 	public const int SettleFrames = 60;
+	public const int WaitFrames = 300;
 	readonly TextWriter m_Out;
 
 	public Host(TextWriter output)
 	{
 		m_Out = output;
 		Engine.Reset();
+		WebHosts.Clear();
 		Engine.SceneLoaded += name => m_Out.WriteLine("scene " + name);
-		WebHosts.Served += (req, res) => m_Out.WriteLine("server " + req.Method + " " + req.Url + " -> " + res.Status);
+		WebHosts.Served += (req, res) => m_Out.WriteLine("server " + req.Method + " " + req.Url + " -> " + res.Status + (res.Headers.TryGetValue("Result", out string result) ? " result " + result : ""));
 		Scenes.Register();
 		AndroidActivity.Install();
-		Servers.CdnServer.Register();
+		Servers.Hosts.Register();
 	}
 
 	public void Start()
@@ -63,9 +65,15 @@ public class Host
 		return !Application.QuitRequested;
 	}
 
+	// The named active object; one not there yet is waited for, up to ten seconds of game time.
 	GameObject Find(string name)
 	{
 		GameObject go = Engine.Find(name);
+		for (int i = 0; go == null && i < WaitFrames && !Application.QuitRequested; i++)
+		{
+			Frame();
+			go = Engine.Find(name);
+		}
 		if (go == null) m_Out.WriteLine("no active object " + name);
 		return go;
 	}

@@ -42,6 +42,7 @@ namespace UnityEngine
 			s_Started.Clear();
 			s_PendingScene = null;
 			s_Posted.Clear();
+			SceneLoaded = null;
 			CurrentScene = "";
 			FrameCount = 0;
 			Time.Reset();
@@ -394,7 +395,8 @@ namespace UnityEngine
 			{
 				if (e.repeat > 0f) e.time += e.repeat; else s_Invokes.Remove(e);
 				if (e.owner == null) { s_Invokes.Remove(e); continue; }
-				if (e.owner.gameObject.activeInHierarchy) Call(e.owner, e.method);
+				// As in Unity, an Invoke runs on an inactive object too (only coroutines stop).
+				Call(e.owner, e.method);
 			}
 			foreach (Component c in LiveComponents(true).ToArray())
 				if (Runs(c) && s_Started.Contains((MonoBehaviour)c)) Call(c, "LateUpdate");

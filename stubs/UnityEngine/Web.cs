@@ -39,7 +39,11 @@ namespace UnityEngine
 		public static event Action<WebRequest, WebResponse> Served;
 
 		public static void Register(string host, Func<WebRequest, WebResponse> handler) { s_Hosts[host.ToLowerInvariant()] = handler; }
-		public static void Clear() { s_Hosts.Clear(); }
+		public static void Clear()
+		{
+			s_Hosts.Clear();
+			Served = null;
+		}
 
 		internal static WebResponse Send(WebRequest request)
 		{
