@@ -5,13 +5,13 @@ using UnityEngine;
 
 public static class Scenes
 {
-	// Each root: its name and the component types it carries.
+	// Each root (or a child, as "Root/Child"): its name and the component types it carries.
 	public static readonly Dictionary<string, (string name, Type[] components)[]> Table = new Dictionary<string, (string, Type[])[]>
 	{
 		{ "Logo", Roots(("LogoManager", new[] { typeof(LogoManager) })) },
 		{ "ObnenixTitle", Roots(("ObnenixTitleManager", new[] { typeof(ObnenixTitleManager) })) },
-		{ "FirstIntro", Roots(("FirstIntro", new[] { typeof(FirstIntro) })) },
-		{ "SecondIntro", Roots(("SecondIntro", new[] { typeof(SecondIntro) })) },
+		{ "FirstIntro", Roots(("FirstIntro", new[] { typeof(FirstIntro) }), ("UI Root/Ment", new[] { typeof(UILabel) }), ("UI Root/SkipBtn", new[] { typeof(UIButton) })) },
+		{ "SecondIntro", Roots(("SecondIntro", new[] { typeof(SecondIntro) }), ("UI Root/Ment", new[] { typeof(UILabel) }), ("UI Root/SkipBtn", new[] { typeof(UIButton) })) },
 		{ "FirstWorld", World() },
 		{ "SecondWorld", World() },
 		{ "CircleStage", Roots(("CycleStageManager", new[] { typeof(CycleStageManager) }), ("NormalStage", new Type[0]), ("MasterStage", new Type[0])) },
@@ -43,7 +43,9 @@ public static class Scenes
 			{
 				foreach (var root in roots)
 				{
-					var go = new GameObject(root.name);
+					int slash = root.name.LastIndexOf('/');
+					var go = new GameObject(root.name.Substring(slash + 1));
+					if (slash > 0) go.transform.SetParent(Engine.Find(root.name.Substring(0, slash)).transform);
 					if (root.name == "Main Camera") go.tag = "MainCamera";
 					foreach (Type t in root.components) go.AddComponent(t);
 				}

@@ -291,6 +291,8 @@ public class WorldObjectManager : MonoBehaviour {
             GuestItems id1 = ableChar[rand];
 
             ableChar.Remove(id1);
+            if (m_QuestCharDic.ContainsKey(id1))
+                continue;
             m_QuestCharDic.Add(id1, GuestQuestStatus.NoQuest);
 
             --remainChar;
