@@ -95,14 +95,11 @@ namespace Spine
 
 	// Plays animations on numbered tracks. Each Update advances the tracks; an entry that reaches its
 	// duration raises Complete (a looping one at each loop), then the queued entry takes over, or a
-	// non-looping entry with nothing queued ends (End) and leaves the track empty.
+	// non-looping entry with nothing queued ends and leaves the track empty.
 	public class AnimationState
 	{
-		public delegate void StartEndDelegate(AnimationState state, int trackIndex);
 		public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
 
-		public event StartEndDelegate Start;
-		public event StartEndDelegate End;
 		public event CompleteDelegate Complete;
 
 		public float TimeScale = 1f;
@@ -154,24 +151,13 @@ namespace Spine
 
 		public void ClearTrack(int trackIndex)
 		{
-			TrackEntry current = GetCurrent(trackIndex);
-			if (current == null) return;
-			m_Tracks[trackIndex] = null;
-			if (End != null) End(this, trackIndex);
-		}
-
-		public void ClearTracks()
-		{
-			for (int i = 0; i < m_Tracks.Count; i++) ClearTrack(i);
+			if (GetCurrent(trackIndex) != null) m_Tracks[trackIndex] = null;
 		}
 
 		void SetCurrent(int trackIndex, TrackEntry entry)
 		{
 			while (m_Tracks.Count <= trackIndex) m_Tracks.Add(null);
-			TrackEntry old = m_Tracks[trackIndex];
 			m_Tracks[trackIndex] = entry;
-			if (old != null && End != null) End(this, trackIndex);
-			if (m_Tracks[trackIndex] == entry && Start != null) Start(this, trackIndex);
 		}
 
 		public void Update(float delta)
