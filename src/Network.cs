@@ -100,6 +100,7 @@ public class Network : MonoBehaviour{
     {
       AssetFolder = json["AssetVersion"][deviceType][AssetVersion].Value;
     }
+    CleanAssetBundle();
 	}
 
   /// <summary>
