@@ -119,4 +119,16 @@ public class StartTests : GameTest
 		Assert.Contains("user/quest -> 401", screen);
 		Assert.Contains("label MsgLabel: " + Extern.GetMsg("INVAILID_SESSION"), screen);
 	}
+
+	[Fact]
+	public void WithoutTheCdnAndNoSavedTablesTheTitleAsksForTheInternet()
+	{
+		Servers.CdnServer cdn = Servers.Hosts.Cdn;
+		WebHosts.Register(Servers.CdnServer.Host, request => request.Path.Contains("/static/") ? null : cdn.Handle(request));
+		m_Host.Start();
+		string screen = Play(GuestSignIn.Append("frames 300").ToArray());
+		Assert.Contains("label MsgLabel: " + Extern.GetMsgFromLocal("REQUIRE_INTERNET"), screen);
+		Assert.False(JsonParse.Instance.IsDone);
+		Assert.DoesNotContain("game-server.example/login", screen);
+	}
 }

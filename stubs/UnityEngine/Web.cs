@@ -53,7 +53,7 @@ namespace UnityEngine
 			WebResponse response;
 			try { response = handler(request); }
 			catch (Exception ex) { Debug.LogException(ex); response = WebResponse.Text("", 500); }
-			Served?.Invoke(request, response);
+			if (response != null) Served?.Invoke(request, response);
 			return response;
 		}
 
