@@ -10,7 +10,6 @@ public class DailyDataManager
 {
 	private List<DailyBonusData> m_listBonus = new List<DailyBonusData>();
 	private AreaItems m_MasterArea = AreaItems.None;
-	private JSONNode m_ComebackInfo = null;
 	private bool m_bShowComeback = false;
 
 	public DailyDataManager()
@@ -40,7 +39,6 @@ public class DailyDataManager
 	/// </summary>
 	public void RecveComebackBonus(JSONNode json)
 	{
-		m_ComebackInfo = json;
 		m_bShowComeback = true;
 	}
 
@@ -78,13 +76,5 @@ public class DailyDataManager
 			return false;
 		m_bShowComeback = false;
 		return true;
-	}
-
-	/// <summary>
-	/// The last comeback bonus received, for the comeback popup.
-	/// </summary>
-	public JSONNode GetComebackInfo()
-	{
-		return m_ComebackInfo;
 	}
 }

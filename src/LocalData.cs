@@ -8,8 +8,7 @@ using SimpleJSON;
 /// USER_INFO gives the server's hashes (SetServerHashs); a packet is skipped when the saved hash
 /// equals the server's (CompareHash). A hash is saved only together with the data it guards:
 /// the model that stores a received table calls Save(area, item, data) (a common table with the
-/// area NONE, which means "Common"), and SaveHash(item) marks a common hash current; both take the
-/// server's current hash.
+/// area NONE, which means "Common"), which takes the server's current hash.
 /// Files: data-Common.dat {"hash":{USER,AREAS,QUEST}} and data-&lt;area&gt;.dat
 /// {"hash":{ITEMS,STAGES,MSTAGES},"data":{ITEMS,STAGES,MSTAGES},"master_date":"..."}.
 /// USER_INFO's output.hash is an array of {"area": "Common" or an area name, "&lt;HashItems&gt;": hash, ...}.
@@ -123,16 +122,6 @@ public class LocalData : MonoBehaviour
 	{
 		JSONNode local = GetLocal(COMMON);
 		local["hash"].Remove(item.ToString());
-		SaveLocal(COMMON);
-	}
-
-	/// <summary>
-	/// A common table (USER, AREAS, QUEST) was received and stored: its server hash is saved.
-	/// </summary>
-	public void SaveHash(HashItems item)
-	{
-		JSONNode local = GetLocal(COMMON);
-		local["hash"][item.ToString()] = GetServerHash(COMMON, item);
 		SaveLocal(COMMON);
 	}
 

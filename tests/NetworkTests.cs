@@ -39,7 +39,7 @@ public class NetworkTests : GameTest
 	{
 		LocalData.Instance.SetServerHashs(JSONNode.Parse("[{\"area\":\"Common\",\"QUEST\":\"q1\"},{\"area\":\"A_0003\",\"STAGES\":\"s1\"}]"));
 		Assert.False(LocalData.Instance.CompareHash(HashItems.QUEST));
-		LocalData.Instance.SaveHash(HashItems.QUEST);
+		LocalData.Instance.Save(AreaItems.None, HashItems.QUEST, JSONNode.Parse("[]"));
 		LocalData.Instance.Save(AreaItems.A_0003, HashItems.STAGES, JSONNode.Parse("[{\"stage\":1,\"score\":10,\"star\":2}]"));
 		Assert.True(LocalData.Instance.CompareHash(HashItems.QUEST));
 		Assert.True(LocalData.Instance.CompareHash(AreaItems.A_0003, HashItems.STAGES));
