@@ -1,4 +1,4 @@
-// Stand-in for the Kernys.Bson library: BSON documents as BSONObject/BSONArray/BSONValue trees, read and written through MongoDB.Bson.
+// Stand-in for the Kernys.Bson library: BSON documents as BSONObject/BSONArray/BSONValue trees, read through MongoDB.Bson.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -101,7 +101,6 @@ namespace Kernys.Bson
 		public static implicit operator BSONValue(double v) { return new BSONValue(v); }
 		public static implicit operator BSONValue(bool v) { return new BSONValue(v); }
 
-		internal object Raw { get { return m_Value; } }
 	}
 
 	// A document: keys keep their order. Reading an absent key throws KeyNotFoundException (test ContainsKey first).
@@ -147,11 +146,6 @@ namespace Kernys.Bson
 			return (BSONObject)FromBson(BsonSerializer.Deserialize<BsonDocument>(buf));
 		}
 
-		public static byte[] Dump(BSONObject obj)
-		{
-			return ((BsonDocument)ToBson(obj)).ToBson();
-		}
-
 		static BSONValue FromBson(BsonValue v)
 		{
 			switch (v.BsonType)
@@ -174,30 +168,6 @@ namespace Kernys.Bson
 				case BsonType.Null: return new BSONValue();
 			}
 			throw new NotSupportedException("BSON type " + v.BsonType + " is not read");
-		}
-
-		static BsonValue ToBson(BSONValue v)
-		{
-			if (v == null)
-				return BsonNull.Value;
-			switch (v.valueType)
-			{
-				case BSONValue.ValueType.Object:
-					BSONObject obj = (BSONObject)v;
-					BsonDocument doc = new BsonDocument();
-					foreach (string key in obj.Keys)
-						doc.Add(key, ToBson(obj[key]));
-					return doc;
-				case BSONValue.ValueType.Array:
-					BSONArray arr = (BSONArray)v;
-					BsonArray list = new BsonArray();
-					for (int i = 0; i < arr.Count; i++)
-						list.Add(ToBson(arr[i]));
-					return list;
-				case BSONValue.ValueType.None:
-					return BsonNull.Value;
-			}
-			return BsonValue.Create(v.Raw);
 		}
 	}
 }

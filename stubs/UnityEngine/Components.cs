@@ -7,8 +7,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float aspect = 16f / 9f;
-		public float orthographicSize = 1f;
-		public bool orthographic = true;
 		public float depth;
 
 		public static Camera main
@@ -28,7 +26,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public Material material = new Material(Shader.Find("Sprites/Default"));
 		public Material sharedMaterial = new Material(Shader.Find("Sprites/Default"));
 	}
@@ -39,7 +36,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
 	}
 
 	public class Collider : Component
@@ -112,14 +108,12 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		public bool mute;
 		public float pitch = 1f;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = clip != null; }
 		public void Stop() { isPlaying = false; }
 		public void Pause() { isPlaying = false; }
 		public void UnPause() { isPlaying = clip != null; }
-		public void PlayOneShot(AudioClip clip) { }
 	}
 
 	public class Animation : Behaviour
@@ -127,11 +121,9 @@ namespace UnityEngine
 		public string playing;
 		public bool Play() { return true; }
 		public bool Play(string animation) { playing = animation; return true; }
-		public bool IsPlaying(string name) { return false; }
 	}
 
 	public class EllipsoidParticleEmitter : Component
 	{
-		public bool emit = true;
 	}
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
-		public static int frameCount { get { return Engine.FrameCount; } }
 
 		internal static void Reset() { time = 0f; deltaTime = 0f; timeScale = 1f; }
 
@@ -38,7 +37,6 @@ namespace UnityEngine
 		static bool s_Held, s_Down, s_Up;
 		public static Vector3 mousePosition { get; private set; }
 		public static Touch[] touches { get { return new Touch[0]; } }
-		public static int touchCount { get { return 0; } }
 
 		internal static void Reset() { s_Held = s_Down = s_Up = false; mousePosition = Vector3.zero; }
 
@@ -56,7 +54,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
 		public static void LogException(Exception ex) { Console.WriteLine("Exception: " + ex); }
 	}

@@ -19,7 +19,6 @@ namespace UnityEngine
 	{
 		public static string deviceModel { get { return "Stand-in device"; } }
 		public static string operatingSystem { get { return "Android OS 9 / API-28"; } }
-		public static string deviceUniqueIdentifier { get { return "00000000-0000-0000-0000-000000000000"; } }
 	}
 
 	public static class GUIUtility

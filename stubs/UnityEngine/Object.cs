@@ -56,7 +56,6 @@ namespace UnityEngine
 			Engine.QueueDestroy(obj, t);
 		}
 
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{

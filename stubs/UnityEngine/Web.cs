@@ -143,8 +143,6 @@ namespace UnityEngine
 		readonly JsonElement m_Bundles;
 		public AssetBundleManifest(JsonElement bundles) { m_Bundles = bundles; }
 
-		public string[] GetAllAssetBundles() { return m_Bundles.EnumerateObject().Select(p => p.Name).ToArray(); }
-
 		public string[] GetAllDependencies(string assetBundleName)
 		{
 			if (!m_Bundles.TryGetProperty(assetBundleName, out JsonElement b) || !b.TryGetProperty("dependencies", out JsonElement d)) return new string[0];
@@ -173,7 +171,6 @@ namespace UnityEngine.Networking
 	public class DownloadHandlerAssetBundle : DownloadHandler
 	{
 		public AssetBundle assetBundle { get { return m_Response?.Bundle; } }
-		public static AssetBundle GetContent(UnityWebRequest www) { return ((DownloadHandlerAssetBundle)www.downloadHandler).assetBundle; }
 	}
 
 	public class UnityWebRequest : IDisposable
@@ -194,7 +191,6 @@ namespace UnityEngine.Networking
 		public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc) { return new UnityWebRequest(uri, new DownloadHandlerAssetBundle()) { m_Hash = hash }; }
 
 		public string url { get { return m_Request.Url; } }
-		public void SetRequestHeader(string name, string value) { m_Request.Headers[name] = value; }
 
 		public AsyncOperation Send() { return SendWebRequest(); }
 
@@ -208,11 +204,7 @@ namespace UnityEngine.Networking
 
 		public bool isDone { get { return m_Response != null || error != null; } }
 		public string error { get { return WebHosts.Error(m_Response); } }
-		public bool isNetworkError { get { return m_Response == null; } }
-		public bool isHttpError { get { return m_Response != null && m_Response.Status >= 400; } }
-		public long responseCode { get { return m_Response?.Status ?? 0; } }
 		public ulong downloadedBytes { get { return (ulong)(m_Response?.Body.Length ?? 0); } }
-		public string GetResponseHeader(string name) { string v = null; m_Response?.Headers.TryGetValue(name, out v); return v; }
 		public void Dispose() { }
 	}
 }
