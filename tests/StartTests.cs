@@ -83,6 +83,21 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void AStageOfTheFirstAreaStartsForItsEnergy()
+	{
+		m_Host.Start();
+		Play(GuestSignIn);
+		string ring = Play("tap TouchLabel", "tap SkipBtn", "tap Shop_A_0003", "frames 100", "tap Stage_1");
+		Assert.Contains("scene CircleStage", ring);
+		Assert.Contains("game-server.example/stage/ -> 200 result 0", ring);
+		Assert.Contains("popup StartPopup", ring);
+		string game = Play("tap StartBtn", "frames 100");
+		Assert.Contains("stage/normal/start -> 200 result 0", game);
+		Assert.Contains("scene Game", game);
+		Assert.Equal(4, ModelManager.Instance.GetUserData().Energy);
+	}
+
+	[Fact]
 	public void ASecondStartFetchesOnlyTheTableWhoseHashNoLongerMatches()
 	{
 		m_Host.Start();
