@@ -1,5 +1,6 @@
 public enum BowlItems
 {
 	None = 0,
+	B_3001 = 3001,
 	B_13001 = 13001
 }

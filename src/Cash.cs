@@ -7,6 +7,8 @@ using UnityEngine;
 /// </summary>
 public class Cash : MonoBehaviour
 {
+	private const float MONEY_Z_GAP = 10.0f;
+
 	private bool m_bCollected = false;
 
 	private byte[] _value;
@@ -29,6 +31,8 @@ public class Cash : MonoBehaviour
 		m_Tip = tip;
 
 		gameObject.name = "Cash_" + chair_id;
+		// In front of the guests, so a guest walking past does not take the tap meant for it.
+		pos.z = pos.z - MONEY_Z_GAP;
 		gameObject.transform.position = pos;
 		MyAssetBundle.ChangeShader(gameObject);
 

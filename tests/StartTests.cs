@@ -98,6 +98,24 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void ADishServedBeforeTheTimeRunsOutIsPaidAndTheStageEndsWithItsResult()
+	{
+		m_Host.Start();
+		Play(GuestSignIn);
+		Play("tap TouchLabel", "tap SkipBtn", "tap Shop_A_0003", "frames 100", "tap Stage_1", "tap StartBtn", "frames 100");
+		string served = Play("tap UI_B_3001", "drag UI_S_3001 B_3001", "drag B_3001 Customer_0");
+		Assert.Contains("collider Cash_0", served);
+		Assert.DoesNotContain("collider Customer_0", served);
+		string result = Play("tap Cash_0", "frames 2000");
+		Assert.Contains("stage/normal/clear -> 200 result 0", result);
+		Assert.Contains("popup ResultPopup", result);
+		Assert.Contains("label ReceiptsScore: 30", result);
+		string menu = Play("tap OKBtn");
+		Assert.Contains("scene CircleStage", menu);
+		Assert.Contains("button Coin: 1,048", menu);
+	}
+
+	[Fact]
 	public void ASecondStartFetchesOnlyTheTableWhoseHashNoLongerMatches()
 	{
 		m_Host.Start();
