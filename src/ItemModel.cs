@@ -61,6 +61,8 @@ public class ItemModel
 
 		if(cmd == Cmds.ITEM_INFO || !m_dicLevel.ContainsKey(area))
 			m_dicLevel[area] = new Dictionary<string, Dictionary<UpgradeAttribute, int>>();
+		// The area just received is the one the getters read (SetArea is only called for a cached area).
+		m_CurArea = area;
 
 		Apply(area, item);
 		LocalData.Instance.Save(area, HashItems.ITEMS, ToJson(area));
