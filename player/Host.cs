@@ -55,7 +55,7 @@ public class Host
 		if (words.Length == 0) return true;
 		switch (words[0])
 		{
-			case "tap" when words.Length == 2: Tap(words[1]); break;
+			case "tap" when words.Length >= 2: Tap(line.Trim().Substring(4).Trim()); break;
 			case "drag" when words.Length == 3: Drag(words[1], words[2]); break;
 			case "frames" when words.Length == 2 && int.TryParse(words[1], out int n): Frames(n); break;
 			case "screen": Screen(); break;
@@ -65,17 +65,24 @@ public class Host
 		return !Application.QuitRequested;
 	}
 
-	// The named active object; one not there yet is waited for, up to ten seconds of game time.
+	// The named active object, the newest of its name (a popup over another is on top); one not
+	// there yet is waited for, up to ten seconds of game time.
 	GameObject Find(string name)
 	{
-		GameObject go = Engine.Find(name);
+		GameObject go = Newest(name);
 		for (int i = 0; go == null && i < WaitFrames && !Application.QuitRequested; i++)
 		{
 			Frame();
-			go = Engine.Find(name);
+			go = Newest(name);
 		}
 		if (go == null) m_Out.WriteLine("no active object " + name);
 		return go;
+	}
+
+	static GameObject Newest(string name)
+	{
+		if (name.Contains('/')) return Engine.Find(name);
+		return Engine.ActiveObjects().Where(g => g.name == name).OrderBy(g => g.GetInstanceID()).LastOrDefault();
 	}
 
 	// A UIButton's onClick, else the OnClick message of a script on the object, else a press and release at its position.

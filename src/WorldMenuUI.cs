@@ -367,12 +367,38 @@ public class WorldMenuUI : MonoBehaviour
 		OptionPopup.Instance.Init();
 	}
 
+	private bool m_bSendPostMail = false;
+
+	/// <summary>
+	/// The mailbox opens on the mail list as the server has it now (POST_MAIL: ModelManager hands
+	/// post_data to the mail tab); a refusal is shown by ModelManager and the mailbox stays shut.
+	/// </summary>
 	private void ClickMail()
 	{
 		if (!CanClick("MailBtn"))
 			return;
 
+		if (m_bSendPostMail)
+			return;
+		m_bSendPostMail = true;
+
 		Sound.Play(SND.SELECT_BT_SND);
+
+		Request request = new GameObject("Request").AddComponent<Request>();
+		request.JsonInsertString(ModelManager.Instance.GetSessionKey(), "session_key");
+		request.DoneFun = RecvPostMailPacket;
+		request.m_nCmd = Cmds.POST_MAIL;
+		VirtualServer.Instance.PushPacket(request);
+	}
+
+	private void RecvPostMailPacket(SimpleJSON.JSONNode response, Errors error)
+	{
+		m_bSendPostMail = false;
+		if (error != Errors.NO_ERROR || MailPopup.IsCreatedInstance())
+			return;
+
+		CheckNewMail();
+
 		MailPopup.Instance.Init(0);
 	}
 

@@ -86,4 +86,128 @@ public class WorldAndStageTests : GameTest
 		Assert.Contains(clock, Play("frames 300"));
 		Assert.Contains("scene CircleStage", Play("tap ExitBtn", "frames 200"));
 	}
+
+	[Fact]
+	public void TheAttendanceCardStampsTodayOnTheNextVisitToTheWorld()
+	{
+		string card = Play("tap Shop_A_0003", "frames 100", "tap ExitBtn", "frames 100");
+		Assert.Contains("user/dailyv2 -> 200 result 0", card);
+		Assert.Contains("popup DailyRewardPopup", card);
+		Assert.Contains("button Coin: 1,100", card);
+	}
+
+	[Fact]
+	public void TheLuckyBallsFreeSpinIsDrawnOnceADay()
+	{
+		string spun = Play("tap LuckBall(Clone)", "frames 60", "tap PaperBtn", "tap Number_5", "tap Number_6", "tap Number_16", "tap Number_20", "frames 30", "tap FreeBtn", "frames 200");
+		Assert.Contains("user/power_ballv3 -> 200 result 0", spun);
+		Assert.Contains("label NumberLabel: 5 6 16 20", spun);
+		string again = Play("tap FreeBtn");
+		Assert.DoesNotContain("power_ballv3", again);
+		Assert.Contains("popup SystemPopup", again);
+	}
+
+	[Fact]
+	public void FeedingTheDogCostsCoinsAndTheCatsFoodIsTooDearForANewPlayer()
+	{
+		string fed = Play("tap Dog", "tap NormalBoneBtn", "frames 300");
+		Assert.Contains("user/puppyv2 -> 200 result 0", fed);
+		Assert.Contains("button Coin: 0", fed);
+		string cat = Play("tap YesBtn", "tap ExitBtn", "frames 60", "tap Looloo_Prefab(Clone)", "tap FishBtn");
+		Assert.Contains("popup LoolooPopup", cat);
+		Assert.DoesNotContain("puppyv2", cat);
+		Assert.Contains("popup SystemPopup", cat);
+	}
+
+	[Fact]
+	public void AFailedStageGivesAGuestsQuestWhichPaysOnceDone()
+	{
+		string failed = Play("tap Shop_A_0003", "frames 100", "tap Stage_1", "tap StartBtn", "frames 2100", "tap OKBtn", "frames 200");
+		Assert.Contains("user/quest_trigger -> 200 result 0", failed);
+		Assert.Contains("popup QuestPopup", failed);
+		Play("tap OkBtn", "frames 60", "tap Stage_1", "tap StartBtn", "frames 2100", "tap OKBtn", "frames 200");
+		string done = Play("tap ExitBtn", "frames 200", "tap CloseBtn", "frames 60", "tap C_1006_Prefab(Clone)", "frames 60", "tap OkBtn", "frames 100");
+		Assert.Contains("user/quest_reward -> 200 result 0", done);
+		Assert.Contains("button Coin: 1,400", done);
+	}
+
+	[Fact]
+	public void TheLimousineTakesAPlayerWithTheLastAreaToTheSecondWorld()
+	{
+		Assert.Contains("The limousine is not ready yet.", Play("tap Limousine(Clone)", "frames 100"));
+		string state = Path.Combine(Application.persistentDataPath, "server", "user.json");
+		var user = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(state));
+		user["areas"]["A_0012"]["star"] = 0;
+		File.WriteAllText(state, user.ToJsonString());
+		var again = new Host(m_Out);
+		again.Start();
+		m_Out.GetStringBuilder().Clear();
+		foreach (string c in new[] { "tap TouchLabel", "frames 100", "tap CloseBtn", "tap Limousine(Clone)", "frames 100", "tap SkipBtn", "screen" }) again.Command(c);
+		Assert.Contains("scene SecondIntro", m_Out.ToString());
+		Assert.Contains("scene: SecondWorld", m_Out.ToString());
+	}
+
+	[Fact]
+	public void StreetLitterPaysOncePerCoolTime()
+	{
+		string cleaned = Play("tap WorldWaste");
+		Assert.Contains("user/street_cleaning -> 200 result 0", cleaned);
+		Assert.Contains("button Coin: 1,050", cleaned);
+		string again = Play("tap Shop_A_0003", "frames 100", "tap ExitBtn", "frames 100", "tap CloseBtn", "tap WorldWaste");
+		Assert.Contains("user/street_cleaning -> 200 result " + (int)Errors.ALREADY_BUY, again);
+	}
+
+	[Fact]
+	public void AMailsGiftIsClaimedOnce()
+	{
+		string box = Play("tap MailBtn");
+		Assert.Contains("popup MailPopup", box);
+		Assert.Contains("label HeadlineLabel: Welcome!", box);
+		string claimed = Play("tap RecvBtn", "frames 60");
+		Assert.Contains("social/post/recive -> 200 result 0", claimed);
+		Assert.Contains("button Gem: 25", claimed);
+		Assert.DoesNotContain("HeadlineLabel", Play("tap CloseBtn", "frames 60", "tap MailBtn"));
+	}
+
+	[Fact]
+	public void TheOptionsSaveTheSoundSwitches()
+	{
+		Assert.Contains("popup OptionPopup", Play("tap OptionBtn"));
+		Play("tap BgmBtn", "tap SoundEffectBtn");
+		Assert.Equal(0, GameSetting.Instance.Music);
+		Assert.Equal(0, GameSetting.Instance.Sound);
+		Assert.Contains("\"music\":\"0\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "setting.dat")));
+	}
+
+	[Fact]
+	public void ARealMoneyPurchaseComesBackUnpaidAndIsCancelled()
+	{
+		string shop = Play("tap Gem", "tap Goods_0", "tap YesBtn", "frames 60");
+		Assert.Contains("shopv2/info -> 200 result 0", shop);
+		Assert.Contains("Purchase", AndroidActivity.Calls);
+		Assert.Contains("shopv2/cancel -> 200 result 0", shop);
+		Assert.Equal(20, ModelManager.Instance.GetUserData().Gem);
+	}
+
+	[Fact]
+	public void GemsBuyFreePlayAndASpecialItemWhichIsThenSoldOut()
+	{
+		Play("tap Shop_A_0003", "frames 100", "tap Stage_1", "tap StartBtn", "frames 200", "tap PauseBtn", "frames 100", "tap ExitBtn", "frames 200");
+		string energy = Play("tap Energy", "tap Goods_0", "tap YesBtn", "frames 60");
+		Assert.Contains("shopv2/buy/energy -> 200 result 0", energy);
+		Assert.Contains("button Gem: 15", energy);
+		string special = Play("tap CloseBtn", "tap SpecialBtn", "tap BuyBtn_0", "tap YesBtn", "frames 60");
+		Assert.Contains("shopv2/buy/item_160704 -> 200 result 0", special);
+		Assert.Contains("button BuyBtn_0 (disabled)", special);
+		Assert.Contains("button Gem: 5", special);
+	}
+
+	[Fact]
+	public void TheAlbumListsTheVisitors()
+	{
+		string album = Play("tap AlbumBtn", "tap VisitorTap");
+		Assert.Contains("popup ScenarioPopup", album);
+		Assert.Contains("cell_C_0001", album);
+		Assert.Contains("label Name: Ben", album);
+	}
 }

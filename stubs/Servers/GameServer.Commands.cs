@@ -32,18 +32,27 @@ namespace Servers
 				{ "stage/scorev2", FriendScore },
 				{ "shopv2/cancel", ShopCancel },
 				{ "user/reward_codev3", RewardCode },
+				{ "shopv2/info", ShopInfo },
+				{ "shopv2/buy/energy", VitaminShop },
+				{ "shopv2/buy/item_160704", ShopItem },
+				{ "user/puppyv2", Puppy },
+				{ "user/power_ballv3", PowerBallSpin },
+				{ "user/post", PostMail },
+				{ "social/post/recive", PostRecv },
+				{ "social/post/recive/all", PostAllRecv },
+				{ "user/street_cleaning", StreetCleaning },
 			};
 		}
 
 		// The client's other paths: known, not answered yet (HTTP 501, which the client shows as a network trouble).
 		public static readonly string[] Later =
 		{
-			"item/upgrade_free", "stage/master/start", "stage/master/clear", "account/merge", "shopv2/info", "shopv2/buy/tester",
-			"shopv2/buy/android", "shopv2/buy/ios", "shopv2/buy/facebook", "shopv2/buy/item_160704", "user/power_ballv3",
-			"user/watch_ads_10007", "user/street_cleaning", "user/facebook_apprequest", "user/puppyv2", "user/post",
+			"item/upgrade_free", "stage/master/start", "stage/master/clear", "account/merge", "shopv2/buy/tester",
+			"shopv2/buy/android", "shopv2/buy/ios", "shopv2/buy/facebook",
+			"user/watch_ads_10007", "user/facebook_apprequest",
 			"shopv2/buy/custume", "shopv2/buy/custume/free", "social/invitev2", "social/gift/sendv2", "social/gift/recive",
-			"shopv2/buy/energy", "stage/challenge/reset", "user/tv/ads", "social/request/timebonus", "social/post/recive",
-			"social/post/recive/all", "user/costume/equip", "user/ingame/event/reward", "user/restaurant_levelup",
+			"stage/challenge/reset", "user/tv/ads", "social/request/timebonus",
+			"user/costume/equip", "user/ingame/event/reward", "user/restaurant_levelup",
 			"user/scenario/test", "user/scenario/reward", "ranking/", "ranking/rank", "ranking/pool", "ranking/stage/start",
 			"ranking/stage/end", "ranking/regist", "shopv2/buy/product", "ranking/reward", "ranking/reward/score",
 			"shopv2/compensationads", "user/vod",
