@@ -3,9 +3,11 @@ using UnityEngine;
 
 /// <summary>
 /// The beauty salon's costume room: one tab per costume part (dress, hair, eyes, doll) listing the
-/// costumes of the table, each marked when the player owns it or wears it. A cell opens the
-/// costume's info popup and the info button the salon's explanation. The store, when closed over
-/// it, asks it to refresh through UpdatePriceColor.
+/// costumes of the table, each marked when the player owns it or wears it. A costume on show in
+/// the costume display is bought with game money ("BuyBtn", COSTUME_BUY); an owned one, or a part's
+/// costume that is not sold, is put on ("WearBtn", COSTUME_EQUIP). A cell opens the costume's info
+/// popup and the info button the salon's explanation. The store, when closed over it, asks it to
+/// refresh through UpdatePriceColor.
 /// </summary>
 public class BeautyShopPopup : MonoBehaviour
 {
@@ -55,6 +57,7 @@ public class BeautyShopPopup : MonoBehaviour
 	UIWidget m_widgetBg;
 	UIGrid m_Grid;
 	bool m_bClose = false;
+	bool m_bWaitServer = false;
 	int m_nCurPart = 0;
 
 	Dictionary<string, CostumeStructV2> m_CellCostume = new Dictionary<string, CostumeStructV2>();
@@ -166,11 +169,20 @@ public class BeautyShopPopup : MonoBehaviour
 			UIButton button = cell.GetComponent<UIButton>();
 			if (button != null)
 			{
-				EventDelegate del = new EventDelegate(this, "ClickCostume");
-				del.parameters[0] = new EventDelegate.Parameter();
-				del.parameters[0].obj = cell;
-				del.parameters[0].expectedType = typeof(GameObject);
-				EventDelegate.Add(button.onClick, del);
+				AddCellDelegate(button, "ClickCostume", cell);
+			}
+
+			UIButton[] buttons = cell.GetComponentsInChildren<UIButton>(true);
+			foreach (UIButton btn in buttons)
+			{
+				if (btn.name.Equals("BuyBtn"))
+				{
+					AddCellDelegate(btn, "ClickBuy", cell);
+				}
+				else if (btn.name.Equals("WearBtn"))
+				{
+					AddCellDelegate(btn, "ClickWear", cell);
+				}
 			}
 		}
 
@@ -179,14 +191,23 @@ public class BeautyShopPopup : MonoBehaviour
 		RefreshCells();
 	}
 
+	void AddCellDelegate(UIButton button, string method, GameObject cell)
+	{
+		EventDelegate del = new EventDelegate(this, method);
+		del.parameters[0] = new EventDelegate.Parameter();
+		del.parameters[0].obj = cell;
+		del.parameters[0].expectedType = typeof(GameObject);
+		EventDelegate.Add(button.onClick, del);
+	}
+
 	/// <summary>
-	/// Marks the owned costumes ("Own") and the worn one ("Wear") of the shown part.
+	/// Marks the owned costumes ("Own") and the worn one ("Wear") of the shown part; a costume on
+	/// sale and not owned shows its price on "BuyBtn", an owned one not worn shows "WearBtn".
 	/// </summary>
 	void RefreshCells()
 	{
 		CostumeParts part = PARTS[m_nCurPart];
 		CostumeData costumeData = ModelManager.Instance.GetCostumeData();
-		List<CostumeStructV2> possess = costumeData.GetPossess(part);
 		string wearID = costumeData.GetWear(part).ID;
 
 		List<Transform> children = m_Grid.GetChildList();
@@ -197,8 +218,9 @@ public class BeautyShopPopup : MonoBehaviour
 				continue;
 
 			string id = m_CellCostume[cell.name].ID;
-			bool own = possess.Exists(c => c.ID == id);
+			bool own = IsOwned(m_CellCostume[cell.name]);
 			bool wear = (id == wearID);
+			CostumeDisplayV2 display = JsonParse.Instance.GetCostumeDisplayV2(id);
 
 			Transform mark = cell.transform.Find("Own");
 			if (mark != null)
@@ -207,13 +229,41 @@ public class BeautyShopPopup : MonoBehaviour
 			mark = cell.transform.Find("Wear");
 			if (mark != null)
 				mark.gameObject.SetActive(wear);
+
+			Transform buy = cell.transform.Find("BuyBtn");
+			if (buy != null)
+			{
+				buy.gameObject.SetActive(!own && display != null);
+				UILabel price = buy.GetComponentInChildren<UILabel>(true);
+				if (price != null && display != null)
+				{
+					price.trueTypeFont = Config.Instance.FONT;
+					price.text = string.Format("{0} {1}", display.Price.ToString("#,##0"), display.PriceType);
+				}
+			}
+
+			Transform wearBtn = cell.transform.Find("WearBtn");
+			if (wearBtn != null)
+				wearBtn.gameObject.SetActive(own && !wear);
 		}
 	}
 
 	/// <summary>
-	/// Called by the store when it closes over the salon. The costume tables carry no money
-	/// price, so nothing here depends on the coins or gems; what a store purchase can change is
-	/// which costumes are owned, so the marks are refreshed.
+	/// Bought, or a costume the costume display does not sell (a part's basic costume), which
+	/// every player has.
+	/// </summary>
+	bool IsOwned(CostumeStructV2 costume)
+	{
+		if (JsonParse.Instance.GetCostumeDisplayV2(costume.ID) == null)
+			return true;
+
+		List<CostumeStructV2> possess = ModelManager.Instance.GetCostumeData().GetPossess(costume.Parts);
+		return possess.Exists(c => c.ID == costume.ID);
+	}
+
+	/// <summary>
+	/// Called by the store when it closes over the salon: what a store purchase can change (the
+	/// owned costumes, the money the prices are checked against at the next tap) is shown again.
 	/// </summary>
 	public void UpdatePriceColor()
 	{
@@ -251,6 +301,150 @@ public class BeautyShopPopup : MonoBehaviour
 		CostumeInfoPopup.Instance.Init(m_CellCostume[cell.name]);
 	}
 
+	//---------------------------------------------------------
+	// Buy (COSTUME_BUY) and wear (COSTUME_EQUIP)
+	//---------------------------------------------------------
+	CostumeStructV2 m_BuyCostume = null;
+
+	/// <summary>
+	/// The price is checked here first; the server checks again and answers NOT_ENOUGHT_COIN /
+	/// NOT_ENOUGHT_GEM or ALREADY_BUY, which the reply shows.
+	/// </summary>
+	void ClickBuy(GameObject cell)
+	{
+		if (m_bClose || m_bWaitServer)
+			return;
+
+		if (!m_CellCostume.ContainsKey(cell.name))
+			return;
+
+		CostumeStructV2 costume = m_CellCostume[cell.name];
+		CostumeDisplayV2 display = JsonParse.Instance.GetCostumeDisplayV2(costume.ID);
+		if (display == null || IsOwned(costume))
+			return;
+
+		Sound.Play(SND.SELECT_BT_SND);
+
+		UserData user = ModelManager.Instance.GetUserData();
+		int have = 0;
+		string lack = "NOT_ENOUGH_MONEY";
+		switch (display.PriceType)
+		{
+			case MoneyTypes.Coin: have = user.Coin; lack = "NOT_ENOUGH_COIN"; break;
+			case MoneyTypes.Gem: have = user.Gem; lack = "NOT_ENOUGH_GEM"; break;
+			case MoneyTypes.Tiara: have = user.Tiara; lack = "NOT_ENOUGH_TIARA"; break;
+		}
+		if (have < display.Price)
+		{
+			GameExtern.OkBox(Extern.GetMsg(lack), null);
+			Sound.Play(SND.LACK_SND, false);
+			return;
+		}
+
+		m_BuyCostume = costume;
+		GameExtern.ConfirmBox(Extern.GetMsg("SALE_CONFIRM"), SendBuyPacket);
+	}
+
+	void SendBuyPacket()
+	{
+		if (m_BuyCostume == null || m_bWaitServer)
+			return;
+		m_bWaitServer = true;
+
+		Request request = new GameObject("Request").AddComponent<Request>();
+		request.JsonInsertString(ModelManager.Instance.GetSessionKey(), "session_key");
+		request.JsonInsertString(m_BuyCostume.ID, "costume_id");
+		request.DoneFun = RecvBuyPacket;
+		request.m_nCmd = Cmds.COSTUME_BUY;
+		VirtualServer.Instance.PushPacket(request);
+	}
+
+	/// <summary>
+	/// ModelManager has already taken the money (output.user) and added output.costume to the
+	/// owned costumes.
+	/// </summary>
+	void RecvBuyPacket(SimpleJSON.JSONNode response, Errors error)
+	{
+		m_bWaitServer = false;
+		m_BuyCostume = null;
+		if (m_objPopup == null)
+			return;
+
+		switch (error)
+		{
+			case Errors.NO_ERROR:
+				UserMoneyUI.Instance.UpdateUserMoney(true);
+				DefaultToast.Instance.Init(Extern.GetMsg("PURCHASE_SUCCESS"), 2f);
+				RefreshCells();
+				break;
+			case Errors.NOT_ENOUGHT_COIN:
+				GameExtern.OkBox(Extern.GetMsg("NOT_ENOUGH_COIN"), null);
+				break;
+			case Errors.NOT_ENOUGHT_GEM:
+				GameExtern.OkBox(Extern.GetMsg("NOT_ENOUGH_GEM"), null);
+				break;
+			case Errors.ALREADY_BUY:
+				GameExtern.OkBox(Extern.GetMsg("ALREADY_BUY"), null);
+				break;
+			case Errors.NOT_EXIST_ITEM:
+				GameExtern.OkBox(Extern.GetMsg("NOT_EXIST_ITEM"), null);
+				break;
+		}
+	}
+
+	/// <summary>
+	/// The reply's equip ({part number: costume id}) is kept by Config, as the user info's is, and
+	/// the worn costumes are read again; Norma wears them the next time she is shown.
+	/// </summary>
+	void ClickWear(GameObject cell)
+	{
+		if (m_bClose || m_bWaitServer)
+			return;
+
+		if (!m_CellCostume.ContainsKey(cell.name))
+			return;
+
+		CostumeStructV2 costume = m_CellCostume[cell.name];
+		if (!IsOwned(costume))
+			return;
+
+		Sound.Play(SND.SELECT_BT_SND);
+
+		m_bWaitServer = true;
+
+		Request request = new GameObject("Request").AddComponent<Request>();
+		request.JsonInsertString(ModelManager.Instance.GetSessionKey(), "session_key");
+		request.JsonInsertInt((int)costume.Parts, "parts");
+		request.JsonInsertString(costume.ID, "costume_id");
+		request.DoneFun = RecvWearPacket;
+		request.m_nCmd = Cmds.COSTUME_EQUIP;
+		VirtualServer.Instance.PushPacket(request);
+	}
+
+	void RecvWearPacket(SimpleJSON.JSONNode response, Errors error)
+	{
+		m_bWaitServer = false;
+
+		switch (error)
+		{
+			case Errors.NO_ERROR:
+				if (response["equip"] is SimpleJSON.JSONClass)
+				{
+					Config.Instance.SetCostume(response["equip"]);
+					ModelManager.Instance.GetCostumeData().LoadData();
+				}
+				if (m_objPopup != null)
+					RefreshCells();
+				break;
+			case Errors.NOT_EXIST_ITEM:
+				GameExtern.OkBox(Extern.GetMsg("NOT_EXIST_ITEM"), null);
+				break;
+			case Errors.EXPIRED_COSTUME:
+				// ModelManager shows EXPIRED_COSTUME.
+				break;
+		}
+	}
+
 	void ClickInfo()
 	{
 		if (m_bClose)
@@ -263,7 +457,7 @@ public class BeautyShopPopup : MonoBehaviour
 
 	void ClickClose()
 	{
-		if (m_bClose)
+		if (m_bClose || m_bWaitServer)
 			return;
 		m_bClose = true;
 

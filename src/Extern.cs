@@ -428,9 +428,9 @@ public class Extern
 
 	public static string EscapeUnicode(string str)
 	{
-		string				patiern											= @"[\uD83E\uDC00-\uD83E\uDFFF]|" +
-																				@"[\uD83C\uDC00-\uD83C\uDFFF]|" +
-																				@"[\uD83D\uDC00-\uD83D\uDFFF]|" +
+		string				patiern											= @"\uD83E[\uDC00-\uDFFF]|" +
+																				@"\uD83C[\uDC00-\uDFFF]|" +
+																				@"\uD83D[\uDC00-\uDFFF]|" +
 																				@"[\u2600-\u27BF]|" +
 																				@"[\u2B00-\u2BFF]|" +
 																				@"[\u2190-\u21FF]|" +

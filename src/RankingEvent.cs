@@ -56,6 +56,8 @@ public class RankingEvent : MonoBehaviour
 
 	// ---------------------------------------------------------------- player state (game server)
 	public bool m_bRegistered = false;
+	// The game server's ranking_stage of this event has been read (so m_bRegistered is known).
+	private bool m_bUserInfoLoaded = false;
 	public string m_strNickName = string.Empty;
 	public int m_nPhotoIndex = 0;
 	private bool m_bMedalRewardComplete = false;
@@ -224,6 +226,7 @@ public class RankingEvent : MonoBehaviour
 	private void ClearUserInfo()
 	{
 		m_bRegistered = false;
+		m_bUserInfoLoaded = false;
 		m_strNickName = string.Empty;
 		m_nPhotoIndex = 0;
 		m_bMedalRewardComplete = false;
@@ -280,6 +283,7 @@ public class RankingEvent : MonoBehaviour
 		if(!(json is JSONClass))
 			return;
 
+		m_bUserInfoLoaded = true;
 		if(json["nickname"] != null)
 		{
 			m_strNickName = json["nickname"].Value;
@@ -407,6 +411,14 @@ public class RankingEvent : MonoBehaviour
 	}
 
 	// ---------------------------------------------------------------- queries
+
+	/// <summary>
+	/// The player's state in this event has come from the game server.
+	/// </summary>
+	public bool HasUserInfo
+	{
+		get { CheckEventInfo(); return m_bUserInfoLoaded; }
+	}
 
 	public bool CheckAreaOpen(AreaItems area)
 	{

@@ -78,7 +78,8 @@ public class TnkAdsManager : TnkAd.EventHandler {
 
 	public override void onVideoCompleted (bool skipped)
 	{
-
+		if (adsKind == ADS_KIND.TV && !skipped && DailyAdsPopup.IsCreatedInstance())
+			DailyAdsPopup.Instance.VideoShowComleted();
 	}
 
 	public override void onClose (int type)
@@ -98,6 +99,8 @@ public class TnkAdsManager : TnkAd.EventHandler {
 
 	public override void onFailure (int errCode)
 	{
+		if (adsKind == ADS_KIND.TV && DailyAdsPopup.IsCreatedInstance())
+			DailyAdsPopup.Instance.VideoLoadFail();
 	}
 
 	void Release()

@@ -88,6 +88,14 @@ public class WorldManager : MonoBehaviour
 		// The ranking board follows the event's state (lock, play, reward) while the world is open.
 		InvokeRepeating("CheckRankingBoard", 1f, 1f);
 
+		// The player's part in a running event (registration, stages played, areas open for it) is
+		// asked once, so the lobby knows it.
+		if ((RankingEvent.Instance.State == RankingRunningState.PLAY || RankingEvent.Instance.State == RankingRunningState.REWARD) &&
+			!RankingEvent.Instance.HasUserInfo)
+		{
+			RankingEvent.Instance.SendRankingInfoPacket();
+		}
+
 		// The notice's close carries on with LoadAssetBundleData.
 		if (IsNewRankingOpen())
 		{
@@ -141,12 +149,41 @@ public class WorldManager : MonoBehaviour
 		if (RankingEvent.Instance.State != RankingRunningState.PLAY)
 			return false;
 
+		// Announced to a player who can take part: one with an event area whose normal stages are
+		// all cleared (the lobby's open restaurant), as far as the stage records loaded tell.
+		if (!HasRankingArea())
+			return false;
+
 		string code = RankingEvent.Instance.EventCode;
 		string path = Extern.GetFilePath(RANKING_OPEN_FILE);
 		if (Extern.GetFileExists(path) && Extern.LoadFile(path).Equals(code))
 			return false;
 
 		return true;
+	}
+
+	private bool HasRankingArea()
+	{
+		StageModel stages = ModelManager.Instance.GetStageModel();
+		foreach (AreaItems area in RankingEvent.Instance.OpenAreaID)
+		{
+			int count = 0;
+			try
+			{
+				count = JsonParse.Instance.GetNormalStageCount(area);
+			}
+			catch (Exception)
+			{
+				continue;
+			}
+
+			bool all = count > 0;
+			for (int stage = 1; all && stage <= count; ++stage)
+				all = stages.GetNoramlStage(stage, area).STAR > 0;
+			if (all)
+				return true;
+		}
+		return false;
 	}
 
 	private void SaveRankingOpen()

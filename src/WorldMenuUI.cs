@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The world map's button bar: options, mail, friends, album, quests, Google Play, and the two
+/// The world map's button bar: options, mail, friends, album, quests, the daily TV ads, Google Play, and the two
 /// arrows that fling the camera. Each button keeps a new mark that the rest of the game refreshes
 /// through the Check/Refresh/Update calls. The world's root makes it with Init; the money bar is
 /// the separate UserMoneyUI.
@@ -96,6 +96,10 @@ public class WorldMenuUI : MonoBehaviour
 			else if (button.name.Equals("QuestBtn"))
 			{
 				button.onClick.Add(new EventDelegate(ClickQuest));
+			}
+			else if (button.name.Equals("AdsBtn"))
+			{
+				button.onClick.Add(new EventDelegate(ClickAds));
 			}
 			else if (button.name.Equals("GoogleBtn"))
 			{
@@ -464,7 +468,23 @@ public class WorldMenuUI : MonoBehaviour
 		QuestPopupManager.Instance.InitQuestManager(quests[0]);
 	}
 
-	private void ClickGoogle()
+	/// <summary>
+	/// The daily TV ads: up to five a day (UserData.GetTvCount of them watched).
+	/// </summary>
+	private void ClickAds()
+	{
+		if (!CanClick("AdsBtn"))
+			return;
+
+		Sound.Play(SND.SELECT_BT_SND);
+
+		if (DailyAdsPopup.IsCreatedInstance() == false)
+		{
+			DailyAdsPopup.Instance.Init();
+		}
+	}
+
+		private void ClickGoogle()
 	{
 		if (!CanClick("GoogleBtn"))
 			return;

@@ -131,20 +131,53 @@ public class WorldAndStageTests : GameTest
 		Assert.Contains("button Coin: 1,400", done);
 	}
 
+	// The server's user as a test sets it up, then a new start of the player that reaches the world.
+	Host Restart(System.Action<System.Text.Json.Nodes.JsonNode> change)
+	{
+		string state = Path.Combine(Application.persistentDataPath, "server", "user.json");
+		var user = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(state));
+		change(user);
+		File.WriteAllText(state, user.ToJsonString());
+		var again = new Host(m_Out);
+		again.Start();
+		foreach (string c in new[] { "tap TouchLabel", "frames 100", "tap CloseBtn" }) again.Command(c);
+		return again;
+	}
+
+	static string Play(Host host, StringWriter output, params string[] commands)
+	{
+		output.GetStringBuilder().Clear();
+		foreach (string c in commands.Append("screen")) host.Command(c);
+		return output.ToString();
+	}
+
 	[Fact]
 	public void TheLimousineTakesAPlayerWithTheLastAreaToTheSecondWorld()
 	{
 		Assert.Contains("The limousine is not ready yet.", Play("tap Limousine(Clone)", "frames 100"));
-		string state = Path.Combine(Application.persistentDataPath, "server", "user.json");
-		var user = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(state));
-		user["areas"]["A_0012"]["star"] = 0;
-		File.WriteAllText(state, user.ToJsonString());
-		var again = new Host(m_Out);
-		again.Start();
-		m_Out.GetStringBuilder().Clear();
-		foreach (string c in new[] { "tap TouchLabel", "frames 100", "tap CloseBtn", "tap Limousine(Clone)", "frames 100", "tap SkipBtn", "screen" }) again.Command(c);
-		Assert.Contains("scene SecondIntro", m_Out.ToString());
-		Assert.Contains("scene: SecondWorld", m_Out.ToString());
+		Host again = Restart(user => user["areas"]["A_0012"]["star"] = 0);
+		string trip = Play(again, m_Out, "tap Limousine(Clone)", "frames 100", "tap SkipBtn");
+		Assert.Contains("scene SecondIntro", trip);
+		Assert.Contains("scene: SecondWorld", trip);
+	}
+
+	[Fact]
+	public void MasterModeOpensWithEveryNormalStageStarredAndPlaysAMasterStage()
+	{
+		Assert.Contains("popup MasterModeNotice", Play("tap Shop_A_0003", "frames 100", "tap ModeBtn", "frames 60"));
+		Host again = Restart(user =>
+		{
+			var stages = new System.Text.Json.Nodes.JsonObject();
+			for (int i = 1; i <= 3; i++) stages[i.ToString()] = new System.Text.Json.Nodes.JsonObject { ["score"] = 700, ["star"] = 3 };
+			user["areas"]["A_0003"]["stages"] = stages;
+			user["areas"]["A_0003"]["star"] = 9;
+		});
+		string master = Play(again, m_Out, "tap Shop_A_0003", "frames 100", "tap ModeBtn", "frames 60", "tap Stage_1", "frames 30", "tap StartBtn", "frames 100");
+		Assert.Contains("stage/master/start -> 200 result 0", master);
+		Assert.Contains("scene Game", master);
+		string cleared = Play(again, m_Out, "frames 3000", "tap OKBtn", "frames 200");
+		Assert.Contains("stage/master/clear -> 200 result 0", cleared);
+		Assert.Contains("scene CircleStage", cleared);
 	}
 
 	[Fact]
@@ -209,5 +242,45 @@ public class WorldAndStageTests : GameTest
 		Assert.Contains("popup ScenarioPopup", album);
 		Assert.Contains("cell_C_0001", album);
 		Assert.Contains("label Name: Ben", album);
+	}
+
+	[Fact]
+	public void ACostumeIsBoughtWithCoinsAndWorn()
+	{
+		Assert.Contains("popup BeautyShopPopup", Play("tap BeautySalon"));
+		string bought = Play("tap BuyBtn", "tap YesBtn", "frames 60");
+		Assert.Contains("shopv2/buy/custume -> 200 result 0", bought);
+		Assert.Contains("button Coin: 500", bought);
+		Assert.Contains("user/costume/equip -> 200 result 0", Play("tap WearBtn", "frames 60"));
+		Assert.Equal("CUS_1001", ModelManager.Instance.GetCostumeData().GetWear(CostumeParts.DRESS).ID);
+	}
+
+	[Fact]
+	public void WithNoAdReadyTheTvAdSaysSoAndLeavesNoOverlay()
+	{
+		Assert.Contains("popup DailyAdsPopup", Play("tap AdsBtn"));
+		string tried = Play("tap Btn_0", "frames 60");
+		Assert.DoesNotContain("tv/ads", tried);
+		Assert.Null(GameObject.Find("Indicate(Clone)"));
+	}
+
+	[Fact]
+	public void AGuestIsAskedToLogInForFriends()
+	{
+		string friends = Play("tap FriendsBtn");
+		Assert.Contains("popup SystemPopup", friends);
+		Assert.Contains("label MsgLabel: " + Extern.GetMsg("LET_IS_LOGIN_OBNENIX"), friends);
+	}
+
+	[Fact]
+	public void ARegisteredPlayerStartsARankingStageForATicket()
+	{
+		string lobby = Play("tap RankingBoard(Clone)", "frames 100");
+		Assert.Contains("scene RankingLobby", lobby);
+		Assert.Contains("popup RankingSelectProfilePopup(Clone)", lobby);
+		Assert.Contains("ranking/regist -> 200 result 0", Play("tap btn_profile_Slot_3", "tap btn_ok", "frames 100"));
+		string stage = Play("tap RankingStageSlot_0", "tap btn_start", "frames 200");
+		Assert.Contains("ranking/stage/start -> 200 result 0", stage);
+		Assert.Contains("scene Game", stage);
 	}
 }

@@ -27,6 +27,9 @@ namespace Servers
 				{ "user/daily_income", DailyIncome },
 				{ "stage/normal/start", NormalStageStart },
 				{ "stage/normal/clear", NormalStageClear },
+				{ "stage/master/start", MasterStageStart },
+				{ "stage/master/clear", MasterStageClear },
+				{ "stage/challenge/reset", StageChallengeReset },
 				{ "stage/buy", AreaBuy },
 				{ "item/upgrade", ItemUpgrade },
 				{ "stage/scorev2", FriendScore },
@@ -41,20 +44,28 @@ namespace Servers
 				{ "social/post/recive", PostRecv },
 				{ "social/post/recive/all", PostAllRecv },
 				{ "user/street_cleaning", StreetCleaning },
+				{ "ranking/", RankingInfo },
+				{ "ranking/regist", RankingRegist },
+				{ "ranking/rank", RankingRank },
+				{ "ranking/stage/start", RankingStageStart },
+				{ "ranking/stage/end", RankingStageEnd },
+				{ "shopv2/buy/custume", CostumeBuy },
+				{ "user/costume/equip", CostumeEquip },
+				{ "user/tv/ads", TvAds },
 			};
 		}
 
 		// The client's other paths: known, not answered yet (HTTP 501, which the client shows as a network trouble).
 		public static readonly string[] Later =
 		{
-			"item/upgrade_free", "stage/master/start", "stage/master/clear", "account/merge", "shopv2/buy/tester",
+			"item/upgrade_free", "account/merge", "shopv2/buy/tester",
 			"shopv2/buy/android", "shopv2/buy/ios", "shopv2/buy/facebook",
 			"user/watch_ads_10007", "user/facebook_apprequest",
-			"shopv2/buy/custume", "shopv2/buy/custume/free", "social/invitev2", "social/gift/sendv2", "social/gift/recive",
-			"stage/challenge/reset", "user/tv/ads", "social/request/timebonus",
-			"user/costume/equip", "user/ingame/event/reward", "user/restaurant_levelup",
-			"user/scenario/test", "user/scenario/reward", "ranking/", "ranking/rank", "ranking/pool", "ranking/stage/start",
-			"ranking/stage/end", "ranking/regist", "shopv2/buy/product", "ranking/reward", "ranking/reward/score",
+			"shopv2/buy/custume/free", "social/invitev2", "social/gift/sendv2", "social/gift/recive",
+			"social/request/timebonus",
+			"user/ingame/event/reward", "user/restaurant_levelup",
+			"user/scenario/test", "user/scenario/reward", "ranking/pool",
+			"shopv2/buy/product", "ranking/reward", "ranking/reward/score",
 			"shopv2/compensationads", "user/vod",
 		};
 

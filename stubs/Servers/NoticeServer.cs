@@ -21,6 +21,8 @@ namespace Servers
 
 		// The notices shown at start ({"id","view_type","today","title","message","link","image"}); none by default.
 		public readonly JsonArray Notices = new JsonArray();
+		// The clock of the ranking event's season (UTC, as the client's).
+		public Func<DateTime> Clock = () => DateTime.UtcNow;
 		// What the calls recorded: user id -> the privacy policy version agreed to; user ids unlinked.
 		public readonly Dictionary<string, string> PolicyAgreed = new Dictionary<string, string>();
 		public readonly HashSet<string> Unlinked = new HashSet<string>();
@@ -50,6 +52,7 @@ namespace Servers
 						["CdnURL"] = CdnServer.CdnURL,
 						["AssetVersion"] = new JsonObject { ["Android"] = new JsonObject { ["40100"] = AssetFolder } },
 						["notice"] = Notices.DeepClone(),
+						["RankingEvent"] = RankingSeason.Event(Clock()),
 					});
 				case "/accountv2/privacy_policy/agree":
 					PolicyAgreed[Hosts.FormField(body, "user_id") ?? ""] = Hosts.FormField(body, "policyversion") ?? "";

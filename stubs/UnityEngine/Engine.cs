@@ -49,6 +49,8 @@ namespace UnityEngine
 			Input.Reset();
 			Random.Reset();
 			Application.Reset();
+			Resources.Reset();
+			Caching.ClearCache();
 		}
 
 		// Runs at the start of the next frame, as a message from the device arrives.

@@ -1,0 +1,257 @@
+// Stand-in for the game server's ranking event ("World Chef") commands: the player's state in the season that RankingSeason runs (registration, the five stages of each event area, scores, medals and the boards of this one player).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace Servers
+{
+	public partial class GameServer
+	{
+		// The client's Errors for the event.
+		const int NotEnoughParticipation = 5, RankingClose = 20, RankingFinished = 21, RankingNotOpenArea = 22, RankingNotRegist = 23,
+			RankingRegistered = 24, RankingNotTryingMode = 25;
+
+		// Tickets given with the registration (a stage takes one).
+		const int RegistTickets = 5;
+		const string RankingItemArea = "NONE";
+
+		// The current season's code, or a refusal: another code than the current one, or no season running
+		// (before its start, after its reward time) is RANKING_CLOSE.
+		string Season(Dictionary<string, string> q)
+		{
+			string code = RankingSeason.Code(m_Now);
+			if (Str(q, "event_code") != code || m_Now < RankingSeason.Start(m_Now) || m_Now >= RankingSeason.RewardTime(m_Now))
+				throw Refuse(RankingClose);
+			return code;
+		}
+
+		// The same while the season is played (not in its reward time): after the finish, RANKING_FINSHED.
+		string PlayingSeason(Dictionary<string, string> q)
+		{
+			string code = Season(q);
+			if (m_Now >= RankingSeason.Finish(m_Now))
+				throw Refuse(RankingFinished);
+			return code;
+		}
+
+		// The player's record in a season: {nickname, photo, reward, area: {area: {stage: {n: score}, reward}}, best: {area: total}}.
+		JsonObject Entry(string code) { return Obj(Obj(m_Work, "ranking"), code); }
+
+		bool Registered(JsonObject entry) { return Str(entry["nickname"]).Length > 0; }
+
+		JsonObject RankingArea(JsonObject entry, string area) { return Obj(Obj(entry, "area"), area); }
+
+		// ranking/ {event_code}: the player's state: the normal stages cleared in each event area (an area is the
+		// event's once all are), the registration and the stages played.
+		JsonObject RankingInfo(Dictionary<string, string> q)
+		{
+			JsonObject entry = Entry(Season(q));
+			JsonObject cleared = new JsonObject();
+			foreach (string area in RankingSeason.OpenAreas)
+				cleared[area] = ClearedStages(area);
+			return new JsonObject
+			{
+				["user"] = UserOut(null),
+				["normal_stage"] = cleared,
+				["ranking_stage"] = RankingStageOut(entry),
+				["winner_history"] = new JsonObject(),
+				["medal_reward_step"] = new JsonArray(),
+			};
+		}
+
+		// The last normal stage of a row of starred stages from the first (0: none, or the area not bought).
+		int ClearedStages(string area)
+		{
+			if (!(Obj(m_Work, "areas")[area] is JsonObject o) || Int(o["star"]) < 0)
+				return 0;
+			JsonObject stages = Obj(o, "stages");
+			int stage = 0;
+			while (Int(stages[(stage + 1).ToString()]?["star"]) > 0)
+				stage++;
+			return stage;
+		}
+
+		// {nickname, photo, reward, area: {area: {stage: [{stage, score}], reward}}} as RankingEvent.SetUserInfoRankingStage reads it.
+		JsonObject RankingStageOut(JsonObject entry)
+		{
+			JsonObject areas = new JsonObject();
+			foreach (KeyValuePair<string, JsonNode> area in Obj(entry, "area"))
+			{
+				JsonArray stages = new JsonArray();
+				foreach (KeyValuePair<string, JsonNode> s in Obj(area.Value.AsObject(), "stage").OrderBy(s => Int(s.Key)))
+					stages.Add(new JsonObject { ["stage"] = Int(s.Key), ["score"] = Int(s.Value) });
+				areas[area.Key] = new JsonObject { ["stage"] = stages, ["reward"] = Int(area.Value["reward"]) };
+			}
+			return new JsonObject
+			{
+				["nickname"] = Str(entry["nickname"]),
+				["photo"] = Int(entry["photo"]),
+				["reward"] = Int(entry["reward"]),
+				["area"] = areas,
+			};
+		}
+
+		// ranking/regist {event_code, nickname, photo}: signs the player up for the season (once), with its tickets.
+		JsonObject RankingRegist(Dictionary<string, string> q)
+		{
+			JsonObject entry = Entry(PlayingSeason(q));
+			if (Registered(entry))
+				throw Refuse(RankingRegistered);
+			string nickname = Str(q, "nickname");
+			if (nickname.Length == 0)
+				nickname = Str(User["user_id"]);
+			entry["nickname"] = nickname.Length > 0 ? nickname : "Chef";
+			entry["photo"] = Int(q, "photo");
+			entry["reward"] = 0;
+			JsonObject adds = new JsonObject();
+			GiveRankingTickets(RegistTickets, adds);
+			return new JsonObject { ["user"] = UserOut(adds), ["ranking_stage"] = RankingStageOut(entry) };
+		}
+
+		void GiveRankingTickets(int value, JsonObject adds)
+		{
+			User["ranking_ticket"] = Int(User["ranking_ticket"]) + value;
+			adds["add_ranking_ticket"] = Int(adds["add_ranking_ticket"]) + value;
+		}
+
+		// The stage the player plays next in an area: the one after the last played, 1 after a full run.
+		static int NextRankingStage(JsonObject area)
+		{
+			JsonObject stages = Obj(area, "stage");
+			return stages.Count == 0 ? 1 : Math.Min(RankingSeason.Stages, stages.Max(s => Int(s.Key)) + 1);
+		}
+
+		// ranking/stage/start {event_code, area_id, stage, item_id: bought items "IT_x|IT_y", spcial_id: owned items}:
+		// takes a ticket and the items' coins (the ranking item's tiaras), and records the play.
+		JsonObject RankingStageStart(Dictionary<string, string> q)
+		{
+			string code = PlayingSeason(q);
+			JsonObject entry = Entry(code);
+			if (!Registered(entry))
+				throw Refuse(RankingNotRegist);
+			string id = Str(q, "area_id");
+			if (Array.IndexOf(RankingSeason.OpenAreas, id) < 0 || !(Obj(m_Work, "areas")[id] is JsonObject bought) || Int(bought["star"]) < 0)
+				throw Refuse(RankingNotOpenArea);
+			int stage = Int(q, "stage");
+			if (stage != NextRankingStage(RankingArea(entry, id)))
+				throw Refuse(MismatchTryStage);
+			if (Int(User["ranking_ticket"]) < 1)
+				throw Refuse(NotEnoughParticipation);
+
+			int coins = 0, tiaras = 0;
+			JsonArray used = new JsonArray();
+			foreach (string item in Split(Str(q, "item_id")))
+			{
+				JsonNode row = ShopItems(RankingItemArea).FirstOrDefault(r => Str(r["buy_id"]) == item || Str(r["item_id"]) == item);
+				if (row != null)
+					tiaras += Int(row["price"]);
+				else if ((row = ShopItems(id).FirstOrDefault(r => Str(r["buy_id"]) == item || Str(r["item_id"]) == item)) != null)
+					coins += Int(row["price"]);
+				else
+					throw Refuse(NotExistItem);
+				used.Add(Str(row["item_id"]));
+			}
+			foreach (string item in Split(Str(q, "spcial_id")))
+			{
+				if (Int(Obj(m_Work, "game_item")[item]?["sale"]) != SoldOut)
+					throw Refuse(NotExistItem);
+				used.Add(item);
+			}
+			if (Int(User["tiara"]) < tiaras)
+				throw Refuse(NotExistItem);
+
+			JsonObject adds = new JsonObject();
+			Pay("Coin", coins, adds);
+			Give("Tiara", -tiaras, adds);
+			GiveRankingTickets(-1, adds);
+			adds["add_coin"] = Int(adds["add_coin"]);
+			adds["add_tiara"] = Int(adds["add_tiara"]);
+			m_Work["play"] = new JsonObject { ["mode"] = "ranking", ["event_code"] = code, ["area"] = id, ["stage"] = stage, ["item_id"] = Str(q, "item_id"), ["spcial_id"] = Str(q, "spcial_id"), ["time"] = Time(m_Now) };
+			return new JsonObject { ["user"] = UserOut(adds), ["use_item"] = used };
+		}
+
+		// ranking/stage/end {event_code, area_id, stage, score, remaining, item_id, spcial_id, add_energy}: ends the play
+		// started; the stage's score is the score and the time bonus, its medals the goal scores reached. The fifth
+		// stage ends a run: its total is the area's best if higher, the area's clear reward is paid and the next run
+		// starts from stage 1.
+		JsonObject RankingStageEnd(Dictionary<string, string> q)
+		{
+			string code = Season(q);
+			JsonObject entry = Entry(code);
+			if (!Registered(entry))
+				throw Refuse(RankingNotRegist);
+			string id = Str(q, "area_id");
+			int stage = Int(q, "stage");
+			JsonNode play = m_Work["play"];
+			if (Str(play?["mode"]) != "ranking")
+				throw Refuse(RankingNotTryingMode);
+			if (Str(play["event_code"]) != code || Str(play["area"]) != id || Int(play["stage"]) != stage)
+				throw Refuse(MismatchTryStage);
+			m_Work["play"] = null;
+
+			int total = Math.Max(0, Int(q, "score")) + Math.Max(0, Int(q, "remaining")) * Int(Table("area")?[id]?["time_bonus"]);
+			JsonNode goals = RankingSeason.StageRule(stage)["goal_score"];
+			int medals = goals.AsArray().Count(g => Int(g) <= total);
+
+			JsonObject area = RankingArea(entry, id);
+			JsonObject stages = Obj(area, "stage");
+			stages[stage.ToString()] = total;
+			Obj(entry, "medal")[id + "_" + stage] = Math.Max(Int(Obj(entry, "medal")[id + "_" + stage]), medals);
+
+			JsonObject adds = new JsonObject();
+			Give("Energy", Math.Max(0, Int(q, "add_energy")), adds);
+			if (stage >= RankingSeason.Stages)
+			{
+				int run = stages.Sum(s => Int(s.Value));
+				JsonObject best = Obj(entry, "best");
+				best[id] = Math.Max(Int(best[id]), run);
+				foreach (JsonObject reward in RankingSeason.Event(m_Now)["area_clear_reward"]?[id]?.AsArray().OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>())
+					Give(Str(reward["type"]), Int(reward["value"]), adds);
+				area["stage"] = new JsonObject();
+			}
+
+			JsonObject output = RankOut(entry);
+			output["user"] = UserOut(adds);
+			output["winner_history"] = new JsonObject();
+			output["ranking_stage"] = RankingStageOut(entry);
+			output["best_score"] = Obj(entry, "best").DeepClone();
+			output["medal_reward_step"] = new JsonArray();
+			output["medal_step"] = new JsonArray();
+			output["score"] = new JsonObject { ["score"] = total, ["star"] = medals };
+			return output;
+		}
+
+		// ranking/rank {event_code}: the medal board and each area's score board; this server keeps one player,
+		// who is on them once registered.
+		JsonObject RankingRank(Dictionary<string, string> q)
+		{
+			JsonObject output = RankOut(Entry(Season(q)));
+			if (!(output["top"] is JsonArray))
+				output["top"] = new JsonArray();
+			return output;
+		}
+
+		// {top, rank, scoretop, scorerank} of the player (nothing while not registered).
+		JsonObject RankOut(JsonObject entry)
+		{
+			JsonObject output = new JsonObject();
+			if (!Registered(entry))
+				return output;
+			int medals = Obj(entry, "medal").Sum(m => Int(m.Value));
+			JsonObject me = new JsonObject { ["rank"] = 1, ["nickname"] = Str(entry["nickname"]), ["photo"] = Int(entry["photo"]), ["medal"] = medals };
+			output["top"] = new JsonArray(me.DeepClone());
+			output["rank"] = me;
+			JsonObject scoretop = new JsonObject(), scorerank = new JsonObject();
+			foreach (KeyValuePair<string, JsonNode> best in Obj(entry, "best"))
+			{
+				JsonObject line = new JsonObject { ["rank"] = 1, ["nickname"] = Str(entry["nickname"]), ["photo"] = Int(entry["photo"]), ["score"] = Int(best.Value) };
+				scoretop[best.Key] = new JsonArray(line.DeepClone());
+				scorerank[best.Key] = line;
+			}
+			output["scoretop"] = scoretop;
+			output["scorerank"] = scorerank;
+			return output;
+		}
+	}
+}
