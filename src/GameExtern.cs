@@ -182,6 +182,11 @@ public class GameExtern : MonoBehaviour
 	{
 		get
 		{
+			// In the Game scene it stays the stage being played, though the stage's end has
+			// already recorded it as played.
+			bool playing = Extern.m_CurScene == SCENE.GAME && m_GameMode == GameMode.RANKING;
+			if (playing && m_PlayingRankingStage > 0)
+				return m_PlayingRankingStage;
 			int stage = 1;
 			RankingUserInfoArea info = RankingEvent.Instance.GeRankingUserInfoArea(m_AreaItem);
 			if (info != null && info.m_dicRankingIserInfoStage != null)
@@ -192,9 +197,16 @@ public class GameExtern : MonoBehaviour
 						stage = played.Key + 1;
 				}
 			}
-			return Math.Min(stage, MAX_RANKING_STAGE);
+			// After a full run the next one starts from the first stage again.
+			if (stage > MAX_RANKING_STAGE)
+				stage = 1;
+			m_PlayingRankingStage = playing ? stage : 0;
+			return stage;
 		}
 	}
+
+	// The ranking stage that the Game scene plays (0 outside it).
+	private int m_PlayingRankingStage = 0;
 
 	public bool IsNormalMode
 	{

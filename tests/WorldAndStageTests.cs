@@ -283,4 +283,31 @@ public class WorldAndStageTests : GameTest
 		Assert.Contains("ranking/stage/start -> 200 result 0", stage);
 		Assert.Contains("scene Game", stage);
 	}
+
+	[Fact]
+	public void ARankingStageEndsWithItsResultAndTicketsAreBoughtWithGems()
+	{
+		Play("tap RankingBoard(Clone)", "frames 100", "tap btn_profile_Slot_3", "tap btn_ok", "frames 100", "tap RankingStageSlot_0", "tap btn_start", "frames 200");
+		string ended = Play(Enumerable.Repeat(ServeOne, 8).SelectMany(c => c).Append("frames 2000").ToArray());
+		Assert.Contains("ranking/stage/end -> 200 result 0", ended);
+		Assert.Contains("popup RankingResultPopup(Clone)", ended);
+		Assert.Contains("scene RankingLobby", Play("tap btn_ok", "frames 200"));
+		Assert.Contains("popup RankingBuyTicketPopup(Clone)", Play("tap RankingTicketBtn"));
+		string bought = Play("tap btnBuy", "tap YesBtn", "frames 60");
+		Assert.Contains("shopv2/buy/product -> 200 result 0", bought);
+		Assert.Contains("button Gem: 17", bought);
+	}
+
+	[Fact]
+	public void TheFirstStarOffersTheCheerUpSaleWhichComesBackUnpaid()
+	{
+		Play("tap Shop_A_0003", "frames 100", "tap Stage_1", "tap StartBtn", "frames 100");
+		Play(ServeOne.Concat(ServeOne).Concat(ServeOne).Append("frames 2000").ToArray());
+		string offer = Play("tap OKBtn", "frames 200", "tap CloseBtn", "frames 60");
+		Assert.Contains("popup CheerUpShopPopup", offer);
+		string unpaid = Play("tap BuyBtn", "frames 60");
+		Assert.Contains("shopv2/info -> 200 result 0", unpaid);
+		Assert.Contains("shopv2/cancel -> 200 result 0", unpaid);
+		Assert.Equal(20, ModelManager.Instance.GetUserData().Gem);
+	}
 }

@@ -49,6 +49,9 @@ namespace Servers
 				{ "ranking/rank", RankingRank },
 				{ "ranking/stage/start", RankingStageStart },
 				{ "ranking/stage/end", RankingStageEnd },
+				{ "shopv2/buy/product", BuyRankingTicket },
+				{ "ranking/reward", RankingReward },
+				{ "ranking/reward/score", RankingRewardScore },
 				{ "shopv2/buy/custume", CostumeBuy },
 				{ "user/costume/equip", CostumeEquip },
 				{ "user/tv/ads", TvAds },
@@ -65,7 +68,6 @@ namespace Servers
 			"social/request/timebonus",
 			"user/ingame/event/reward", "user/restaurant_levelup",
 			"user/scenario/test", "user/scenario/reward", "ranking/pool",
-			"shopv2/buy/product", "ranking/reward", "ranking/reward/score",
 			"shopv2/compensationads", "user/vod",
 		};
 

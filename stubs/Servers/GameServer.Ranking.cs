@@ -10,7 +10,11 @@ namespace Servers
 	{
 		// The client's Errors for the event.
 		const int NotEnoughParticipation = 5, RankingClose = 20, RankingFinished = 21, RankingNotOpenArea = 22, RankingNotRegist = 23,
-			RankingRegistered = 24, RankingNotTryingMode = 25;
+			RankingRegistered = 24, RankingNotTryingMode = 25,
+			RankingNotRewardTime = 26, RankingRewardCompleted = 27;
+
+		// The boards' rewards are handed out from this long after the season's finish.
+		const int RewardDelayMinutes = 30;
 
 		// Tickets given with the registration (a stage takes one).
 		const int RegistTickets = 5;
@@ -55,7 +59,7 @@ namespace Servers
 				["user"] = UserOut(null),
 				["normal_stage"] = cleared,
 				["ranking_stage"] = RankingStageOut(entry),
-				["winner_history"] = new JsonObject(),
+				["winner_history"] = Obj(entry, "king").DeepClone(),
 				["medal_reward_step"] = new JsonArray(),
 			};
 		}
@@ -119,7 +123,8 @@ namespace Servers
 		static int NextRankingStage(JsonObject area)
 		{
 			JsonObject stages = Obj(area, "stage");
-			return stages.Count == 0 ? 1 : Math.Min(RankingSeason.Stages, stages.Max(s => Int(s.Key)) + 1);
+			int last = stages.Count == 0 ? 0 : stages.Max(s => Int(s.Key));
+			return last >= RankingSeason.Stages ? 1 : last + 1;
 		}
 
 		// ranking/stage/start {event_code, area_id, stage, item_id: bought items "IT_x|IT_y", spcial_id: owned items}:
@@ -161,6 +166,8 @@ namespace Servers
 			if (Int(User["tiara"]) < tiaras)
 				throw Refuse(NotExistItem);
 
+			if (stage == 1)
+				RankingArea(entry, id)["stage"] = new JsonObject();
 			JsonObject adds = new JsonObject();
 			Pay("Coin", coins, adds);
 			Give("Tiara", -tiaras, adds);
@@ -208,12 +215,17 @@ namespace Servers
 				best[id] = Math.Max(Int(best[id]), run);
 				foreach (JsonObject reward in RankingSeason.Event(m_Now)["area_clear_reward"]?[id]?.AsArray().OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>())
 					Give(Str(reward["type"]), Int(reward["value"]), adds);
-				area["stage"] = new JsonObject();
+				// A run with medals on its last stage crowns the area's best total, here the player's (newest first).
+				JsonArray kings = Obj(entry, "king")[id] as JsonArray;
+				if (kings == null)
+					Obj(entry, "king")[id] = kings = new JsonArray();
+				if (medals > 0 && (kings.Count == 0 || Str(kings[0]?["nickname"]) != Str(entry["nickname"]) || Int(kings[0]?["photo"]) != Int(entry["photo"])))
+					kings.Insert(0, new JsonObject { ["nickname"] = Str(entry["nickname"]), ["photo"] = Int(entry["photo"]) });
 			}
 
 			JsonObject output = RankOut(entry);
 			output["user"] = UserOut(adds);
-			output["winner_history"] = new JsonObject();
+			output["winner_history"] = Obj(entry, "king").DeepClone();
 			output["ranking_stage"] = RankingStageOut(entry);
 			output["best_score"] = Obj(entry, "best").DeepClone();
 			output["medal_reward_step"] = new JsonArray();
@@ -252,6 +264,68 @@ namespace Servers
 			output["scoretop"] = scoretop;
 			output["scorerank"] = scorerank;
 			return output;
+		}
+
+		// shopv2/buy/product {product_id, version}: a pack of ranking tickets (shop_display "ranking_ticket"), paid with game money.
+		JsonObject BuyRankingTicket(Dictionary<string, string> q)
+		{
+			JsonNode row = null;
+			if (Table("shop_display")?["ranking_ticket"] is JsonObject rows)
+				row = rows.Select(r => r.Value).FirstOrDefault(r => Str(r?["product_id"]) == Str(q, "product_id") && Str(r["version"]) == Str(q, "version"));
+			if (row == null || Int(row["ticket"]) <= 0)
+				throw Refuse(NotFoundProduct);
+			JsonObject adds = new JsonObject();
+			Pay(Str(row["price"]?["type"]), Int(row["price"]?["value"]), adds);
+			GiveRankingTickets(Int(row["ticket"]), adds);
+			return new JsonObject { ["user"] = UserOut(adds) };
+		}
+
+		// The season of a reward claim: registered, and from half an hour after the finish to the reward time.
+		JsonObject RewardEntry(Dictionary<string, string> q)
+		{
+			JsonObject entry = Entry(Season(q));
+			if (!Registered(entry))
+				throw Refuse(RankingNotRegist);
+			if (m_Now < RankingSeason.Finish(m_Now).AddMinutes(RewardDelayMinutes))
+				throw Refuse(RankingNotRewardTime);
+			return entry;
+		}
+
+		// The rewards of a board's rank: the first tier whose rank holds it, else the others' reward.
+		void GiveTierReward(JsonNode tiers, JsonNode other, int rank, JsonObject adds)
+		{
+			JsonNode tier = tiers?.AsArray().FirstOrDefault(t => rank > 0 && rank <= Int(t?["rank"])) ?? other;
+			foreach (JsonObject reward in tier?["reward"]?.AsArray().OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>())
+				Give(Str(reward["type"]), Int(reward["value"]), adds);
+		}
+
+		// ranking/reward {event_code}: the medal board's reward for the player's rank, once.
+		JsonObject RankingReward(Dictionary<string, string> q)
+		{
+			JsonObject entry = RewardEntry(q);
+			if (Int(entry["reward"]) != 0)
+				throw Refuse(RankingRewardCompleted);
+			JsonObject ev = RankingSeason.Event(m_Now), adds = new JsonObject();
+			GiveTierReward(ev["rank_reward"], ev["other_reward"], 1, adds);
+			entry["reward"] = 1;
+			return new JsonObject { ["user"] = UserOut(adds), ["ranking_stage"] = RankingStageOut(entry) };
+		}
+
+		// ranking/reward/score {event_code, area_id}: an area's score board reward for the player's rank, once.
+		JsonObject RankingRewardScore(Dictionary<string, string> q)
+		{
+			JsonObject entry = RewardEntry(q);
+			string id = Str(q, "area_id");
+			if (Array.IndexOf(RankingSeason.OpenAreas, id) < 0)
+				throw Refuse(NotExistArea);
+			JsonObject area = RankingArea(entry, id);
+			if (Int(area["reward"]) != 0)
+				throw Refuse(RankingRewardCompleted);
+			JsonObject ev = RankingSeason.Event(m_Now), adds = new JsonObject();
+			int rank = Obj(entry, "best")[id] != null ? 1 : 0;
+			GiveTierReward(ev["score_reward"]?[id], ev["score_other_reward"]?[id], rank, adds);
+			area["reward"] = 1;
+			return new JsonObject { ["user"] = UserOut(adds), ["ranking_stage"] = RankingStageOut(entry) };
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Servers
 	{
 		// The shop table's lists of store products (each row: product_id, version, price ...); the starter packs are
 		// per area, their rows "3".."5" being the special store's gem items.
-		static readonly string[] s_StoreLists = { "gem", "coin", "tiara", "spcial" };
+		static readonly string[] s_StoreLists = { "gem", "coin", "tiara", "spcial", "cheerup" };
 		static readonly string[] s_ItemRows = { "3", "4", "5" };
 
 		// shopv2/info {product_id, version, market, event_id}: opens an order for a store product and answers its

@@ -154,6 +154,7 @@ namespace Servers
 			{
 				ChargeEnergy();
 				JsonObject output = command(fields);
+				Promote(output);
 				m_State = m_Work;
 				Save();
 				return Reply(OK, output);

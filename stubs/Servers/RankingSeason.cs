@@ -29,7 +29,7 @@ namespace Servers
 		// The plainest rules: one miss accepted, five goal scores, the stage time of the theme's first stage.
 		public static JsonObject StageRule(int stage)
 		{
-			int goal = 100 * stage;
+			int goal = 20 * stage;
 			return new JsonObject
 			{
 				["accept_miss"] = 1,
