@@ -431,12 +431,19 @@ namespace Servers
 			if (stage > TryStage(id, area))
 				throw Refuse(NotTryPreStage);
 
+			return StartPlay(q, "normal", id, stage, setting, true);
+		}
+
+		// The start of a play: the bought items (those of a later stage refused where byStage), the special items
+		// owned, the stage's energy (none in free time); the play is recorded for its clear.
+		JsonObject StartPlay(Dictionary<string, string> q, string mode, string id, int stage, JsonNode setting, bool byStage)
+		{
 			int coins = 0;
 			JsonArray used = new JsonArray();
 			foreach (string item in Split(Str(q, "item_id")))
 			{
 				JsonNode row = ShopItems(id).FirstOrDefault(r => Str(r["buy_id"]) == item || Str(r["item_id"]) == item);
-				if (row == null || Int(row["stage"]) > stage)
+				if (row == null || (byStage && Int(row["stage"]) > stage))
 					throw Refuse(NotExistItem);
 				coins += Int(row["price"]);
 				used.Add(item);
@@ -453,7 +460,7 @@ namespace Servers
 			JsonObject adds = new JsonObject();
 			Pay("Coin", coins, adds);
 			Pay("Energy", energy, adds);
-			m_Work["play"] = new JsonObject { ["mode"] = "normal", ["area"] = id, ["stage"] = stage, ["item_id"] = Str(q, "item_id"), ["spcial_id"] = Str(q, "spcial_id"), ["time"] = Time(m_Now) };
+			m_Work["play"] = new JsonObject { ["mode"] = mode, ["area"] = id, ["stage"] = stage, ["item_id"] = Str(q, "item_id"), ["spcial_id"] = Str(q, "spcial_id"), ["time"] = Time(m_Now) };
 			return new JsonObject { ["user"] = UserOut(adds), ["use_item"] = used };
 		}
 

@@ -40,30 +40,7 @@ namespace Servers
 			else if (stage != MasterTryStage(id, area))
 				throw Refuse(NotTryPreStage);
 
-			int coins = 0;
-			JsonArray used = new JsonArray();
-			foreach (string item in Split(Str(q, "item_id")))
-			{
-				JsonNode row = ShopItems(id).FirstOrDefault(r => Str(r["buy_id"]) == item || Str(r["item_id"]) == item);
-				if (row == null)
-					throw Refuse(NotExistItem);
-				coins += Int(row["price"]);
-				used.Add(item);
-			}
-			foreach (string item in Split(Str(q, "spcial_id")))
-				if (Int(Obj(m_Work, "game_item")[item]?["sale"]) != SoldOut)
-					throw Refuse(NotExistItem);
-
-			JsonObject user = User;
-			bool free = ParseTime(user["free_energy_time"]) > m_Now;
-			int energy = free ? 0 : setting["require_energy"] == null ? 1 : Int(setting["require_energy"]);
-			if (Int(user["energy"]) < energy)
-				throw Refuse(NotEnoughEnergy);
-			JsonObject adds = new JsonObject();
-			Pay("Coin", coins, adds);
-			Pay("Energy", energy, adds);
-			m_Work["play"] = new JsonObject { ["mode"] = "master", ["area"] = id, ["stage"] = stage, ["item_id"] = Str(q, "item_id"), ["spcial_id"] = Str(q, "spcial_id"), ["time"] = Time(m_Now) };
-			return new JsonObject { ["user"] = UserOut(adds), ["use_item"] = used };
+			return StartPlay(q, "master", id, stage, setting, false);
 		}
 
 		// stage/master/clear {area_id, stage, score, remaining, ..., add_energy}: ends the master play started. As a
