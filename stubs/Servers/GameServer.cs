@@ -39,7 +39,7 @@ namespace Servers
 		DateTime m_Now;
 
 		// The clock of energy charges, days and dates (UTC, as the client's).
-		public Func<DateTime> Clock = () => DateTime.UtcNow;
+		public Func<DateTime> Clock = Hosts.Now;
 		public string StartingUser { get; private set; }
 		public string DataFolder { get; private set; }
 

@@ -11,6 +11,14 @@ namespace Servers
 		public static NoticeServer Notice { get; private set; }
 		public static GameServer Game { get; private set; }
 
+		// The servers' clock (UTC): now, moved by the CLOCKDAYS setting (days, may be negative or fractional), so that a
+		// run can reach a date that a job waits on (a season's end, a comeback after days away).
+		public static DateTime Now()
+		{
+			string days = Environment.GetEnvironmentVariable("CLOCKDAYS");
+			return DateTime.UtcNow.AddDays(string.IsNullOrEmpty(days) ? 0 : double.Parse(days, System.Globalization.CultureInfo.InvariantCulture));
+		}
+
 		// Once before the game's first request (again after WebHosts.Clear, or to start from new settings).
 		public static void Register()
 		{

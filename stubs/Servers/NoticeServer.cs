@@ -22,7 +22,7 @@ namespace Servers
 		// The notices shown at start ({"id","view_type","today","title","message","link","image"}); none by default.
 		public readonly JsonArray Notices = new JsonArray();
 		// The clock of the ranking event's season (UTC, as the client's).
-		public Func<DateTime> Clock = () => DateTime.UtcNow;
+		public Func<DateTime> Clock = Hosts.Now;
 		// What the calls recorded: user id -> the privacy policy version agreed to; user ids unlinked.
 		public readonly Dictionary<string, string> PolicyAgreed = new Dictionary<string, string>();
 		public readonly HashSet<string> Unlinked = new HashSet<string>();
