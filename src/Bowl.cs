@@ -61,6 +61,12 @@ public class Bowl : MonoBehaviour
 		m_OrgScale = scale;
 	}
 
+	// What the bowl holds: the stuffs put in, or a machine's product.
+	public List<StuffInfo> StuffList
+	{
+		get { return m_StuffList; }
+	}
+
 	public void AddStuff(StuffInfo stuff)
 	{
 		if (stuff == null)

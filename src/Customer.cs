@@ -79,6 +79,14 @@ public class Customer : MonoBehaviour
 		get { return m_State == CUSTOMER_STATE.WAIT; }
 	}
 
+	/// <summary>
+	/// The goods of the order that the customer takes next (while it is waiting).
+	/// </summary>
+	public GoodsItems NextGoods
+	{
+		get { return m_Goods[m_ServedCnt]; }
+	}
+
 	public void InitCustomer(GuestItems guest, List<GoodsItems> goods, int chair_id, Vector3 seat, bool walk, bool event_guest)
 	{
 		m_Guest = guest;
@@ -272,7 +280,7 @@ public class Customer : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A dish worth price fills the next goods of the order. Served in the first half of its
+	/// A dish worth price fills the next goods of the order (the shop hands over only that goods). Served in the first half of its
 	/// patience the guest is delighted and tips the interior bonus percentage of the price; in master
 	/// mode that fills the master's gauge by the perfect score, otherwise by the good score.
 	/// </summary>

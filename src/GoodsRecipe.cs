@@ -15,4 +15,20 @@ public class GoodsRecipe
 		m_Goods		= goods;
 		m_Products	= products;
 	}
+
+	/// <summary>
+	/// The goods that the bowl makes with these stuffs in it: the one whose stuffs are just these,
+	/// else GoodsItems.NONE.
+	/// </summary>
+	public GoodsItems GetGoods(List<StuffItems> stuffs)
+	{
+		foreach (GoodsStruct goods in m_Goods)
+		{
+			if (goods.Stuff.Count == stuffs.Count && goods.Stuff.TrueForAll(stuffs.Contains))
+			{
+				return goods.ID;
+			}
+		}
+		return GoodsItems.NONE;
+	}
 }

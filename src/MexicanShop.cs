@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -65,5 +66,17 @@ public class MexicanShop : ThemeShop
 		}
 
 		return base.GetDishPrice(obj, out price);
+	}
+
+	// A taco is the pan's product, a goods without a bowl.
+	protected override GoodsItems GetDishGoods(GameObject obj)
+	{
+		TacoPan pan = obj.GetComponent<TacoPan>();
+		if (pan != null)
+		{
+			return GetGoods(string.Empty, new List<StuffItems> { pan.GetCompleteStuff().ID });
+		}
+
+		return base.GetDishGoods(obj);
 	}
 }

@@ -517,4 +517,18 @@ public class PizzaShop : ThemeShop
 
 		return base.GetDishPrice(obj, out price);
 	}
+
+	// A baked pizza is the goods of the dough bowl with the stuffs put in it.
+	protected override GoodsItems GetDishGoods(GameObject obj)
+	{
+		DoughBowl dough = obj.GetComponentInChildren<DoughBowl>();
+		if (dough != null)
+		{
+			List<StuffItems> list = null;
+			m_DoughStuff.TryGetValue(dough, out list);
+			return GetGoods(GetItemName(dough.gameObject), list ?? new List<StuffItems>());
+		}
+
+		return base.GetDishGoods(obj);
+	}
 }

@@ -604,8 +604,9 @@ public class ThemeShop : GameManager
 			return;
 		}
 
+		// Only the goods the customer waits for next is taken; another dish goes back unpaid.
 		int price = 0;
-		if (!GetDishPrice(m_SelectObj, out price))
+		if (!GetDishPrice(m_SelectObj, out price) || GetDishGoods(m_SelectObj) != customer.NextGoods)
 		{
 			return;
 		}
@@ -648,6 +649,35 @@ public class ThemeShop : GameManager
 		}
 
 		return false;
+	}
+
+	/// <summary>
+	/// The goods a dish is (JsonParse.GetRecipe): a bowl makes the goods of its kind whose stuffs
+	/// are the ones it holds; a machine's product alone, loose or in a machine's bowl that is no
+	/// bowl kind ("B_n"), makes a goods without a bowl. GoodsItems.NONE when it makes none.
+	/// </summary>
+	protected virtual GoodsItems GetDishGoods(GameObject obj)
+	{
+		Bowl bowl = obj.GetComponent<Bowl>();
+		if (bowl != null)
+		{
+			return GetGoods(GetItemName(obj), bowl.StuffList.ConvertAll(s => s.ID));
+		}
+
+		Stuff stuff = obj.GetComponent<Stuff>();
+		if (stuff != null && stuff.m_StuffInfo != null)
+		{
+			return GetGoods(string.Empty, new List<StuffItems> { stuff.m_StuffInfo.ID });
+		}
+
+		return GoodsItems.NONE;
+	}
+
+	// The goods that a bowl of this name (none when it is no bowl kind) makes of the stuffs.
+	protected GoodsItems GetGoods(string bowl, List<StuffItems> stuffs)
+	{
+		BowlItems id = StaticRow.Enum<BowlItems>(bowl, BowlItems.None);
+		return JsonParse.Instance.GetRecipe(m_Info.GetInfo(id)).GetGoods(stuffs);
 	}
 
 	protected int GetBowlStuffPrice(Bowl bowl)
