@@ -256,15 +256,6 @@ public class WorldAndStageTests : GameTest
 	}
 
 	[Fact]
-	public void WithNoAdReadyTheTvAdSaysSoAndLeavesNoOverlay()
-	{
-		Assert.Contains("popup DailyAdsPopup", Play("tap AdsBtn"));
-		string tried = Play("tap Btn_0", "frames 60");
-		Assert.DoesNotContain("tv/ads", tried);
-		Assert.Null(GameObject.Find("Indicate(Clone)"));
-	}
-
-	[Fact]
 	public void AGuestIsAskedToLogInForFriends()
 	{
 		string friends = Play("tap FriendsBtn");

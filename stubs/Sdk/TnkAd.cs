@@ -1,4 +1,4 @@
-// Stand-in for the Tnk ad SDK (TnkAd.Plugin and its EventHandler): records calls; no ad is available, so a prepared ad answers onFailure.
+// Stand-in for the Tnk ad SDK (TnkAd.Plugin and its EventHandler): records calls; an ad is always ready, so a prepared ad loads, a shown video is watched to the end and an interstitial closes, each answered on the next frame as the device would.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -17,10 +17,13 @@ namespace TnkAd
 
 	public class Plugin
 	{
-		const int FAIL_NO_AD = -1;
+		const int CLOSE_SIMPLE = 0;
 
 		public static readonly List<string> Calls = new List<string>();
 		public static Plugin Instance { get; } = new Plugin();
+
+		// The object named at the last prepare, which gets the shown ad's callbacks too.
+		string m_HandlerName;
 
 		public void initInstance() { Calls.Add("initInstance"); }
 		public void showVideoCloseButton(bool show) { Calls.Add("showVideoCloseButton " + show); }
@@ -31,23 +34,46 @@ namespace TnkAd
 		public void prepareInterstitialAd(string logicName, string handlerName)
 		{
 			Calls.Add("prepareInterstitialAd " + logicName);
-			NoAd(handlerName);
+			Prepare(handlerName);
 		}
 
 		public void prepareVideoAdOnce(string logicName, string handlerName)
 		{
 			Calls.Add("prepareVideoAdOnce " + logicName);
-			NoAd(handlerName);
+			Prepare(handlerName);
 		}
 
-		public void showInterstitialAd() { Calls.Add("showInterstitialAd"); }
-		public void showVideoAd(string logicName) { Calls.Add("showVideoAd " + logicName); }
-
-		static void NoAd(string handlerName)
+		public void showInterstitialAd()
 		{
-			GameObject go = GameObject.Find(handlerName);
-			EventHandler handler = go != null ? go.GetComponent<EventHandler>() : null;
-			if (handler != null) handler.onFailure(FAIL_NO_AD);
+			Calls.Add("showInterstitialAd");
+			Answer(handler => handler.onClose(CLOSE_SIMPLE));
+		}
+
+		public void showVideoAd(string logicName)
+		{
+			Calls.Add("showVideoAd " + logicName);
+			Answer(handler =>
+			{
+				handler.onVideoCompleted(false);
+				handler.onClose(CLOSE_SIMPLE);
+			});
+		}
+
+		void Prepare(string handlerName)
+		{
+			m_HandlerName = handlerName;
+			Answer(handler => handler.onLoad());
+		}
+
+		void Answer(System.Action<EventHandler> callback)
+		{
+			string handlerName = m_HandlerName;
+			Engine.Post(() =>
+			{
+				GameObject go = GameObject.Find(handlerName);
+				EventHandler handler = go != null ? go.GetComponent<EventHandler>() : null;
+				if (handler != null) callback(handler);
+			});
 		}
 	}
 }

@@ -55,6 +55,7 @@ namespace Servers
 				{ "shopv2/buy/custume", CostumeBuy },
 				{ "user/costume/equip", CostumeEquip },
 				{ "user/tv/ads", TvAds },
+				{ "shopv2/buy/android", BuyAndroid },
 			};
 		}
 
@@ -62,7 +63,7 @@ namespace Servers
 		public static readonly string[] Later =
 		{
 			"item/upgrade_free", "account/merge", "shopv2/buy/tester",
-			"shopv2/buy/android", "shopv2/buy/ios", "shopv2/buy/facebook",
+			"shopv2/buy/ios", "shopv2/buy/facebook",
 			"user/watch_ads_10007", "user/facebook_apprequest",
 			"shopv2/buy/custume/free", "social/invitev2", "social/gift/sendv2", "social/gift/recive",
 			"social/request/timebonus",

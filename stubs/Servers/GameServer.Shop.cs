@@ -15,7 +15,7 @@ namespace Servers
 
 		// shopv2/info {product_id, version, market, event_id}: opens an order for a store product and answers its
 		// payload, which the device's billing carries; nothing is given here (only a paid receipt, shopv2/buy/android,
-		// gives the product, and this server does not answer it). A starter pack is sold once.
+		// gives the product). A starter pack is sold once.
 		JsonObject ShopInfo(Dictionary<string, string> q)
 		{
 			string product = Str(q, "product_id");
