@@ -6,12 +6,12 @@ using SimpleJSON;
 
 /// <summary>
 /// Asks the notice server (Network.GetNoticeUrl) for the game's configuration: the server and
-/// CDN addresses (handed to Network.SetIP), the event shop, the ranking event, and the notices to
-/// show. Init shows each notice not closed for good through GameNoticePopup, one after another,
+/// CDN addresses (handed to Network.SetIP), the server's time (handed to Extern.SetServerTime), the
+/// event shop, the ranking event, and the notices to show. Init shows each notice not closed for good through GameNoticePopup, one after another,
 /// then calls back; InitForOnlyRankingEvent only refreshes the data. The reply is plain JSON:
 /// {"Http","Https","AssetURL","CdnURL","AssetVersion":{...},
 ///  "notice":[{"id","view_type","today","title","message","link","image"}],
-///  "EventShop":{"start","end","items":{...}}, "RankingEvent":{...}}.
+///  "EventShop":{"start","end","items":{...}}, "RankingEvent":{...}, "ServerTime":"yyyy-MM-dd HH:mm:ss"}.
 /// </summary>
 public class NoticeManager : MonoBehaviour
 {
@@ -111,6 +111,8 @@ public class NoticeManager : MonoBehaviour
 		}
 
 		m_Notice = json;
+		if (json["ServerTime"] != null)
+			Extern.SetServerTime(json["ServerTime"].Value);
 		GameSetting.Instance.SetEventShop(json["EventShop"]);
 
 		if (full)

@@ -1,4 +1,4 @@
-// Stand-in for the game server's ranking event ("World Chef") commands: the player's state in the season that RankingSeason runs (registration, the five stages of each event area, scores, medals and the boards of this one player).
+// Stand-in for the game server's ranking event ("World Chef") commands: the player's state in the season that RankingSeason runs (registration, the five stages of each event area, scores, medals, medal missions, the rewards of the season's end) and the boards of the player among the other players of the state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,8 +24,8 @@ namespace Servers
 		// (before its start, after its reward time) is RANKING_CLOSE.
 		string Season(Dictionary<string, string> q)
 		{
-			string code = RankingSeason.Code(m_Now);
-			if (Str(q, "event_code") != code || m_Now < RankingSeason.Start(m_Now) || m_Now >= RankingSeason.RewardTime(m_Now))
+			string code = RankingSeason.Code();
+			if (Str(q, "event_code") != code || m_Now < RankingSeason.Start() || m_Now >= RankingSeason.RewardTime())
 				throw Refuse(RankingClose);
 			return code;
 		}
@@ -34,12 +34,13 @@ namespace Servers
 		string PlayingSeason(Dictionary<string, string> q)
 		{
 			string code = Season(q);
-			if (m_Now >= RankingSeason.Finish(m_Now))
+			if (m_Now >= RankingSeason.Finish())
 				throw Refuse(RankingFinished);
 			return code;
 		}
 
-		// The player's record in a season: {nickname, photo, reward, area: {area: {stage: {n: score}, reward}}, best: {area: total}}.
+		// The player's record in a season: {nickname, photo, reward, area: {area: {stage: {n: score}, reward}}, best: {area: total},
+		// medal: {area_stage: medals}, medal_reward_step: [step], king: {area: [{nickname, photo}]}}.
 		JsonObject Entry(string code) { return Obj(Obj(m_Work, "ranking"), code); }
 
 		bool Registered(JsonObject entry) { return Str(entry["nickname"]).Length > 0; }
@@ -59,8 +60,8 @@ namespace Servers
 				["user"] = UserOut(null),
 				["normal_stage"] = cleared,
 				["ranking_stage"] = RankingStageOut(entry),
-				["winner_history"] = Obj(entry, "king").DeepClone(),
-				["medal_reward_step"] = new JsonArray(),
+				["winner_history"] = WinnerHistory(entry),
+				["medal_reward_step"] = Arr(entry, "medal_reward_step").DeepClone(),
 			};
 		}
 
@@ -208,62 +209,121 @@ namespace Servers
 
 			JsonObject adds = new JsonObject();
 			Give("Energy", Math.Max(0, Int(q, "add_energy")), adds);
+			JsonArray reached = MedalMissions(entry, adds);
 			if (stage >= RankingSeason.Stages)
 			{
 				int run = stages.Sum(s => Int(s.Value));
 				JsonObject best = Obj(entry, "best");
 				best[id] = Math.Max(Int(best[id]), run);
-				foreach (JsonObject reward in RankingSeason.Event(m_Now)["area_clear_reward"]?[id]?.AsArray().OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>())
+				foreach (JsonObject reward in RankingSeason.Event()["area_clear_reward"]?[id]?.AsArray().OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>())
 					Give(Str(reward["type"]), Int(reward["value"]), adds);
-				// A run with medals on its last stage crowns the area's best total, here the player's (newest first).
-				JsonArray kings = Obj(entry, "king")[id] as JsonArray;
-				if (kings == null)
-					Obj(entry, "king")[id] = kings = new JsonArray();
-				if (medals > 0 && (kings.Count == 0 || Str(kings[0]?["nickname"]) != Str(entry["nickname"]) || Int(kings[0]?["photo"]) != Int(entry["photo"])))
+				// A run above every other player's best crowns the player (newest first), unless already king.
+				JsonArray kings = Kings(entry, id);
+				if (run > Others().Max(o => (int?)Int(o["best"]?[id])).GetValueOrDefault() && !(kings.Count > 0 && Str(kings[0]?["nickname"]) == Str(entry["nickname"]) && Int(kings[0]?["photo"]) == Int(entry["photo"])))
 					kings.Insert(0, new JsonObject { ["nickname"] = Str(entry["nickname"]), ["photo"] = Int(entry["photo"]) });
 			}
 
 			JsonObject output = RankOut(entry);
 			output["user"] = UserOut(adds);
-			output["winner_history"] = Obj(entry, "king").DeepClone();
+			output["winner_history"] = WinnerHistory(entry);
 			output["ranking_stage"] = RankingStageOut(entry);
 			output["best_score"] = Obj(entry, "best").DeepClone();
-			output["medal_reward_step"] = new JsonArray();
-			output["medal_step"] = new JsonArray();
+			output["medal_reward_step"] = Arr(entry, "medal_reward_step").DeepClone();
+			output["medal_step"] = reached;
 			output["score"] = new JsonObject { ["score"] = total, ["star"] = medals };
 			return output;
 		}
 
-		// ranking/rank {event_code}: the medal board and each area's score board; this server keeps one player,
-		// who is on them once registered.
+		// ranking/rank {event_code}: the medal board and each area's score board, of the other players and the player
+		// once registered.
 		JsonObject RankingRank(Dictionary<string, string> q)
 		{
-			JsonObject output = RankOut(Entry(Season(q)));
-			if (!(output["top"] is JsonArray))
-				output["top"] = new JsonArray();
-			return output;
+			return RankOut(Entry(Season(q)));
 		}
 
-		// {top, rank, scoretop, scorerank} of the player (nothing while not registered).
+		// {top, rank, scoretop, scorerank}: the medal board and the score board of each area where someone has a best, the
+		// player on them once registered (rank and scorerank: the player's lines).
 		JsonObject RankOut(JsonObject entry)
 		{
 			JsonObject output = new JsonObject();
-			if (!Registered(entry))
-				return output;
-			int medals = Obj(entry, "medal").Sum(m => Int(m.Value));
-			JsonObject me = new JsonObject { ["rank"] = 1, ["nickname"] = Str(entry["nickname"]), ["photo"] = Int(entry["photo"]), ["medal"] = medals };
-			output["top"] = new JsonArray(me.DeepClone());
-			output["rank"] = me;
+			JsonObject me = Registered(entry) ? new JsonObject { ["nickname"] = Str(entry["nickname"]), ["photo"] = Int(entry["photo"]) } : null;
+			output["top"] = Board(Others(), me, "medal", me == null ? 0 : Obj(entry, "medal").Sum(m => Int(m.Value)), output, "rank");
 			JsonObject scoretop = new JsonObject(), scorerank = new JsonObject();
-			foreach (KeyValuePair<string, JsonNode> best in Obj(entry, "best"))
+			foreach (string area in RankingSeason.OpenAreas)
 			{
-				JsonObject line = new JsonObject { ["rank"] = 1, ["nickname"] = Str(entry["nickname"]), ["photo"] = Int(entry["photo"]), ["score"] = Int(best.Value) };
-				scoretop[best.Key] = new JsonArray(line.DeepClone());
-				scorerank[best.Key] = line;
+				JsonNode best = Obj(entry, "best")[area];
+				JsonNode[] others = Others().Where(o => o["best"]?[area] != null).ToArray();
+				if (others.Length > 0 || (me != null && best != null))
+					scoretop[area] = Board(others.Select(o => new JsonObject { ["nickname"] = Str(o["nickname"]), ["photo"] = Int(o["photo"]), ["score"] = Int(o["best"][area]) }),
+						best == null ? null : me, "score", Int(best), scorerank, area);
 			}
 			output["scoretop"] = scoretop;
 			output["scorerank"] = scorerank;
 			return output;
+		}
+
+		// The lines of a board, highest value first (the player after others of the same value), ranked from 1; the
+		// player's line (when on it) also goes to mine[key].
+		static JsonArray Board(IEnumerable<JsonNode> others, JsonObject me, string value, int mine, JsonObject mineOut, string key)
+		{
+			List<JsonObject> lines = others.Select(o => new JsonObject { ["nickname"] = Str(o["nickname"]), ["photo"] = Int(o["photo"]), [value] = Int(o[value]) }).ToList();
+			JsonObject myLine = null;
+			if (me != null)
+			{
+				myLine = (JsonObject)me.DeepClone();
+				myLine[value] = mine;
+				lines.Add(myLine);
+			}
+			lines = lines.OrderByDescending(l => Int(l[value])).ThenBy(l => l == myLine ? 1 : 0).ToList();
+			for (int i = 0; i < lines.Count; i++)
+				lines[i]["rank"] = i + 1;
+			if (myLine != null)
+				mineOut[key] = myLine.DeepClone();
+			return new JsonArray(lines.ToArray<JsonNode>());
+		}
+
+		// The other players of the event in the state: [{nickname, photo, medal, best: {area: total}}].
+		IEnumerable<JsonNode> Others() { return Arr(m_Work, "ranking_players").Where(o => o is JsonObject); }
+
+		// An area's kings, newest first; until the player is crowned, the other player with the best total.
+		JsonArray Kings(JsonObject entry, string area)
+		{
+			JsonObject kings = Obj(entry, "king");
+			if (!(kings[area] is JsonArray list))
+			{
+				kings[area] = list = new JsonArray();
+				JsonNode king = Others().Where(o => o["best"]?[area] != null).OrderByDescending(o => Int(o["best"][area])).FirstOrDefault();
+				if (king != null)
+					list.Add(new JsonObject { ["nickname"] = Str(king["nickname"]), ["photo"] = Int(king["photo"]) });
+			}
+			return list;
+		}
+
+		JsonObject WinnerHistory(JsonObject entry)
+		{
+			JsonObject history = new JsonObject();
+			foreach (string area in RankingSeason.OpenAreas)
+				history[area] = Kings(entry, area).DeepClone();
+			return history;
+		}
+
+		// The medal missions of the event reached with the medals won and not yet rewarded: paid, kept as rewarded, and
+		// given back as the steps this stage reached.
+		JsonArray MedalMissions(JsonObject entry, JsonObject adds)
+		{
+			int medals = Obj(entry, "medal").Sum(m => Int(m.Value));
+			JsonArray rewarded = Arr(entry, "medal_reward_step"), reached = new JsonArray();
+			foreach (JsonObject mission in RankingSeason.Event()["medal_mission"].AsArray().OfType<JsonObject>())
+			{
+				int step = Int(mission["step"]);
+				if (Int(mission["medal"]) > medals || rewarded.Any(r => Int(r) == step))
+					continue;
+				foreach (JsonObject reward in mission["reward"].AsArray().OfType<JsonObject>())
+					Give(Str(reward["type"]), Int(reward["value"]), adds);
+				rewarded.Add(step);
+				reached.Add(step);
+			}
+			return reached;
 		}
 
 		// shopv2/buy/product {product_id, version}: a pack of ranking tickets (shop_display "ranking_ticket"), paid with game money.
@@ -286,7 +346,7 @@ namespace Servers
 			JsonObject entry = Entry(Season(q));
 			if (!Registered(entry))
 				throw Refuse(RankingNotRegist);
-			if (m_Now < RankingSeason.Finish(m_Now).AddMinutes(RewardDelayMinutes))
+			if (m_Now < RankingSeason.Finish().AddMinutes(RewardDelayMinutes))
 				throw Refuse(RankingNotRewardTime);
 			return entry;
 		}
@@ -305,8 +365,8 @@ namespace Servers
 			JsonObject entry = RewardEntry(q);
 			if (Int(entry["reward"]) != 0)
 				throw Refuse(RankingRewardCompleted);
-			JsonObject ev = RankingSeason.Event(m_Now), adds = new JsonObject();
-			GiveTierReward(ev["rank_reward"], ev["other_reward"], 1, adds);
+			JsonObject ev = RankingSeason.Event(), adds = new JsonObject();
+			GiveTierReward(ev["rank_reward"], ev["other_reward"], Int(RankOut(entry)["rank"]?["rank"]), adds);
 			entry["reward"] = 1;
 			return new JsonObject { ["user"] = UserOut(adds), ["ranking_stage"] = RankingStageOut(entry) };
 		}
@@ -321,8 +381,8 @@ namespace Servers
 			JsonObject area = RankingArea(entry, id);
 			if (Int(area["reward"]) != 0)
 				throw Refuse(RankingRewardCompleted);
-			JsonObject ev = RankingSeason.Event(m_Now), adds = new JsonObject();
-			int rank = Obj(entry, "best")[id] != null ? 1 : 0;
+			JsonObject ev = RankingSeason.Event(), adds = new JsonObject();
+			int rank = Int(RankOut(entry)["scorerank"][id]?["rank"]);
 			GiveTierReward(ev["score_reward"]?[id], ev["score_other_reward"]?[id], rank, adds);
 			area["reward"] = 1;
 			return new JsonObject { ["user"] = UserOut(adds), ["ranking_stage"] = RankingStageOut(entry) };

@@ -21,7 +21,7 @@ namespace Servers
 
 		// The notices shown at start ({"id","view_type","today","title","message","link","image"}); none by default.
 		public readonly JsonArray Notices = new JsonArray();
-		// The clock of the ranking event's season (UTC, as the client's).
+		// The servers' time that the client takes (UTC).
 		public Func<DateTime> Clock = Hosts.Now;
 		// What the calls recorded: user id -> the privacy policy version agreed to; user ids unlinked.
 		public readonly Dictionary<string, string> PolicyAgreed = new Dictionary<string, string>();
@@ -52,7 +52,8 @@ namespace Servers
 						["CdnURL"] = CdnServer.CdnURL,
 						["AssetVersion"] = new JsonObject { ["Android"] = new JsonObject { ["40100"] = AssetFolder } },
 						["notice"] = Notices.DeepClone(),
-						["RankingEvent"] = RankingSeason.Event(Clock()),
+						["RankingEvent"] = RankingSeason.Event(),
+						["ServerTime"] = RankingSeason.Time(Clock()),
 					});
 				case "/accountv2/privacy_policy/agree":
 					PolicyAgreed[Hosts.FormField(body, "user_id") ?? ""] = Hosts.FormField(body, "policyversion") ?? "";

@@ -1,4 +1,4 @@
-// Stand-in for the operator's ranking event ("World Chef") settings, which the notice server hands to the client and the game server checks against: a season always running, computed from the date.
+// Stand-in for the operator's ranking event ("World Chef") settings, which the notice server hands to the client and the game server checks against: the season of the wall clock's day, which the servers' clock (Hosts.Now, moved by CLOCKDAYS) runs on to its end.
 using System;
 using System.Globalization;
 using System.Text.Json.Nodes;
@@ -7,24 +7,20 @@ namespace Servers
 {
 	public static class RankingSeason
 	{
-		// Seasons follow each other every BlockDays days; each runs from a day before its block to FinishDays after the
-		// block's first day, so at any time the current one started at least a day ago and ends at least two days on.
-		public const int BlockDays = 4, FinishDays = 6, RewardDays = 1;
+		// A season starts a day before the wall clock's day and is played until FinishDays after it; its rewards are
+		// claimed until RewardDays after the finish. The servers' clock reaches them: CLOCKDAYS=FinishDays + 1 is in the
+		// reward time, CLOCKDAYS=FinishDays + RewardDays + 1 after it.
+		public const int FinishDays = 6, RewardDays = 2;
 		// The event's areas (the lobby turns three restaurants); the first is the playable theme.
 		public static readonly string[] OpenAreas = { "A_0003", "A_0004", "A_0005" };
 		public const int Stages = 5;
 
-		public static DateTime BlockStart(DateTime now)
-		{
-			DateTime day = now.Date;
-			int days = (int)(day - DateTime.UnixEpoch).TotalDays;
-			return DateTime.UnixEpoch.AddDays(days - days % BlockDays);
-		}
+		static DateTime Day { get { return DateTime.UtcNow.Date; } }
 
-		public static string Code(DateTime now) { return "RANK_" + BlockStart(now).ToString("yyyyMMdd", CultureInfo.InvariantCulture); }
-		public static DateTime Start(DateTime now) { return BlockStart(now).AddDays(-1); }
-		public static DateTime Finish(DateTime now) { return BlockStart(now).AddDays(FinishDays); }
-		public static DateTime RewardTime(DateTime now) { return Finish(now).AddDays(RewardDays); }
+		public static string Code() { return "RANK_" + Day.ToString("yyyyMMdd", CultureInfo.InvariantCulture); }
+		public static DateTime Start() { return Day.AddDays(-1); }
+		public static DateTime Finish() { return Day.AddDays(FinishDays); }
+		public static DateTime RewardTime() { return Finish().AddDays(RewardDays); }
 
 		// The plainest rules: one miss accepted, five goal scores, the stage time of the theme's first stage.
 		public static JsonObject StageRule(int stage)
@@ -39,8 +35,9 @@ namespace Servers
 			};
 		}
 
-		// The notice's "RankingEvent" object, as RankingEvent.SetEventInfo reads it.
-		public static JsonObject Event(DateTime now)
+		// The notice's "RankingEvent" object, as RankingEvent.SetEventInfo reads it, with the medal missions that the game
+		// server pays (a step is reached at its count of medals).
+		public static JsonObject Event()
 		{
 			JsonObject stage = new JsonObject();
 			for (int s = 1; s <= Stages; s++)
@@ -56,10 +53,10 @@ namespace Servers
 			}
 			return new JsonObject
 			{
-				["event_code"] = Code(now),
-				["start_time"] = Time(Start(now)),
-				["finish_time"] = Time(Finish(now)),
-				["reward_time"] = Time(RewardTime(now)),
+				["event_code"] = Code(),
+				["start_time"] = Time(Start()),
+				["finish_time"] = Time(Finish()),
+				["reward_time"] = Time(RewardTime()),
 				["open_area"] = areas,
 				["stage"] = stage,
 				["area_clear_reward"] = clearReward,
@@ -67,10 +64,13 @@ namespace Servers
 				["other_reward"] = Tier(0, "Coin", 300),
 				["score_reward"] = scoreReward,
 				["score_other_reward"] = scoreOther,
+				["medal_mission"] = new JsonArray(Mission(1, 3, "Coin", 200), Mission(2, 10, "Gem", 3), Mission(3, 25, "Gem", 5)),
 			};
 		}
 
 		static JsonObject Reward(string type, int value) { return new JsonObject { ["type"] = type, ["value"] = value }; }
+
+		static JsonObject Mission(int step, int medal, string type, int value) { return new JsonObject { ["step"] = step, ["medal"] = medal, ["reward"] = new JsonArray(Reward(type, value)) }; }
 
 		static JsonObject Tier(int rank, string type, int value) { return new JsonObject { ["rank"] = rank, ["reward"] = new JsonArray(Reward(type, value)) }; }
 
