@@ -291,7 +291,7 @@ public class WorldAndStageTests : GameTest
 		string ended = Play(Enumerable.Repeat(ServeOne, 8).SelectMany(c => c).Append("frames 2000").ToArray());
 		Assert.Contains("ranking/stage/end -> 200 result 0", ended);
 		Assert.Contains("popup RankingResultPopup(Clone)", ended);
-		Assert.Contains("scene RankingLobby", Play("tap btn_ok", "frames 200"));
+		Assert.Contains("scene RankingLobby", Play("tap btn_ok", "frames 200", "tap btn_exit", "frames 200"));
 		Assert.Contains("popup RankingBuyTicketPopup(Clone)", Play("tap RankingTicketBtn"));
 		string bought = Play("tap btnBuy", "tap YesBtn", "frames 60");
 		Assert.Contains("shopv2/buy/product -> 200 result 0", bought);

@@ -219,7 +219,8 @@ namespace Servers
 					Give(Str(reward["type"]), Int(reward["value"]), adds);
 				// A run above every other player's best crowns the player (newest first), unless already king.
 				JsonArray kings = Kings(entry, id);
-				if (run > Others().Max(o => (int?)Int(o["best"]?[id])).GetValueOrDefault() && !(kings.Count > 0 && Str(kings[0]?["nickname"]) == Str(entry["nickname"]) && Int(kings[0]?["photo"]) == Int(entry["photo"])))
+				bool king = kings.Count > 0 && Str(kings[0]?["nickname"]) == Str(entry["nickname"]) && Int(kings[0]?["photo"]) == Int(entry["photo"]);
+				if (!king && run > Others().Max(o => (int?)Int(o["best"]?[id])).GetValueOrDefault())
 					kings.Insert(0, new JsonObject { ["nickname"] = Str(entry["nickname"]), ["photo"] = Int(entry["photo"]) });
 			}
 

@@ -1,0 +1,105 @@
+// The ranking event among other players: a king replaced, a medal mission step reached, a season's end and its rewards.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Servers;
+using UnityEngine;
+using Xunit;
+
+public class RankingSeasonTests : GameTest
+{
+	readonly StringWriter m_Out = new StringWriter();
+	readonly Host m_Host;
+
+	static readonly string[] ServeOne = { "tap UI_B_3001", "drag UI_S_3001 B_3001", "drag B_3001 Customer_0", "tap Cash_0" };
+	static readonly string[] PlayStage = Enumerable.Repeat(ServeOne, 10).SelectMany(c => c).Append("frames 2000").ToArray();
+
+	public RankingSeasonTests()
+	{
+		m_Host = new Host(m_Out);
+	}
+
+	string Play(params string[] commands)
+	{
+		m_Out.GetStringBuilder().Clear();
+		foreach (string c in commands.Append("screen")) m_Host.Command(c);
+		return m_Out.ToString();
+	}
+
+	// The new player's start to the world, from a server state where the player is registered in the running season
+	// as "Chef" with the record given and its tickets (the other players are the starting user's).
+	void StartRegistered(JsonObject record)
+	{
+		JsonObject state = Hosts.Game.State;
+		record["nickname"] = "Chef";
+		record["photo"] = 3;
+		state["ranking"] = new JsonObject { [RankingSeason.Code()] = record };
+		state["user"]["ranking_ticket"] = 5;
+		Directory.CreateDirectory(Hosts.Game.StateFolder);
+		File.WriteAllText(Hosts.Game.StateFile, state.ToJsonString());
+		m_Host.Start();
+		Play("tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn");
+	}
+
+	static JsonObject Stages(params int[] scores)
+	{
+		JsonObject stages = new JsonObject();
+		for (int i = 0; i < scores.Length; i++)
+			stages[(i + 1).ToString()] = scores[i];
+		return new JsonObject { ["A_0003"] = new JsonObject { ["stage"] = stages } };
+	}
+
+	[Fact]
+	public void ARunAboveTheKingsBestReplacesTheOldKing()
+	{
+		StartRegistered(new JsonObject { ["area"] = Stages(60, 60, 60, 60) });
+		Play("tap RankingBoard(Clone)", "frames 100", "tap RankingStageSlot_4", "tap btn_start", "frames 200");
+		Assert.Contains("ranking/stage/end -> 200 result 0", Play(PlayStage));
+		string king = Play("tap btn_ok", "frames 100");
+		Assert.Contains("popup RankingChangeKingPopup(Clone)", king);
+		Assert.Contains("label Label_info: " + Extern.GetMsg("RANKING_ETCPOPUP_MENT1"), king);
+		Assert.Contains("label Label_Stage_Num: Mina", king);
+		Assert.Contains("label Label_Stage_Num: Chef", king);
+		Assert.Equal("Chef", RankingEvent.Instance.GetRankingWinnerHistory(AreaItems.A_0003).m_strNickName);
+	}
+
+	[Fact]
+	public void AStageThatReachesAMedalMissionStepPaysItAndOpensTheMedalMission()
+	{
+		StartRegistered(new JsonObject());
+		Play("tap RankingBoard(Clone)", "frames 100", "tap RankingStageSlot_0", "tap btn_start", "frames 200");
+		Play(PlayStage);
+		string mission = Play("tap btn_ok", "frames 100");
+		Assert.Contains("popup RankingMedalMissionPopup(Clone)", mission);
+		Assert.Contains("label Label_NewStep: " + string.Format(Extern.GetMsg("RANKING_MEDAL_MISSION_MENT3"), 1), mission);
+		Assert.Equal(1200, ModelManager.Instance.GetUserData().Coin);
+		Assert.Contains("scene RankingLobby", Play("tap btn_exit", "frames 200"));
+	}
+
+	[Fact]
+	public void AnEndedSeasonsRankAndScoreRewardsAreClaimedOnce()
+	{
+		DateTime end = RankingSeason.Finish().AddHours(1);
+		Hosts.Game.Clock = Hosts.Notice.Clock = () => end;
+		StartRegistered(new JsonObject { ["area"] = Stages(60, 60, 60, 60, 100), ["best"] = new JsonObject { ["A_0003"] = 340 }, ["medal"] = new JsonObject { ["A_0003_1"] = 5 } });
+		Play("tap CloseBtn", "frames 60", "tap RankingBoard(Clone)", "frames 100", "tap RankAngRewardBtn", "frames 60");
+		string rank = Play("tap btn_get_reward", "frames 200");
+		Assert.Contains("ranking/reward -> 200 result 0", rank);
+		Assert.Contains("button Gem: 30", rank);
+		Play("tap UI Root/RankingTopInfoBasePopup(Clone)/Panel_Tab_Socre_0/btn_Tab", "frames 60");
+		string score = Play("tap btn_get_reward", "frames 200");
+		Assert.Contains("ranking/reward/score -> 200 result 0", score);
+		Assert.Contains("button Gem: 40", score);
+
+		string again = Play("tap btn_exit", "frames 60", "tap RankAngRewardBtn", "frames 60", "tap UI Root/RankingTopInfoBasePopup(Clone)/Panel_Tab_Socre_0/btn_Tab", "frames 60");
+		Assert.DoesNotContain("button btn_get_reward", again);
+		var request = new GameObject("Request").AddComponent<Request>();
+		request.JsonInsertString(ModelManager.Instance.GetSessionKey(), "session_key");
+		request.JsonInsertString(RankingEvent.Instance.EventCode, "event_code");
+		request.m_nCmd = Cmds.RANKING_GET_REWARD;
+		VirtualServer.Instance.PushPacket(request);
+		Assert.Contains("ranking/reward -> 200 result 27", Play("frames 60"));
+		Assert.Equal(40, ModelManager.Instance.GetUserData().Gem);
+	}
+}
