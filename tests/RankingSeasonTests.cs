@@ -1,5 +1,6 @@
 // The ranking event among other players: a king replaced, a medal mission step reached, a season's end and its rewards.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -12,8 +13,11 @@ public class RankingSeasonTests : GameTest
 	readonly StringWriter m_Out = new StringWriter();
 	readonly Host m_Host;
 
-	static readonly string[] ServeOne = { "tap UI_B_3001", "drag UI_S_3001 B_3001", "drag B_3001 Customer_0", "tap Cash_0" };
-	static readonly string[] PlayStage = Enumerable.Repeat(ServeOne, 10).SelectMany(c => c).Append("frames 2000").ToArray();
+	// A steak plate, with the side that the goods which Customer_0 waits for holds.
+	static readonly Dictionary<GoodsItems, string> Sides = new Dictionary<GoodsItems, string>
+	{
+		{ GoodsItems.G_3001, "frames 1" }, { GoodsItems.G_3002, "drag UI_S_3002 B_3001" }, { GoodsItems.G_3014, "drag UI_S_3003 B_3001" },
+	};
 
 	public RankingSeasonTests()
 	{
@@ -42,6 +46,20 @@ public class RankingSeasonTests : GameTest
 		Play("tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn");
 	}
 
+	// Ten guests served the dish each waits for, then the stage's time runs out; gives what the player printed meanwhile.
+	string PlayStage()
+	{
+		string printed = "";
+		for (int i = 0; i < 10; i++)
+		{
+			printed += Play("tap UI_B_3001", "drag UI_S_3001 B_3001");
+			for (int f = 0; f < Host.WaitFrames && GameObject.Find("Customer_0") == null; f++) m_Host.Frames(1);
+			Customer customer = GameObject.Find("Customer_0")?.GetComponent<Customer>();
+			printed += Play(customer == null ? "frames 1" : Sides[customer.NextGoods], "drag B_3001 Customer_0", "tap Cash_0");
+		}
+		return printed + Play("frames 2000");
+	}
+
 	static JsonObject Stages(params int[] scores)
 	{
 		JsonObject stages = new JsonObject();
@@ -55,7 +73,7 @@ public class RankingSeasonTests : GameTest
 	{
 		StartRegistered(new JsonObject { ["area"] = Stages(60, 60, 60, 60) });
 		Play("tap RankingBoard(Clone)", "frames 100", "tap RankingStageSlot_4", "tap btn_start", "frames 200");
-		Assert.Contains("ranking/stage/end -> 200 result 0", Play(PlayStage));
+		Assert.Contains("ranking/stage/end -> 200 result 0", PlayStage());
 		string king = Play("tap btn_ok", "frames 100");
 		Assert.Contains("popup RankingChangeKingPopup(Clone)", king);
 		Assert.Contains("label Label_info: " + Extern.GetMsg("RANKING_ETCPOPUP_MENT1"), king);
@@ -69,7 +87,7 @@ public class RankingSeasonTests : GameTest
 	{
 		StartRegistered(new JsonObject());
 		Play("tap RankingBoard(Clone)", "frames 100", "tap RankingStageSlot_0", "tap btn_start", "frames 200");
-		Play(PlayStage);
+		PlayStage();
 		string mission = Play("tap btn_ok", "frames 100");
 		Assert.Contains("popup RankingMedalMissionPopup(Clone)", mission);
 		Assert.Contains("label Label_NewStep: " + string.Format(Extern.GetMsg("RANKING_MEDAL_MISSION_MENT3"), 1), mission);
