@@ -32,6 +32,7 @@ namespace Servers
 				{ "stage/challenge/reset", StageChallengeReset },
 				{ "stage/buy", AreaBuy },
 				{ "item/upgrade", ItemUpgrade },
+				{ "item/upgrade_free", ItemUpgradeFree },
 				{ "stage/scorev2", FriendScore },
 				{ "shopv2/cancel", ShopCancel },
 				{ "user/reward_codev3", RewardCode },
@@ -61,7 +62,7 @@ namespace Servers
 		// The client's other paths: known, not answered yet (HTTP 501, which the client shows as a network trouble).
 		public static readonly string[] Later =
 		{
-			"item/upgrade_free", "account/merge", "shopv2/buy/tester",
+			"account/merge", "shopv2/buy/tester",
 			"shopv2/buy/android", "shopv2/buy/ios", "shopv2/buy/facebook",
 			"user/watch_ads_10007", "user/facebook_apprequest",
 			"shopv2/buy/custume/free", "social/invitev2", "social/gift/sendv2", "social/gift/recive",
@@ -499,6 +500,11 @@ namespace Servers
 		// item/upgrade {area_id, item_id, func_id}: the next level of the upgrade table, for its coins and gems.
 		JsonObject ItemUpgrade(Dictionary<string, string> q)
 		{
+			return Upgrade(q, true);
+		}
+
+		JsonObject Upgrade(Dictionary<string, string> q, bool pay)
+		{
 			string id = Str(q, "area_id"), item = Str(q, "item_id");
 			int func = Int(q, "func_id");
 			JsonObject area = BoughtArea(id);
@@ -512,8 +518,11 @@ namespace Servers
 				throw Refuse(NotExistItem);
 
 			JsonObject adds = new JsonObject();
-			Pay("Gem", Int(next["cost2"]), adds);
-			Pay("Coin", Int(next["cost1"]), adds);
+			if (pay)
+			{
+				Pay("Gem", Int(next["cost2"]), adds);
+				Pay("Coin", Int(next["cost1"]), adds);
+			}
 			levels[func.ToString()] = level + 1;
 			JsonObject upgrade = new JsonObject { ["item_id"] = item, ["func_id"] = func, ["item_lv"] = level + 1 };
 			return new JsonObject { ["user"] = UserOut(adds), ["area"] = id, ["item"] = new JsonArray { upgrade.DeepClone() }, ["upgrade"] = upgrade };
