@@ -37,11 +37,12 @@ public class OrderTests : GameTest
 		// Stage 1 orders steak: a plate of steak is taken and paid.
 		Play("tap Shop_A_0003", "frames 100", "tap Stage_1", "tap StartBtn", "frames 200");
 		Assert.Equal(GoodsItems.G_3001, Waits());
-		string steak = Play(ServeSteak);
+		string steak = Play("tap Ment", "tap Ment", "tap UI_B_3001", "tap Ment", "drag UI_S_3001 B_3001", "tap Ment", "drag B_3001 Customer_0", "tap Ment");
 		Assert.Contains("collider Cash_0", steak);
 		Assert.DoesNotContain("collider B_3001", steak);
 		Play(ServeSteak.Append("tap Cash_0").Concat(ServeSteak).Append("tap Cash_0").Append("frames 2000").ToArray());
 		Play("tap OKBtn", "frames 100", "tap CloseBtn", "frames 60", "tap CloseBtn", "tap YesBtn", "frames 60");
+		Play("tap Ment", "tap KitchenBtn", "tap Ment", "tap UpgradeBtn_T_3001", "tap Ment", "tap CloseBtn", "frames 60");
 
 		// Stage 2 orders steak and salad: the plate of steak alone goes back to the counter, unpaid.
 		Play("tap Stage_2", "tap StartBtn", "frames 200");

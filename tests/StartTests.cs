@@ -103,7 +103,7 @@ public class StartTests : GameTest
 		m_Host.Start();
 		Play(GuestSignIn);
 		Play("tap TouchLabel", "tap SkipBtn", "tap Shop_A_0003", "frames 100", "tap Stage_1", "tap StartBtn", "frames 100");
-		string served = Play("tap UI_B_3001", "drag UI_S_3001 B_3001", "drag B_3001 Customer_0");
+		string served = Play("tap Ment", "tap Ment", "tap UI_B_3001", "tap Ment", "drag UI_S_3001 B_3001", "tap Ment", "drag B_3001 Customer_0", "tap Ment");
 		Assert.Contains("collider Cash_0", served);
 		Assert.DoesNotContain("collider Customer_0", served);
 		string result = Play("tap Cash_0", "frames 2000");
@@ -112,7 +112,7 @@ public class StartTests : GameTest
 		Assert.Contains("label ReceiptsScore: 30", result);
 		string menu = Play("tap OKBtn");
 		Assert.Contains("scene CircleStage", menu);
-		Assert.Contains("button Coin: 1,048", menu);
+		Assert.Contains("button Coin: 1,058", menu);
 	}
 
 	[Fact]

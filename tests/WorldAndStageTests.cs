@@ -26,11 +26,17 @@ public class WorldAndStageTests : GameTest
 
 	static readonly string[] ServeOne = { "tap UI_B_3001", "drag UI_S_3001 B_3001", "drag B_3001 Customer_0", "tap Cash_0" };
 
+	// A new player's first stage starts with its tutorial: the taps it asks for, the dish dropped on drop.
+	static string[] Tutorial(string drop)
+	{
+		return new[] { "tap Ment", "tap Ment", "tap UI_B_3001", "tap Ment", "drag UI_S_3001 B_3001", "tap Ment", "drag B_3001 " + drop, "tap Ment" };
+	}
+
 	[Fact]
 	public void ARestaurantWithAStarPaysItsIncomeOnceADay()
 	{
 		Play("tap Shop_A_0003", "frames 100", "tap Stage_1", "tap StartBtn", "frames 100");
-		Play(ServeOne.Concat(ServeOne).Concat(ServeOne).Append("frames 2000").ToArray());
+		Play(Tutorial("Customer_0").Append("tap Cash_0").Concat(ServeOne).Concat(ServeOne).Append("frames 2000").ToArray());
 		Play("tap OKBtn", "tap ExitBtn", "tap CloseBtn");
 		int coins = ModelManager.Instance.GetUserData().Coin;
 		Assert.Contains("daily_income -> 200 result 0", Play("tap InComeIcon"));
@@ -122,10 +128,12 @@ public class WorldAndStageTests : GameTest
 	[Fact]
 	public void AFailedStageGivesAGuestsQuestWhichPaysOnceDone()
 	{
-		string failed = Play("tap Shop_A_0003", "frames 100", "tap Stage_1", "tap StartBtn", "frames 2100", "tap OKBtn", "frames 200");
+		Play("tap Shop_A_0003", "frames 100", "tap Stage_1", "tap StartBtn");
+		string failed = Play(Tutorial("Trash(Clone)").Concat(new[] { "frames 2100", "tap OKBtn", "frames 200" }).ToArray());
 		Assert.Contains("user/quest_trigger -> 200 result 0", failed);
 		Assert.Contains("popup QuestPopup", failed);
-		Play("tap OkBtn", "frames 60", "tap Stage_1", "tap StartBtn", "frames 2100", "tap OKBtn", "frames 200");
+		Play("tap OkBtn", "frames 60", "tap Stage_1", "tap StartBtn");
+		Play(Tutorial("Trash(Clone)").Concat(new[] { "frames 2100", "tap OKBtn", "frames 200" }).ToArray());
 		string done = Play("tap ExitBtn", "frames 200", "tap CloseBtn", "frames 60", "tap C_1006_Prefab(Clone)", "frames 60", "tap OkBtn", "frames 100");
 		Assert.Contains("user/quest_reward -> 200 result 0", done);
 		Assert.Contains("button Coin: 1,400", done);
@@ -302,7 +310,7 @@ public class WorldAndStageTests : GameTest
 	public void TheFirstStarOffersTheCheerUpSaleWhichComesBackUnpaid()
 	{
 		Play("tap Shop_A_0003", "frames 100", "tap Stage_1", "tap StartBtn", "frames 100");
-		Play(ServeOne.Concat(ServeOne).Concat(ServeOne).Append("frames 2000").ToArray());
+		Play(Tutorial("Customer_0").Append("tap Cash_0").Concat(ServeOne).Concat(ServeOne).Append("frames 2000").ToArray());
 		string offer = Play("tap OKBtn", "frames 200", "tap CloseBtn", "frames 60");
 		Assert.Contains("popup CheerUpShopPopup", offer);
 		string unpaid = Play("tap BuyBtn", "frames 60");
