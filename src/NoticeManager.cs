@@ -155,7 +155,21 @@ public class NoticeManager : MonoBehaviour
 		if (notice["image"].Value.Length > 0)
 			StartCoroutine(ShowImageNotice(notice));
 		else
-			GameNoticePopup.Instance.InitText(notice["id"].Value, GetViewType(notice), notice["today"].AsBool, notice["title"].Value, notice["message"].Value, notice["link"].Value, ShowNextNotice);
+			GameNoticePopup.Instance.InitText(notice["id"].Value, GetViewType(notice), notice["today"].AsBool, notice["title"].Value, notice["message"].Value, notice["link"].Value, NoticeClosed);
+	}
+
+	// The closing popup calls back before it releases itself: the next notice shows once it is gone, so that it
+	// does not reuse that popup, whose release would take the new notice's view with it.
+	private void NoticeClosed()
+	{
+		StartCoroutine(ShowNextNoticeWhenGone(GameNoticePopup.Instance.gameObject));
+	}
+
+	private IEnumerator ShowNextNoticeWhenGone(GameObject closing)
+	{
+		while (closing != null)
+			yield return null;
+		ShowNextNotice();
 	}
 
 	private IEnumerator ShowImageNotice(JSONNode notice)
@@ -177,7 +191,7 @@ public class NoticeManager : MonoBehaviour
 			yield break;
 		}
 
-		GameNoticePopup.Instance.InitImage(notice["id"].Value, GetViewType(notice), notice["today"].AsBool, texture, notice["link"].Value, ShowNextNotice);
+		GameNoticePopup.Instance.InitImage(notice["id"].Value, GetViewType(notice), notice["today"].AsBool, texture, notice["link"].Value, NoticeClosed);
 	}
 
 	// view_type is the NOTICE_VIEW_TYPE name, or its number.

@@ -1,6 +1,7 @@
 // Stand-in for the notice and sign-in service: the game's configuration (server and CDN addresses, notices), the account, terms and support calls, and the sign-in platform's REST API, for a guest that is not signed in.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
 
@@ -13,14 +14,15 @@ namespace Servers
 		public const string GameHttp = "http://" + GameServer.Host + "/";
 		public const string GameHttps = "https://" + GameServer.Host + "/";
 		public const string AssetFolder = "0";
-		const string AccountPrefix = "com.evdalin.cookingadventureforkakao-";
+		const string NoticesFileName = "notices.json";
 
 		// Result and reason codes of the client's Errors enum.
 		const int Ok = 0, NotResponse = 30, GiftCodeInvalid = 31, UnlinkComplete = 32;
 		const int NoWinner = 1001;
 
-		// The notices shown at start ({"id","view_type","today","title","message","link","image"}); none by default.
-		public readonly JsonArray Notices = new JsonArray();
+		// The notices shown at start: [{"id","view_type","today","title","message","link","image"}] in notices.json beside the
+		// game server's user state, read at each request so that a run can add some; none when it is missing.
+		public string NoticesFile { get { return Path.Combine(Hosts.Game.StateFolder, NoticesFileName); } }
 		// The clock of the ranking event's season (UTC, as the client's).
 		public Func<DateTime> Clock = Hosts.Now;
 		// What the calls recorded: user id -> the privacy policy version agreed to; user ids unlinked.
@@ -51,7 +53,7 @@ namespace Servers
 						["AssetURL"] = CdnServer.AssetURL,
 						["CdnURL"] = CdnServer.CdnURL,
 						["AssetVersion"] = new JsonObject { ["Android"] = new JsonObject { ["40100"] = AssetFolder } },
-						["notice"] = Notices.DeepClone(),
+						["notice"] = File.Exists(NoticesFile) ? JsonNode.Parse(File.ReadAllText(NoticesFile)) : new JsonArray(),
 						["RankingEvent"] = RankingSeason.Event(Clock()),
 					});
 				case "/accountv2/privacy_policy/agree":
@@ -105,13 +107,14 @@ namespace Servers
 			return value.Substring(7).Trim().TrimStart('{').TrimEnd('}');
 		}
 
-		// The game's account token is the package name and the user id.
+		// The game's account token is the package name, '-' and the user id.
 		static string UserOf(WebRequest request)
 		{
 			string token = Token(request);
-			if (token == null || !token.StartsWith(AccountPrefix) || token.Length == AccountPrefix.Length)
+			int dash = token == null ? -1 : token.LastIndexOf('-');
+			if (dash < 0 || dash == token.Length - 1)
 				return null;
-			return token.Substring(AccountPrefix.Length);
+			return token.Substring(dash + 1);
 		}
 	}
 }
