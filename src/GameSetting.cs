@@ -160,13 +160,6 @@ public class GameSetting : MonoBehaviour
 
 	public void SaveSetting()
 	{
-		// A login that went through the terms screen means terms and privacy were agreed.
-		if (m_TermsLogin)
-		{
-			m_CheckTerms = true;
-			m_CheckPrivacy = true;
-		}
-
 		JSONClass json = new JSONClass();
 		json["user_id"] = m_UserID;
 		json["platform_id"] = m_PlatformID;
@@ -300,7 +293,16 @@ public class GameSetting : MonoBehaviour
 	public bool GuestLogin
 	{
 		get { return m_GuestLogin; }
-		set { m_GuestLogin = value; }
+		set
+		{
+			m_GuestLogin = value;
+			// A login that goes ahead from the terms screen means terms and privacy were agreed.
+			if (m_TermsLogin)
+			{
+				m_CheckTerms = true;
+				m_CheckPrivacy = true;
+			}
+		}
 	}
 
 	public bool LogOut
