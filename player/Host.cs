@@ -58,9 +58,10 @@ public class Host
 			case "tap" when words.Length >= 2: Tap(line.Trim().Substring(4).Trim()); break;
 			case "drag" when words.Length == 3: Drag(words[1], words[2]); break;
 			case "frames" when words.Length == 2 && int.TryParse(words[1], out int n): Frames(n); break;
+			case "back": Input.PressKey(KeyCode.Escape); Frames(SettleFrames); break;
 			case "screen": Screen(); break;
 			case "quit": return false;
-			default: m_Out.WriteLine("commands: tap NAME, drag NAME NAME, frames N, screen, quit"); break;
+			default: m_Out.WriteLine("commands: tap NAME, drag NAME NAME, frames N, back, screen, quit"); break;
 		}
 		return !Application.QuitRequested;
 	}

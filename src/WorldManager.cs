@@ -71,6 +71,13 @@ public class WorldManager : MonoBehaviour
 
 	private bool m_bStartStage = false;
 
+	// The device's back key asks to quit where no popup shows.
+	void Update()
+	{
+		if (Input.GetKeyDown(KeyCode.Escape) && !PopupUIManager.Instance.IsShowPopup())
+			ExitPopup.Instance.Init();
+	}
+
 	void Start()
 	{
 		Extern.UIRootChange_WebGl();

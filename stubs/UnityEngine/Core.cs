@@ -31,20 +31,27 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	// The player sets the mouse state; a press is seen for one frame as down, a release for one frame as up.
+	public enum KeyCode { Escape = 27 }
+
+	// The player sets the mouse state; a press is seen for one frame as down, a release for one frame as up. A key
+	// (the device's back key is Escape) is seen for one frame as down.
 	public static class Input
 	{
 		static bool s_Held, s_Down, s_Up;
+		static KeyCode? s_Key;
 		public static Vector3 mousePosition { get; private set; }
 		public static Touch[] touches { get { return new Touch[0]; } }
 
-		internal static void Reset() { s_Held = s_Down = s_Up = false; mousePosition = Vector3.zero; }
+		internal static void Reset() { s_Held = s_Down = s_Up = false; s_Key = null; mousePosition = Vector3.zero; }
 
 		public static void Press(Vector3 position) { mousePosition = position; s_Held = true; s_Down = true; }
 		public static void Move(Vector3 position) { mousePosition = position; }
 		public static void Release(Vector3 position) { mousePosition = position; s_Held = false; s_Up = true; }
+		public static void PressKey(KeyCode key) { s_Key = key; }
 
-		internal static void EndFrame() { s_Down = false; s_Up = false; }
+		internal static void EndFrame() { s_Down = false; s_Up = false; s_Key = null; }
+
+		public static bool GetKeyDown(KeyCode key) { return s_Key == key; }
 
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_Down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && s_Up; }
