@@ -312,7 +312,8 @@ namespace Servers
 		//-----------------------------------------------
 		// The world
 		//-----------------------------------------------
-		// user/dailyv2: the first call of a day stamps the next cell of the 28-day card and gives its reward.
+		// user/dailyv2: the first call of a day stamps the next cell of the 28-day card and gives its reward, and the comeback
+		// bonus to a player back after days away.
 		JsonObject Daily(Dictionary<string, string> q)
 		{
 			JsonObject daily = Obj(m_Work, "daily");
@@ -321,9 +322,10 @@ namespace Servers
 			Func<int, JsonNode> row = cell => rows > 0 ? table[(cell % rows + 1).ToString()] : null;	// the rows "1".."n" repeat
 			int count = Int(daily["count"]);
 			bool stamp = Str(daily["date"]) != Today;
-			JsonObject adds = new JsonObject();
+			JsonObject adds = new JsonObject(), comeback = null;
 			if (stamp)
 			{
+				comeback = Comeback(Str(daily["date"]), adds);
 				count = count % DailyCells + 1;
 				daily["count"] = count;
 				daily["date"] = Today;
@@ -336,7 +338,10 @@ namespace Servers
 				int state = i < count - 1 ? CellEnd : i == count - 1 ? (stamp ? CellToday : CellEnd) : CellNone;
 				list.Add(new JsonObject { ["reward"] = Str(row(i)?["type"]), ["reward_count"] = Int(row(i)?["value"]), ["is_new"] = state });
 			}
-			return new JsonObject { ["user"] = UserOut(adds), ["bonus"] = new JsonObject { ["list"] = list, ["master_area"] = MasterArea() } };
+			JsonObject output = new JsonObject { ["user"] = UserOut(adds), ["bonus"] = new JsonObject { ["list"] = list, ["master_area"] = MasterArea() } };
+			if (comeback != null)
+				output["comeback_info"] = comeback;
+			return output;
 		}
 
 		// Today's master-challenge area: one of the bought areas with master stages, a new one each day.
