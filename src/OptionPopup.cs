@@ -723,7 +723,7 @@ public class OptionPopup : MonoBehaviour
 		}
 		else
 		{
-			GameExtern.ConfirmBox( Extern.GetMsg("GUEST_FACEBOOK_LOGIN"), LogInWithPlatform, null );
+			GameExtern.ConfirmBox( Extern.GetMsg("GUEST_FACEBOOK_LOGIN"), FacebookJoin, null );
 		}
 	}
 

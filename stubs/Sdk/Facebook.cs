@@ -1,6 +1,9 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): init works, nobody is signed in unless a test sets FB.TestUserId, dialogs answer cancelled; no network.
+// Stand-in for the Facebook SDK (Facebook.Unity): init works, the session is the sign-in stand-in's (the login signs its one account in, a later start finds it), the graph answers that account's profile and friends, dialogs answer cancelled; no network.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Servers;
 
 namespace Facebook.Unity
 {
@@ -38,7 +41,8 @@ namespace Facebook.Unity
 
 	public class AccessToken
 	{
-		public static AccessToken CurrentAccessToken { get; internal set; }
+		// The sign-in stand-in's account while its session is on.
+		public static AccessToken CurrentAccessToken { get { return FB.IsLoggedIn ? new AccessToken(Hosts.Notice.Account["id"].GetValue<string>()) : null; } }
 		public string UserId { get; private set; }
 		public string TokenString { get; private set; }
 
@@ -47,13 +51,11 @@ namespace Facebook.Unity
 
 	public static class FB
 	{
-		// A test signs in by setting this: the login dialog then succeeds as that user (null: the user cancels it).
-		public static string TestUserId;
-		public static string TestUserName = "Facebook User";
+		const string Platform = "facebook";
 		public static readonly List<string> Calls = new List<string>();
 
 		public static bool IsInitialized { get; private set; }
-		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
+		public static bool IsLoggedIn { get { return Hosts.Notice.SignedIn(Platform); } }
 
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
 		{
@@ -67,17 +69,17 @@ namespace Facebook.Unity
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
 			Calls.Add("LogInWithReadPermissions " + (permissions == null ? "" : string.Join(",", permissions)));
-			if (TestUserId != null) AccessToken.CurrentAccessToken = new AccessToken(TestUserId);
-			if (callback != null) callback(IsLoggedIn ? Result.Ok("{\"user_id\":\"" + TestUserId + "\"}") : Result.Cancel());
+			Hosts.Notice.SignIn(Platform);
+			if (callback != null) callback(Result.Ok(new JsonObject { ["user_id"] = AccessToken.CurrentAccessToken.UserId }.ToJsonString()));
 		}
 
 		public static void LogOut()
 		{
 			Calls.Add("LogOut");
-			AccessToken.CurrentAccessToken = null;
+			Hosts.Notice.SignOut(Platform);
 		}
 
-		// Graph calls: answered for the signed-in user only (their profile, no friends, no requests); anything else fails.
+		// Graph calls: answered for the signed-in user only (their profile, their friends who play, no requests); anything else fails.
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
 		{
 			Calls.Add("API " + method + " " + query);
@@ -92,10 +94,20 @@ namespace Facebook.Unity
 			if (q >= 0) path = path.Substring(0, q);
 			if (method == HttpMethod.DELETE) return Result.Ok("{\"success\":true}");
 			if (path == "me")
-				return Result.Ok("{\"id\":\"" + AccessToken.CurrentAccessToken.UserId + "\",\"name\":\"" + TestUserName + "\",\"picture\":{\"data\":{\"url\":\"\"}}}");
-			if (path == "me/friends" || path == "me/apprequests") return Result.Ok("{\"data\":[]}");
+				return Result.Ok(Person(Hosts.Notice.Account).ToJsonString());
+			if (path == "me/friends")
+				return Result.Ok(new JsonObject { ["data"] = new JsonArray(Hosts.Notice.Friends(true).Select(f => (JsonNode)Person(f)).ToArray()) }.ToJsonString());
+			if (path == "me/apprequests") return Result.Ok("{\"data\":[]}");
 			return Result.Fail("Unsupported get request.");
 		}
+
+		// {id, name, picture: {data: {url}}} of an account of the sign-in stand-in.
+		static JsonObject Person(JsonNode account)
+		{
+			return new JsonObject { ["id"] = Str(account["id"]), ["name"] = Str(account["nickname"]), ["picture"] = new JsonObject { ["data"] = new JsonObject { ["url"] = Str(account["thumbnail"]) } } };
+		}
+
+		static string Str(JsonNode node) { return node.GetValue<string>(); }
 
 		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
 		{

@@ -1,26 +1,26 @@
-// Stand-in for Google Play Games (PlayGamesPlatform behind UnityEngine.Social): not signed in unless a test sets TestSignIn.
+// Stand-in for Google Play Games (PlayGamesPlatform behind UnityEngine.Social): the sign-in is the sign-in stand-in's (Authenticate signs its one account in, SignOut ends it).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using Servers;
 
 namespace GooglePlayGames
 {
 	public class PlayGamesPlatform : ISocialPlatform
 	{
-		// A test signs in by setting this: Authenticate then succeeds (false: the player is not signed in).
-		public static bool TestSignIn;
+		const string Platform = "google";
 		public static bool DebugLogEnabled { get; set; }
 		public static readonly List<string> Calls = new List<string>();
 		public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
 
 		class LocalUser : ILocalUser
 		{
-			public bool authenticated { get; set; }
+			public bool authenticated { get { return Hosts.Notice.SignedIn(Platform); } }
 			public void Authenticate(Action<bool> callback)
 			{
 				Calls.Add("Authenticate");
-				authenticated = TestSignIn;
+				Hosts.Notice.SignIn(Platform);
 				if (callback != null) callback(authenticated);
 			}
 		}
@@ -35,7 +35,7 @@ namespace GooglePlayGames
 			return Instance;
 		}
 
-		public void SignOut() { Calls.Add("SignOut"); m_LocalUser.authenticated = false; }
+		public void SignOut() { Calls.Add("SignOut"); Hosts.Notice.SignOut(Platform); }
 
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{

@@ -55,16 +55,20 @@ namespace Servers
 				{ "shopv2/buy/custume", CostumeBuy },
 				{ "user/costume/equip", CostumeEquip },
 				{ "user/tv/ads", TvAds },
+				{ "social/gift/sendv2", GiftSend },
+				{ "social/gift/recive", GiftRecv },
+				{ "social/invitev2", Invite },
+				{ "account/merge", AccountMerge },
 			};
 		}
 
 		// The client's other paths: known, not answered yet (HTTP 501, which the client shows as a network trouble).
 		public static readonly string[] Later =
 		{
-			"item/upgrade_free", "account/merge", "shopv2/buy/tester",
+			"item/upgrade_free", "shopv2/buy/tester",
 			"shopv2/buy/android", "shopv2/buy/ios", "shopv2/buy/facebook",
 			"user/watch_ads_10007", "user/facebook_apprequest",
-			"shopv2/buy/custume/free", "social/invitev2", "social/gift/sendv2", "social/gift/recive",
+			"shopv2/buy/custume/free",
 			"social/request/timebonus",
 			"user/ingame/event/reward", "user/restaurant_levelup",
 			"user/scenario/test", "user/scenario/reward", "ranking/pool",
@@ -350,7 +354,6 @@ namespace Servers
 		JsonObject Social(Dictionary<string, string> q)
 		{
 			JsonObject social = Obj(m_Work, "social");
-			JsonArray invited = Arr(social, "invited");
 			JsonArray sent = Str(social["gift_date"]) == Today ? Arr(social, "gift_sent") : new JsonArray();
 			JsonArray posts = new JsonArray();
 			foreach (JsonNode post in Arr(m_Work, "posts"))
@@ -358,8 +361,8 @@ namespace Servers
 					posts.Add(post.DeepClone());
 			return new JsonObject
 			{
-				["invite"] = new JsonObject { ["today"] = invited.Count(i => Str(i?["date"]) == Today), ["invite_total_count"] = invited.Count, ["list"] = new JsonArray(invited.Select(i => (JsonNode)Str(i?["id"])).ToArray()) },
-				["gift"] = new JsonObject { ["today_sent"] = sent.DeepClone(), ["received"] = new JsonArray(), ["post_list"] = posts },
+				["invite"] = Invites(social),
+				["gift"] = new JsonObject { ["today_sent"] = sent.DeepClone(), ["received"] = Arr(social, "received").DeepClone(), ["post_list"] = posts },
 			};
 		}
 

@@ -1,6 +1,8 @@
-// Stand-in for the notice and sign-in service: the game's configuration (server and CDN addresses, notices), the account, terms and support calls, and the sign-in platform's REST API, for a guest that is not signed in.
+// Stand-in for the notice and sign-in service: the game's configuration (server and CDN addresses, notices), the account, terms and support calls, the sign-in of its one account (signin.json) and the sign-in platform's REST API.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
 
@@ -26,6 +28,10 @@ namespace Servers
 		// What the calls recorded: user id -> the privacy policy version agreed to; user ids unlinked.
 		public readonly Dictionary<string, string> PolicyAgreed = new Dictionary<string, string>();
 		public readonly HashSet<string> Unlinked = new HashSet<string>();
+		// The one account that a login signs in, with its friends.
+		readonly string m_AccountFile = Path.Combine(Resources.FindUp(Path.Combine("stubs", "Servers")), "signin.json");
+		// The platforms signed in ("obnenix", "facebook", "google"), one a line, beside the game server's user, so a later start finds its session.
+		public string SessionFile { get { return Path.Combine(Hosts.Game.StateFolder, "signin.txt"); } }
 
 		public static NoticeServer Register()
 		{
@@ -74,21 +80,71 @@ namespace Servers
 			return Hosts.Status(404);
 		}
 
-		// The platform's REST API (ObnenixSDKManager): only a signed-in player holds a token; a guest's
+		//-----------------------------------------------
+		// The sign-in of the one account
+		//-----------------------------------------------
+		public JsonObject Account { get { return State()["account"].AsObject(); } }
+
+		// The account's friends: registered (players of the game) or invitable.
+		public IEnumerable<JsonNode> Friends(bool registered)
+		{
+			return State()["friends"].AsArray().Where(f => f["registered"].GetValue<bool>() == registered);
+		}
+
+		JsonObject State() { return JsonNode.Parse(File.ReadAllText(m_AccountFile)).AsObject(); }
+
+		public bool SignedIn(string platform) { return Sessions().Contains(platform); }
+
+		// The player's login: the account is signed in on the platform; its profile.
+		public JsonObject SignIn(string platform)
+		{
+			List<string> sessions = Sessions();
+			if (!sessions.Contains(platform))
+				WriteSessions(sessions.Append(platform));
+			return Account;
+		}
+
+		public void SignOut(string platform) { WriteSessions(Sessions().Where(p => p != platform)); }
+
+		List<string> Sessions() { return File.Exists(SessionFile) ? File.ReadAllLines(SessionFile).ToList() : new List<string>(); }
+
+		void WriteSessions(IEnumerable<string> sessions)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(SessionFile));
+			File.WriteAllLines(SessionFile, sessions);
+		}
+
+		// The platform's REST API (ObnenixSDKManager): only the token of the signed-in account is taken; another
 		// call is refused as the platform refuses a missing token ({"code":-401}).
 		public WebResponse HandleApi(WebRequest request)
 		{
-			if (string.IsNullOrEmpty(Token(request)))
+			JsonObject account = Account;
+			if (!SignedIn("obnenix") || Token(request) != account["token"].GetValue<string>())
 				return Hosts.Json(new JsonObject { ["code"] = -401, ["msg"] = "this access token does not exist" }, 401);
 			switch (request.Path)
 			{
 				case "/v1/api/talk/profile":
-					return Hosts.Json(new JsonObject { ["nickName"] = "", ["thumbnailURL"] = "", ["profileImageURL"] = "" });
+					return Hosts.Json(new JsonObject { ["nickName"] = account["nickname"].DeepClone(), ["thumbnailURL"] = account["thumbnail"].DeepClone(), ["profileImageURL"] = account["thumbnail"].DeepClone() });
 				case "/v1/friends":
-					// No friends play here; "null" is the last page, as the caller tests it.
-					return Hosts.Json(new JsonObject { ["elements"] = new JsonArray(), ["total_count"] = 0, ["before_url"] = "null", ["after_url"] = "null" });
+					// One page of the filter's friends; "null" is the last page, as the caller tests it.
+					bool registered = Hosts.FormField(new Uri(request.Url).Query.TrimStart('?'), "friend_filter") == "registered";
+					JsonArray elements = new JsonArray(Friends(registered).Select(f => (JsonNode)new JsonObject
+					{
+						[registered ? "id" : "uuid"] = f[registered ? "id" : "uuid"].DeepClone(),
+						["profile_nickname"] = f["nickname"].DeepClone(),
+						["profile_thumbnail_image"] = f["thumbnail"].DeepClone(),
+						["allowed_msg"] = f["allowed_msg"].DeepClone(),
+					}).ToArray());
+					return Hosts.Json(new JsonObject { ["elements"] = elements, ["total_count"] = elements.Count, ["before_url"] = "null", ["after_url"] = "null" });
 				case "/v2/api/talk/message/send":
-					return Hosts.Json(new JsonObject { ["code"] = -502, ["msg"] = "invalid friend's uuids" }, 400);
+					// An invite to an invitable friend's uuid; one who blocks messages is refused as the platform does.
+					string uuid = Hosts.FormField(request.BodyText, "receiver_id");
+					JsonNode friend = Friends(false).FirstOrDefault(f => f["uuid"].GetValue<string>() == uuid);
+					if (friend == null)
+						return Hosts.Json(new JsonObject { ["code"] = -502, ["msg"] = "invalid friend's uuids" }, 400);
+					if (!friend["allowed_msg"].GetValue<bool>())
+						return Hosts.Json(new JsonObject { ["code"] = -530, ["msg"] = "inviting user has blocked application" }, 400);
+					return Hosts.Json(new JsonObject { ["successful_receiver_uuids"] = new JsonArray(uuid) });
 			}
 			return Hosts.Json(new JsonObject { ["code"] = -3, ["msg"] = "not found" }, 404);
 		}
