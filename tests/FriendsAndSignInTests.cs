@@ -56,6 +56,17 @@ public class FriendsAndSignInTests : GameTest
 	}
 
 	[Fact]
+	public void TheFriendsWhoPlayRankOnAStage()
+	{
+		Play(ObnenixSignIn.Concat(ToTheWorld).ToArray());
+		string stage = Play("tap Shop_A_0003", "frames 100", "tap Stage_1", "frames 60");
+		Assert.Contains("popup StartPopup", stage);
+		Assert.Contains("label name: Sora\nlabel score: 450", stage);
+		Assert.Contains("label name: Jun\nlabel score: 320", stage);
+		Assert.DoesNotContain("label name: Hana", stage);
+	}
+
+	[Fact]
 	public void AGiftGoesToTwoFriendsOnceADay()
 	{
 		Play(ObnenixSignIn.Concat(ToTheWorld).ToArray());

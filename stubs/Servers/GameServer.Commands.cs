@@ -558,10 +558,15 @@ namespace Servers
 		//-----------------------------------------------
 		// Others whose callers read little
 		//-----------------------------------------------
-		// stage/scorev2 {socialid}: friends' scores; no other player is kept here.
+		// stage/scorev2 {socialid: "a|b|..."}: the scores of the friends named who play here (the state's friends:
+		// {social id: {area: [{stage, score, star}]}}).
 		JsonObject FriendScore(Dictionary<string, string> q)
 		{
-			return new JsonObject { ["scores"] = new JsonObject() };
+			JsonObject friends = Obj(m_Work, "friends"), scores = new JsonObject();
+			foreach (string id in Split(Str(q, "socialid")).Distinct())
+				if (friends[id] != null)
+					scores[id] = friends[id].DeepClone();
+			return new JsonObject { ["scores"] = scores };
 		}
 
 		// shopv2/cancel {payload, code}: a store purchase given up; nothing was paid (the caller reads nothing).
