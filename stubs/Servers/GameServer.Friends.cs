@@ -38,13 +38,15 @@ namespace Servers
 			return new JsonObject { ["user"] = UserOut(adds) };
 		}
 
-		// social/invitev2 {uuid}: the invite is counted, once per friend.
+		// social/invitev2 {uuid}: the invite is counted, once per friend; no one named: refused.
 		JsonObject Invite(Dictionary<string, string> q)
 		{
 			string uuid = Str(q, "uuid");
 			JsonObject social = Obj(m_Work, "social");
 			JsonArray invited = Arr(social, "invited");
-			if (uuid.Length == 0 || invited.Any(i => Str(i?["id"]) == uuid))
+			if (uuid.Length == 0)
+				throw Refuse(NotExistItem);
+			if (invited.Any(i => Str(i?["id"]) == uuid))
 				throw Refuse(AlreadyBuy);
 			invited.Add(new JsonObject { ["id"] = uuid, ["date"] = Today });
 			JsonObject invite = Invites(social);
