@@ -3042,7 +3042,9 @@ public enum NoneAreaItemKind
 // LoadScenario needs an episode entry for every member except NONE.
 public enum EpisodeTypes
 {
-	NONE
+	NONE,
+	EP_0001,
+	EP_0002
 }
 
 // LoadBowlImage needs a bowl image entry for every member except NONE.

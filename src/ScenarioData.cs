@@ -54,7 +54,8 @@ public class ScenarioData
 	}
 
 	/// <summary>
-	/// scenario: {story id: {status}}: one story's status (a StoryStatus value).
+	/// scenario: {story id: {status}}: one story's status (a StoryStatus value). A story that turns
+	/// NEW is handed to ScenarioOpenNoticeManager, which drops it while adding is ignored.
 	/// </summary>
 	public void Update(string key, int status)
 	{
@@ -62,8 +63,15 @@ public class ScenarioData
 			return;
 
 		StoryStruct story = GetStoryStruct((StoryTypes)Enum.Parse(typeof(StoryTypes), key));
-		if(story != null)
-			story.STATUS = (StoryStatus)status;
+		if(story == null)
+			return;
+
+		if((StoryStatus)status == StoryStatus.NEW && story.STATUS != StoryStatus.NEW)
+		{
+			GuestStruct guest = JsonParse.Instance.GetItemInfo(GetGuestIDForStoryType(story.ID));
+			ScenarioOpenNoticeManager.GetClass().AddNotice(string.Format(Extern.GetMsg("STORY_KEYWORD_0053"), guest.Name));
+		}
+		story.STATUS = (StoryStatus)status;
 	}
 
 	/// <summary>

@@ -55,6 +55,7 @@ namespace Servers
 				{ "shopv2/buy/custume", CostumeBuy },
 				{ "user/costume/equip", CostumeEquip },
 				{ "user/tv/ads", TvAds },
+				{ "user/scenario/reward", ScenarioReward },
 			};
 		}
 
@@ -67,7 +68,7 @@ namespace Servers
 			"shopv2/buy/custume/free", "social/invitev2", "social/gift/sendv2", "social/gift/recive",
 			"social/request/timebonus",
 			"user/ingame/event/reward", "user/restaurant_levelup",
-			"user/scenario/test", "user/scenario/reward", "ranking/pool",
+			"user/scenario/test", "ranking/pool",
 			"shopv2/compensationads", "user/vod",
 		};
 

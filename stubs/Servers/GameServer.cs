@@ -155,6 +155,7 @@ namespace Servers
 				ChargeEnergy();
 				JsonObject output = command(fields);
 				Promote(output);
+				OpenStories(output);
 				m_State = m_Work;
 				Save();
 				return Reply(OK, output);

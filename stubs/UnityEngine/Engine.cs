@@ -17,6 +17,7 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
 		static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
 		static string s_PendingScene;
+		static float s_FixedTime;
 		static readonly List<Action> s_Posted = new List<Action>();
 		public static int FrameCount { get; private set; }
 		public static float FrameTime = 1f / 30f;
@@ -41,6 +42,7 @@ namespace UnityEngine
 			s_DestroyQueue.Clear();
 			s_Started.Clear();
 			s_PendingScene = null;
+			s_FixedTime = 0f;
 			s_Posted.Clear();
 			SceneLoaded = null;
 			CurrentScene = "";
@@ -375,7 +377,8 @@ namespace UnityEngine
 			return c.IsAlive && c is MonoBehaviour b && b.m_Enabled && c.m_GameObject.activeInHierarchy;
 		}
 
-		// One frame of the player: Start, Update, coroutines, Invoke, LateUpdate, then the end-of-frame destroys and scene load.
+		// One frame of the player: Start, FixedUpdate for each fixed step the frame passed, Update, coroutines, Invoke, LateUpdate,
+		// then the end-of-frame destroys and scene load.
 		public static void Frame()
 		{
 			Time.BeginFrame(FrameTime);
@@ -386,6 +389,9 @@ namespace UnityEngine
 			}
 			foreach (Component c in LiveComponents(true).ToArray())
 				if (Runs(c) && s_Started.Add((MonoBehaviour)c)) Call(c, "Start");
+			for (; s_FixedTime + Time.fixedDeltaTime <= Time.time; s_FixedTime += Time.fixedDeltaTime)
+				foreach (Component c in LiveComponents(true).ToArray())
+					if (Runs(c) && s_Started.Contains((MonoBehaviour)c)) Call(c, "FixedUpdate");
 			foreach (Component c in LiveComponents(true).ToArray())
 				if (Runs(c) && s_Started.Contains((MonoBehaviour)c)) Call(c, "Update");
 			foreach (Coroutine co in s_Coroutines.ToArray())
