@@ -41,7 +41,7 @@ public class AlbumTests : GameTest
 		Play("tap TouchLabel", "frames 100", "tap CloseBtn");
 	}
 
-	static JsonObject Stage(int stage, int star) { return new JsonObject { [stage.ToString()] = new JsonObject { ["score"] = 300, ["star"] = star } }; }
+	static JsonObject Record(int star) { return new JsonObject { ["score"] = 300, ["star"] = star }; }
 
 	// A story from its title card through its lines to its end.
 	static readonly string[] ReadStory = { "frames 200", "tap btnTouch", "frames 150", "tap btn_next", "frames 30", "tap btn_next", "frames 200" };
@@ -51,7 +51,7 @@ public class AlbumTests : GameTest
 	[Fact]
 	public void AStoryPlaysItsLinesAndPaysItsRewardOnce()
 	{
-		Restart(Stage(1, 1));
+		Restart(new JsonObject { ["1"] = Record(1) });
 		string album = Play("tap AlbumBtn", "frames 200");
 		Assert.Contains("button cell_C_0001", album);
 		Assert.Contains("button cell_C_0002", album);
@@ -87,9 +87,7 @@ public class AlbumTests : GameTest
 	[Fact]
 	public void PhotosOpenByTheStoriesThatTheAreasStarsOpen()
 	{
-		JsonObject stages = Stage(2, 3);
-		stages["3"] = Stage(3, 2)["3"].DeepClone();
-		Restart(stages, "ST_0001", "ST_0002");
+		Restart(new JsonObject { ["2"] = Record(3), ["3"] = Record(2) }, "ST_0001", "ST_0002");
 		Play("tap AlbumBtn", "frames 200", "tap PhotoTap", "frames 60");
 		Assert.Contains("label LabelTitle: The Whole Crew", Play("tap Photo_0", "frames 100"));
 		Assert.DoesNotContain("LabelTitle", Play("tap btn_exit", "frames 60", "tap Photo_1", "frames 100"));
