@@ -61,6 +61,7 @@ namespace Servers
 				{ "social/gift/recive", GiftRecv },
 				{ "social/invitev2", Invite },
 				{ "account/merge", AccountMerge },
+				{ "user/scenario/reward", ScenarioReward },
 			};
 		}
 
@@ -72,7 +73,7 @@ namespace Servers
 			"shopv2/buy/custume/free",
 			"social/request/timebonus",
 			"user/ingame/event/reward", "user/restaurant_levelup",
-			"user/scenario/test", "user/scenario/reward", "ranking/pool",
+			"user/scenario/test", "ranking/pool",
 			"shopv2/compensationads", "user/vod",
 		};
 
