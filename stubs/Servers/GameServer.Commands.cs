@@ -55,6 +55,7 @@ namespace Servers
 				{ "shopv2/buy/custume", CostumeBuy },
 				{ "user/costume/equip", CostumeEquip },
 				{ "user/tv/ads", TvAds },
+				{ "user/restaurant_levelup", RestaurantLevelUp },
 			};
 		}
 
@@ -66,7 +67,7 @@ namespace Servers
 			"user/watch_ads_10007", "user/facebook_apprequest",
 			"shopv2/buy/custume/free", "social/invitev2", "social/gift/sendv2", "social/gift/recive",
 			"social/request/timebonus",
-			"user/ingame/event/reward", "user/restaurant_levelup",
+			"user/ingame/event/reward",
 			"user/scenario/test", "user/scenario/reward", "ranking/pool",
 			"shopv2/compensationads", "user/vod",
 		};

@@ -1,0 +1,62 @@
+// The second world's restaurants, reached by the limousine from a user who holds the first world's last area and those before the bakery (tests/SecondWorldUser.json): each area bought and a stage played on its own machines; the bakery's level-up through the server.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SecondWorldTests : GameTest
+{
+	readonly StringWriter m_Out = new StringWriter();
+	readonly Host m_Host;
+
+	public SecondWorldTests()
+	{
+		Environment.SetEnvironmentVariable("SERVERUSER", Path.Combine(Resources.FindUp("tests"), "SecondWorldUser.json"));
+		m_Host = new Host(m_Out);
+		Environment.SetEnvironmentVariable("SERVERUSER", null);
+		m_Host.Start();
+		Play("tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn", "frames 100", "tap Limousine(Clone)", "frames 300");
+	}
+
+	// Runs the commands, then "screen"; gives all that the player printed meanwhile.
+	string Play(params string[] commands)
+	{
+		m_Out.GetStringBuilder().Clear();
+		foreach (string c in commands.Append("screen")) m_Host.Command(c);
+		return m_Out.ToString();
+	}
+
+	// Buys the area at its coin price from the world map; its stage menu opens.
+	string Buy(string area)
+	{
+		return Play("tap Shop_" + area, "tap OpenBtn_1", "tap YesBtn", "frames 300");
+	}
+
+	[Fact]
+	public void TheBakeryBakesACakePoursTeaAndLevelsUpThroughTheServer()
+	{
+		Assert.Contains("scene: SecondWorld", Play());
+		Assert.Contains("stage/buy -> 200 result 0", Buy("A_0016"));
+		Play("tap Stage_1", "tap StartBtn", "frames 200", "drag BakerySpriteUI M_16001", "frames 150");
+		Assert.Contains("collider Cash_0", Play("drag M_16001 Customer_0"));
+		string result = Play("tap Cash_0", "drag B_16021 Customer_1", "frames 2000");
+		Assert.Contains("popup ResultPopup", result);
+		Assert.Contains("label ReceiptsScore: 45", result);
+		string level = Play("tap OKBtn", "frames 300", "tap OkBtn", "frames 300");
+		Assert.Contains("user/restaurant_levelup -> 200 result 0", level);
+		Assert.Contains("Bakery is now grade 1!", level);
+	}
+
+	[Fact]
+	public void ACakeLeftInTheOvenBurnsUnlessTheOvenGuardIsUsed()
+	{
+		Buy("A_0016");
+		string guarded = Play("tap Stage_1", "tap ItemBtn_0", "tap StartBtn", "frames 200", "drag BakerySpriteUI M_16001", "frames 400");
+		Assert.Contains("stage/normal/start -> 200 result 0", guarded);
+		Assert.DoesNotContain("S_16003", guarded);
+		Assert.Contains("collider Cash_0", Play("drag M_16001 Customer_0"));
+		Play("tap PauseBtn", "tap ExitBtn", "frames 300");
+		Assert.Contains("collider S_16003", Play("tap Stage_1", "tap StartBtn", "frames 200", "drag BakerySpriteUI M_16001", "frames 400"));
+	}
+}
