@@ -1,4 +1,5 @@
 public enum DOUGH_BOWL_GOODS
 {
-	NONE
+	NONE,
+	PIZZA
 }

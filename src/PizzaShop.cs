@@ -40,6 +40,8 @@ public class PizzaShop : ThemeShop
 	private DoughBowl[] m_TableBowl;
 	private List<DoughBowl> m_DoughBowlList = new List<DoughBowl>();
 	private Dictionary<DoughBowl, List<StuffItems>> m_DoughStuff = new Dictionary<DoughBowl, List<StuffItems>>();
+	// The seconds each pizza has been in the fire pot.
+	private Dictionary<DoughBowl, float> m_BakeTime = new Dictionary<DoughBowl, float>();
 
 	private Bowl[] m_SecondTableBowl;
 	private int m_ReservedTable = -1;
@@ -85,6 +87,7 @@ public class PizzaShop : ThemeShop
 		foreach (DoughBowl bowl in gone)
 		{
 			m_DoughStuff.Remove(bowl);
+			m_BakeTime.Remove(bowl);
 		}
 
 		// A table is free again once its bowl is gone or has gone into the fire pot.
@@ -108,6 +111,22 @@ public class PizzaShop : ThemeShop
 			{
 				m_FireTime = 0.0f;
 				m_bFire = false;
+			}
+		}
+
+		// A pizza that the fire pot took (while the fire burned) is done after the oven's operation time.
+		foreach (DoughBowl bowl in m_DoughBowlList)
+		{
+			if (bowl.m_FloorID == -1 || bowl.m_CurMotion != DOUGH_BOWL_MOTION.WAIT)
+			{
+				continue;
+			}
+			float time = 0.0f;
+			m_BakeTime.TryGetValue(bowl, out time);
+			m_BakeTime[bowl] = time + Time.deltaTime;
+			if (m_BakeTime[bowl] >= m_FireDuration)
+			{
+				bowl.SetDoughBowlMotion(DOUGH_BOWL_MOTION.DANGER);
 			}
 		}
 	}
@@ -479,6 +498,8 @@ public class PizzaShop : ThemeShop
 					m_DoughStuff[dough] = new List<StuffItems>();
 				}
 				m_DoughStuff[dough].Add(item);
+				// The dough with its topping is a pizza to bake.
+				dough.m_CompleteGoods = DOUGH_BOWL_GOODS.PIZZA;
 			}
 			if (m_SelectObj == null)
 			{
@@ -491,7 +512,7 @@ public class PizzaShop : ThemeShop
 	}
 
 	/// <summary>
-	/// A baked pizza (a dough bowl with its goods done) is worth the dough bowl and the stuffs in it.
+	/// A baked pizza (a dough bowl with its goods, done in the fire pot) is worth the dough bowl and the stuffs in it.
 	/// </summary>
 	protected override bool GetDishPrice(GameObject obj, out int price)
 	{
@@ -499,7 +520,7 @@ public class PizzaShop : ThemeShop
 		if (dough != null)
 		{
 			price = 0;
-			if (dough.m_CompleteGoods == DOUGH_BOWL_GOODS.NONE)
+			if (dough.m_CompleteGoods == DOUGH_BOWL_GOODS.NONE || dough.m_CurMotion != DOUGH_BOWL_MOTION.DANGER)
 			{
 				return false;
 			}

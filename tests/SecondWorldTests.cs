@@ -33,6 +33,13 @@ public class SecondWorldTests : GameTest
 		return Play("tap Shop_" + area, "tap OpenBtn_1", "tap YesBtn", "frames 300");
 	}
 
+	// Back to the world from a stage menu; the first return shows the day's attendance card.
+	void BackToWorld(bool first)
+	{
+		Play("tap ExitBtn", "frames 300");
+		if (first) Play("tap CloseBtn", "frames 60");
+	}
+
 	[Fact]
 	public void TheBakeryBakesACakePoursTeaAndLevelsUpThroughTheServer()
 	{
@@ -58,5 +65,36 @@ public class SecondWorldTests : GameTest
 		Assert.Contains("collider Cash_0", Play("drag M_16001 Customer_0"));
 		Play("tap PauseBtn", "tap ExitBtn", "frames 300");
 		Assert.Contains("collider S_16003", Play("tap Stage_1", "tap StartBtn", "frames 200", "drag BakerySpriteUI M_16001", "frames 400"));
+	}
+
+	[Fact]
+	public void ThePizzeriaBakesAPizzaInTheFirePotOnceALogBurnsAndServesADrinkAndFriedShrimp()
+	{
+		Buy("A_0016");
+		BackToWorld(true);
+		Assert.Contains("stage/buy -> 200 result 0", Buy("A_0017"));
+		Play("tap Stage_1", "tap StartBtn", "frames 200", "tap UI_B_17001", "drag UI_S_17002 B_17001", "drag UI_S_17058 WoodFire", "frames 60", "drag B_17001 FirePotSlot_0", "frames 200");
+		string machines = Play("drag B_17001 Customer_0", "tap M_17012", "tap ShrimpFried", "frames 200");
+		Assert.Contains("collider B_17003", machines);
+		Assert.Contains("collider B_17002", machines);
+		Assert.Contains("collider Cash_0", Play("drag B_17003 Customer_0"));
+		string result = Play("tap Cash_0", "drag B_17002 Customer_2", "frames 2000");
+		Assert.Contains("popup ResultPopup", result);
+		Assert.Contains("label ReceiptsScore: 65", result);
+	}
+
+	[Fact]
+	public void ThePancakeHouseServesAPancakeFromTheMixerAndAnAffogato()
+	{
+		Buy("A_0016");
+		BackToWorld(true);
+		Buy("A_0017");
+		BackToWorld(false);
+		Assert.Contains("stage/buy -> 200 result 0", Buy("A_0018"));
+		Play("tap Stage_1", "tap StartBtn", "frames 200", "tap UI_B_18001", "drag PanCakeMixer B_18001", "drag B_18001 Customer_0", "tap M_18021", "frames 200");
+		Assert.Contains("collider Cash_0", Play("drag S_18022 Customer_0"));
+		string result = Play("tap Cash_0", "frames 2000");
+		Assert.Contains("popup ResultPopup", result);
+		Assert.Contains("label ReceiptsScore: 50", result);
 	}
 }
