@@ -41,6 +41,15 @@ public class SecondWorldTests : GameTest
 	}
 
 	[Fact]
+	public void AnAreaSoldBeforeTheBakeryPlaysOnTheCommonKitchen()
+	{
+		Play("tap Shop_A_0015", "frames 100", "tap Stage_1", "tap StartBtn", "frames 200", "tap UI_B_15001", "drag UI_S_15002 B_15001", "drag B_15001 Customer_0");
+		string result = Play("frames 2000");
+		Assert.Contains("popup ResultPopup", result);
+		Assert.Contains("label ReceiptsScore: 30", result);
+	}
+
+	[Fact]
 	public void TheBakeryBakesACakePoursTeaAndLevelsUpThroughTheServer()
 	{
 		Assert.Contains("scene: SecondWorld", Play());
