@@ -93,6 +93,19 @@ public class SecondWorldTests : GameTest
 	}
 
 	[Fact]
+	public void TheFirePotTakesAPizzaOnlyWhileTheFireBurnsAndAnUnbakedPizzaIsNoDish()
+	{
+		Buy("A_0016");
+		BackToWorld(true);
+		Buy("A_0017");
+		string unlit = Play("tap Stage_1", "tap StartBtn", "frames 200", "tap UI_B_17001", "drag UI_S_17002 B_17001", "drag B_17001 FirePotSlot_0", "frames 200", "drag B_17001 Customer_0");
+		Assert.Contains("collider B_17001", unlit);
+		Assert.DoesNotContain("Cash_0", unlit);
+		string baked = Play("drag UI_S_17058 WoodFire", "frames 60", "drag B_17001 FirePotSlot_0", "frames 200", "drag B_17001 Customer_0");
+		Assert.DoesNotContain("collider B_17001", baked);
+	}
+
+	[Fact]
 	public void ThePancakeHouseServesAPancakeFromTheMixerAndAnAffogato()
 	{
 		Buy("A_0016");
