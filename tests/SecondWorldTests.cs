@@ -56,9 +56,11 @@ public class SecondWorldTests : GameTest
 		Assert.Contains("stage/buy -> 200 result 0", Buy("A_0016"));
 		Play("tap Stage_1", "tap StartBtn", "frames 200", "drag BakerySpriteUI M_16001", "frames 150");
 		Assert.Contains("collider Cash_0", Play("drag M_16001 Customer_0"));
-		string result = Play("tap Cash_0", "drag B_16021 Customer_1", "frames 2000");
+		Play("tap Cash_0", "drag BakerySpriteUI M_16001", "frames 150", "drag M_16001 Customer_1");
+		Assert.Contains("collider Cash_1", Play("drag B_16021 Customer_1"));
+		string result = Play("frames 2000");
 		Assert.Contains("popup ResultPopup", result);
-		Assert.Contains("label ReceiptsScore: 45", result);
+		Assert.Contains("label ReceiptsScore: 75", result);
 		string level = Play("tap OKBtn", "frames 300", "tap OkBtn", "frames 300");
 		Assert.Contains("user/restaurant_levelup -> 200 result 0", level);
 		Assert.Contains("Bakery is now grade 1!", level);
@@ -82,12 +84,13 @@ public class SecondWorldTests : GameTest
 		Buy("A_0016");
 		BackToWorld(true);
 		Assert.Contains("stage/buy -> 200 result 0", Buy("A_0017"));
-		Play("tap Stage_1", "tap StartBtn", "frames 200", "tap UI_B_17001", "drag UI_S_17002 B_17001", "drag UI_S_17058 WoodFire", "frames 60", "drag B_17001 FirePotSlot_0", "frames 200");
-		string machines = Play("drag B_17001 Customer_0", "tap M_17012", "tap ShrimpFried", "frames 200");
-		Assert.Contains("collider B_17003", machines);
-		Assert.Contains("collider B_17002", machines);
-		Assert.Contains("collider Cash_0", Play("drag B_17003 Customer_0"));
-		string result = Play("tap Cash_0", "drag B_17002 Customer_2", "frames 2000");
+		string ready = Play("tap Stage_1", "tap StartBtn", "frames 200", "tap M_17012", "tap ShrimpFried", "tap UI_B_17001", "drag UI_S_17002 B_17001", "drag UI_S_17058 WoodFire", "frames 60", "drag B_17001 FirePotSlot_0", "frames 200");
+		Assert.Contains("collider B_17003", ready);
+		Assert.Contains("collider B_17002", ready);
+		string served = Play("drag B_17003 Customer_1", "drag B_17001 Customer_0", "drag B_17002 Customer_0");
+		Assert.Contains("collider Cash_1", served);
+		Assert.Contains("collider Cash_0", served);
+		string result = Play("frames 2000");
 		Assert.Contains("popup ResultPopup", result);
 		Assert.Contains("label ReceiptsScore: 65", result);
 	}
