@@ -56,6 +56,7 @@ namespace Servers
 				{ "shopv2/buy/custume", CostumeBuy },
 				{ "user/costume/equip", CostumeEquip },
 				{ "user/tv/ads", TvAds },
+				{ "user/restaurant_levelup", RestaurantLevelUp },
 				{ "shopv2/buy/android", BuyAndroid },
 				{ "social/gift/sendv2", GiftSend },
 				{ "social/gift/recive", GiftRecv },
@@ -72,8 +73,7 @@ namespace Servers
 			"user/watch_ads_10007", "user/facebook_apprequest",
 			"shopv2/buy/custume/free",
 			"social/request/timebonus",
-			"user/ingame/event/reward", "user/restaurant_levelup",
-			"user/scenario/test", "ranking/pool",
+			"user/ingame/event/reward", "user/scenario/test", "ranking/pool",
 			"shopv2/compensationads", "user/vod",
 		};
 
