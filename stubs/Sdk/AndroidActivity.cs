@@ -37,9 +37,14 @@ public static class AndroidActivity
 		switch (method)
 		{
 			case "CheckPermission": return true;
-			// No sign-in session on this device: the sign-in SDK shows its button, so the guest path.
-			case "ObnenixSession":
-			case "ObnenixLogin": Send("ObnenixSDKManager", "ObnenixCallBack", "show_button"); break;
+			// The sign-in SDK: a session found hands over the account's profile, none shows its button (the guest path);
+			// the login tap signs the sign-in stand-in's account in, the logout ends its session.
+			case "ObnenixSession": Send("ObnenixSDKManager", "ObnenixCallBack", Servers.Hosts.Notice.SignedIn(Obnenix) ? Profile(Servers.Hosts.Notice.Account) : "show_button"); break;
+			case "ObnenixLogin": Send("ObnenixSDKManager", "ObnenixCallBack", Profile(Servers.Hosts.Notice.SignIn(Obnenix))); break;
+			case "ObnenixLogOut":
+				Servers.Hosts.Notice.SignOut(Obnenix);
+				Send("ObnenixSDKManager", "ObnenixLogoutCallBack", "");
+				break;
 			case "Purchase": Purchase((string)args[0], (string)args[1]); break;
 			// The oldest paid purchase, else nothing pending; a confirmed one is consumed.
 			case "PurchaseInventory":
@@ -81,6 +86,14 @@ public static class AndroidActivity
 		s_Sent = data;
 		string signature = Convert.ToBase64String(SHA1.HashData(Encoding.UTF8.GetBytes(data)));
 		Send("IAP", "Confirm", new JsonObject { ["purchaseData"] = data, ["dataSignature"] = signature }.ToJsonString());
+	}
+
+	const string Obnenix = "obnenix";
+
+	// The profile as ObnenixSDKManager.SetUserInfo reads it.
+	static string Profile(JsonObject account)
+	{
+		return new JsonObject { ["accesstoken"] = account["token"].DeepClone(), ["gameid"] = account["id"].DeepClone(), ["nickname"] = account["nickname"].DeepClone(), ["thumbnail"] = account["thumbnail"].DeepClone() }.ToJsonString();
 	}
 
 	static void Send(string objectName, string methodName, string value)

@@ -32,6 +32,7 @@ namespace Servers
 				{ "stage/challenge/reset", StageChallengeReset },
 				{ "stage/buy", AreaBuy },
 				{ "item/upgrade", ItemUpgrade },
+				{ "item/upgrade_free", ItemUpgradeFree },
 				{ "stage/scorev2", FriendScore },
 				{ "shopv2/cancel", ShopCancel },
 				{ "user/reward_codev3", RewardCode },
@@ -55,20 +56,24 @@ namespace Servers
 				{ "shopv2/buy/custume", CostumeBuy },
 				{ "user/costume/equip", CostumeEquip },
 				{ "user/tv/ads", TvAds },
+				{ "user/restaurant_levelup", RestaurantLevelUp },
 				{ "shopv2/buy/android", BuyAndroid },
+				{ "social/gift/sendv2", GiftSend },
+				{ "social/gift/recive", GiftRecv },
+				{ "social/invitev2", Invite },
+				{ "account/merge", AccountMerge },
+				{ "user/scenario/reward", ScenarioReward },
 			};
 		}
 
 		// The client's other paths: known, not answered yet (HTTP 501, which the client shows as a network trouble).
 		public static readonly string[] Later =
 		{
-			"item/upgrade_free", "account/merge", "shopv2/buy/tester",
-			"shopv2/buy/ios", "shopv2/buy/facebook",
+			"shopv2/buy/tester", "shopv2/buy/ios", "shopv2/buy/facebook",
 			"user/watch_ads_10007", "user/facebook_apprequest",
-			"shopv2/buy/custume/free", "social/invitev2", "social/gift/sendv2", "social/gift/recive",
+			"shopv2/buy/custume/free",
 			"social/request/timebonus",
-			"user/ingame/event/reward", "user/restaurant_levelup",
-			"user/scenario/test", "user/scenario/reward", "ranking/pool",
+			"user/ingame/event/reward", "user/scenario/test", "ranking/pool",
 			"shopv2/compensationads", "user/vod",
 		};
 
@@ -313,7 +318,8 @@ namespace Servers
 		//-----------------------------------------------
 		// The world
 		//-----------------------------------------------
-		// user/dailyv2: the first call of a day stamps the next cell of the 28-day card and gives its reward.
+		// user/dailyv2: the first call of a day stamps the next cell of the 28-day card and gives its reward, and the comeback
+		// bonus to a player back after days away.
 		JsonObject Daily(Dictionary<string, string> q)
 		{
 			JsonObject daily = Obj(m_Work, "daily");
@@ -322,9 +328,10 @@ namespace Servers
 			Func<int, JsonNode> row = cell => rows > 0 ? table[(cell % rows + 1).ToString()] : null;	// the rows "1".."n" repeat
 			int count = Int(daily["count"]);
 			bool stamp = Str(daily["date"]) != Today;
-			JsonObject adds = new JsonObject();
+			JsonObject adds = new JsonObject(), comeback = null;
 			if (stamp)
 			{
+				comeback = Comeback(Str(daily["date"]), adds);
 				count = count % DailyCells + 1;
 				daily["count"] = count;
 				daily["date"] = Today;
@@ -337,7 +344,10 @@ namespace Servers
 				int state = i < count - 1 ? CellEnd : i == count - 1 ? (stamp ? CellToday : CellEnd) : CellNone;
 				list.Add(new JsonObject { ["reward"] = Str(row(i)?["type"]), ["reward_count"] = Int(row(i)?["value"]), ["is_new"] = state });
 			}
-			return new JsonObject { ["user"] = UserOut(adds), ["bonus"] = new JsonObject { ["list"] = list, ["master_area"] = MasterArea() } };
+			JsonObject output = new JsonObject { ["user"] = UserOut(adds), ["bonus"] = new JsonObject { ["list"] = list, ["master_area"] = MasterArea() } };
+			if (comeback != null)
+				output["comeback_info"] = comeback;
+			return output;
 		}
 
 		// Today's master-challenge area: one of the bought areas with master stages, a new one each day.
@@ -351,7 +361,6 @@ namespace Servers
 		JsonObject Social(Dictionary<string, string> q)
 		{
 			JsonObject social = Obj(m_Work, "social");
-			JsonArray invited = Arr(social, "invited");
 			JsonArray sent = Str(social["gift_date"]) == Today ? Arr(social, "gift_sent") : new JsonArray();
 			JsonArray posts = new JsonArray();
 			foreach (JsonNode post in Arr(m_Work, "posts"))
@@ -359,8 +368,8 @@ namespace Servers
 					posts.Add(post.DeepClone());
 			return new JsonObject
 			{
-				["invite"] = new JsonObject { ["today"] = invited.Count(i => Str(i?["date"]) == Today), ["invite_total_count"] = invited.Count, ["list"] = new JsonArray(invited.Select(i => (JsonNode)Str(i?["id"])).ToArray()) },
-				["gift"] = new JsonObject { ["today_sent"] = sent.DeepClone(), ["received"] = new JsonArray(), ["post_list"] = posts },
+				["invite"] = Invites(social),
+				["gift"] = new JsonObject { ["today_sent"] = sent.DeepClone(), ["received"] = Arr(social, "received").DeepClone(), ["post_list"] = posts },
 			};
 		}
 
@@ -500,6 +509,11 @@ namespace Servers
 		// item/upgrade {area_id, item_id, func_id}: the next level of the upgrade table, for its coins and gems.
 		JsonObject ItemUpgrade(Dictionary<string, string> q)
 		{
+			return Upgrade(q, true);
+		}
+
+		JsonObject Upgrade(Dictionary<string, string> q, bool pay)
+		{
 			string id = Str(q, "area_id"), item = Str(q, "item_id");
 			int func = Int(q, "func_id");
 			JsonObject area = BoughtArea(id);
@@ -513,8 +527,11 @@ namespace Servers
 				throw Refuse(NotExistItem);
 
 			JsonObject adds = new JsonObject();
-			Pay("Gem", Int(next["cost2"]), adds);
-			Pay("Coin", Int(next["cost1"]), adds);
+			if (pay)
+			{
+				Pay("Gem", Int(next["cost2"]), adds);
+				Pay("Coin", Int(next["cost1"]), adds);
+			}
 			levels[func.ToString()] = level + 1;
 			JsonObject upgrade = new JsonObject { ["item_id"] = item, ["func_id"] = func, ["item_lv"] = level + 1 };
 			return new JsonObject { ["user"] = UserOut(adds), ["area"] = id, ["item"] = new JsonArray { upgrade.DeepClone() }, ["upgrade"] = upgrade };
@@ -556,10 +573,15 @@ namespace Servers
 		//-----------------------------------------------
 		// Others whose callers read little
 		//-----------------------------------------------
-		// stage/scorev2 {socialid}: friends' scores; no other player is kept here.
+		// stage/scorev2 {socialid: "a|b|..."}: the scores of the friends named who play here (the state's friends:
+		// {social id: {area: [{stage, score, star}]}}).
 		JsonObject FriendScore(Dictionary<string, string> q)
 		{
-			return new JsonObject { ["scores"] = new JsonObject() };
+			JsonObject friends = Obj(m_Work, "friends"), scores = new JsonObject();
+			foreach (string id in Split(Str(q, "socialid")).Distinct())
+				if (friends[id] != null)
+					scores[id] = friends[id].DeepClone();
+			return new JsonObject { ["scores"] = scores };
 		}
 
 		// shopv2/cancel {payload, code}: a store purchase given up; nothing was paid (the caller reads nothing).
