@@ -7,22 +7,12 @@ using Xunit;
 
 public class AlbumTests : GameTest
 {
-	readonly StringWriter m_Out = new StringWriter();
-	Host m_Host;
 
 	public AlbumTests()
 	{
 		m_Host = new Host(m_Out);
 		m_Host.Start();
-		Play("tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn");
-	}
-
-	// Runs the commands, then "screen"; gives all that the player printed meanwhile.
-	string Play(params string[] commands)
-	{
-		m_Out.GetStringBuilder().Clear();
-		foreach (string c in commands.Append("screen")) m_Host.Command(c);
-		return m_Out.ToString();
+		Play(ToTheWorld);
 	}
 
 	// The server's user with the A_0003 stage records and the stories read given, then a new start that reaches the world.
@@ -46,9 +36,6 @@ public class AlbumTests : GameTest
 	// A story from its title card through its lines to its end.
 	static readonly string[] ReadStory = { "frames 200", "tap btnTouch", "frames 150", "tap btn_next", "frames 30", "tap btn_next", "frames 200" };
 
-	static readonly string[] ServeOne = { "tap UI_B_3001", "drag UI_S_3001 B_3001", "drag B_3001 Customer_0", "tap Cash_0" };
-	// A new player's first stage teaches the first serve step by step.
-	static readonly string[] FirstServeWithTutorial = { "tap Ment", "tap Ment", "tap UI_B_3001", "tap Ment", "drag UI_S_3001 B_3001", "tap Ment", "drag B_3001 Customer_0", "tap Ment", "tap Cash_0" };
 
 	[Fact]
 	public void AStoryPlaysItsLinesAndPaysItsRewardOnce()
@@ -96,7 +83,7 @@ public class AlbumTests : GameTest
 
 		// One more star opens the next story, which shows its photo once read.
 		Play(new[] { "tap CloseBtn", "tap Shop_A_0003", "frames 100", "tap Stage_1", "tap StartBtn", "frames 100" }
-			.Concat(FirstServeWithTutorial).Concat(ServeOne).Concat(ServeOne).ToArray());
+			.Concat(Tutorial("Customer_0")).Append("tap Cash_0").Concat(ServeOne).Concat(ServeOne).ToArray());
 		string cleared = Play("frames 2000", "tap OKBtn", "frames 60");
 		Assert.Contains("stage/normal/clear -> 200 result 0", cleared);
 		Assert.Contains("label Label: A new story of Ben is in the album!", cleared);

@@ -7,21 +7,11 @@ using Xunit;
 
 public class FriendsAndSignInTests : GameTest
 {
-	readonly StringWriter m_Out = new StringWriter();
-	Host m_Host;
 
 	public FriendsAndSignInTests()
 	{
 		m_Host = new Host(m_Out);
 		m_Host.Start();
-	}
-
-	// Runs the commands, then "screen"; gives all that the player printed meanwhile.
-	string Play(params string[] commands)
-	{
-		m_Out.GetStringBuilder().Clear();
-		foreach (string c in commands.Append("screen")) m_Host.Command(c);
-		return m_Out.ToString();
 	}
 
 	// The player starts again with the same data folder.
@@ -34,7 +24,7 @@ public class FriendsAndSignInTests : GameTest
 	}
 
 	static readonly string[] ObnenixSignIn = { "tap TermsCheck", "tap PrivacyCheck", "tap obnenixLogin", "frames 100" };
-	static readonly string[] ToTheWorld = { "tap TouchLabel", "tap SkipBtn", "frames 100", "tap CloseBtn" };
+	static readonly string[] SignedInToTheWorld = { "tap TouchLabel", "tap SkipBtn", "frames 100", "tap CloseBtn" };
 	static readonly string[] GuestSignIn = { "tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn", "frames 100", "tap CloseBtn" };
 
 	[Fact]
@@ -45,7 +35,7 @@ public class FriendsAndSignInTests : GameTest
 		Assert.Contains("friend_filter=registered -> 200", signedIn);
 		Assert.True(ObnenixSDKManager.Instance.Login);
 		Assert.Equal("9100001", GameSetting.Instance.PlatformID);
-		Assert.Contains("scene FirstWorld", Play(ToTheWorld));
+		Assert.Contains("scene FirstWorld", Play(SignedInToTheWorld));
 		Assert.Equal("Mina", ObnenixSDKManager.Instance.GetObnenixMyInfo().UserName);
 
 		string again = Restart("frames 100");
@@ -58,7 +48,7 @@ public class FriendsAndSignInTests : GameTest
 	[Fact]
 	public void TheFriendsWhoPlayRankOnAStage()
 	{
-		Play(ObnenixSignIn.Concat(ToTheWorld).ToArray());
+		Play(ObnenixSignIn.Concat(SignedInToTheWorld).ToArray());
 		string stage = Play("tap Shop_A_0003", "frames 100", "tap Stage_1", "frames 60");
 		Assert.Contains("popup StartPopup", stage);
 		Assert.Contains("label name: Sora\nlabel score: 450", stage);
@@ -69,7 +59,7 @@ public class FriendsAndSignInTests : GameTest
 	[Fact]
 	public void AGiftGoesToTwoFriendsOnceADay()
 	{
-		Play(ObnenixSignIn.Concat(ToTheWorld).ToArray());
+		Play(ObnenixSignIn.Concat(SignedInToTheWorld).ToArray());
 		string list = Play("tap FriendsBtn", "frames 60", "tap SendBtn", "frames 60");
 		foreach (string friend in new[] { "Jun", "Sora", "Hana" })
 			Assert.Contains("label Name: " + friend, list);
@@ -91,7 +81,7 @@ public class FriendsAndSignInTests : GameTest
 	public void TheGiftsReceivedAreTakenAsTickets()
 	{
 		// The gifts waiting come with the world's social packet of a returning player, and open the popup on them.
-		Play(ObnenixSignIn.Concat(ToTheWorld).ToArray());
+		Play(ObnenixSignIn.Concat(SignedInToTheWorld).ToArray());
 		string list = Restart("tap TouchLabel", "frames 100", "tap CloseBtn", "tap FriendsBtn", "frames 60");
 		Assert.Contains("label name: Jun", list);
 		Assert.Contains("label name: Sora", list);
@@ -106,7 +96,7 @@ public class FriendsAndSignInTests : GameTest
 	[Fact]
 	public void AnInviteGoesToAFriendWhoTakesMessagesOnly()
 	{
-		Play(ObnenixSignIn.Concat(ToTheWorld).ToArray());
+		Play(ObnenixSignIn.Concat(SignedInToTheWorld).ToArray());
 		string list = Play("tap FriendsBtn", "frames 60", "tap InviteBtn", "frames 60");
 		Assert.Contains("friend_filter=invitable -> 200", list);
 		Assert.Contains("button cell_u-9100005: Tomo", list);
@@ -121,7 +111,7 @@ public class FriendsAndSignInTests : GameTest
 	[Fact]
 	public void TheLogoutEndsTheSessionAndGoesBackToTheTitle()
 	{
-		Play(ObnenixSignIn.Concat(ToTheWorld).ToArray());
+		Play(ObnenixSignIn.Concat(SignedInToTheWorld).ToArray());
 		string loggedOut = Play("tap OptionBtn", "tap ObnenixLogoutBtn", "tap YesBtn", "frames 100");
 		Assert.Contains("scene ObnenixTitle", loggedOut);
 		Assert.False(ObnenixSDKManager.Instance.Login);
@@ -131,7 +121,7 @@ public class FriendsAndSignInTests : GameTest
 	[Fact]
 	public void TheUnlinkEndsTheSessionAndGoesBackToTheTitle()
 	{
-		Play(ObnenixSignIn.Concat(ToTheWorld).ToArray());
+		Play(ObnenixSignIn.Concat(SignedInToTheWorld).ToArray());
 		string left = Play("tap OptionBtn", "tap ObnenixLeaveBtn", "tap YesBtn", "frames 100");
 		Assert.Contains("account/unlink -> 200", left);
 		Assert.Contains("scene ObnenixTitle", left);
@@ -142,7 +132,7 @@ public class FriendsAndSignInTests : GameTest
 	public void TheGoogleButtonSignsOutAndInAgain()
 	{
 		// A signed-in player's start signs in to Google Play too.
-		Play(ObnenixSignIn.Concat(ToTheWorld).ToArray());
+		Play(ObnenixSignIn.Concat(SignedInToTheWorld).ToArray());
 		Assert.True(GooglePlayManager.Instance.IsLogin());
 		Play("tap OptionBtn", "tap GoogleBtn");
 		Assert.False(GooglePlayManager.Instance.IsLogin());

@@ -18,6 +18,21 @@ public abstract class GameTest : IDisposable
 		.Where(f => !f.IsLiteral && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType))
 		.Select(f => (f, f.GetValue(null))).ToList();
 
+	// What the player's host printed, and the host, which a test makes (again, for a restart) as it needs.
+	protected readonly StringWriter m_Out = new StringWriter();
+	protected Host m_Host;
+
+	// A new player's start, from the title's terms to the world.
+	protected static readonly string[] ToTheWorld = { "tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn" };
+	// A plate of steak served to the first seat, and its money taken.
+	protected static readonly string[] ServeOne = { "tap UI_B_3001", "drag UI_S_3001 B_3001", "drag B_3001 Customer_0", "tap Cash_0" };
+
+	// A new player's first stage starts with its tutorial: the taps it asks for, the dish dropped on drop.
+	protected static string[] Tutorial(string drop)
+	{
+		return new[] { "tap Ment", "tap Ment", "tap UI_B_3001", "tap Ment", "drag UI_S_3001 B_3001", "tap Ment", "drag B_3001 " + drop, "tap Ment" };
+	}
+
 	protected GameTest()
 	{
 		foreach (var (field, value) in s_Statics)
@@ -29,6 +44,14 @@ public abstract class GameTest : IDisposable
 	protected static void Frames(int n)
 	{
 		for (int i = 0; i < n; i++) Engine.Frame();
+	}
+
+	// Runs the commands, then "screen"; gives all that the player printed meanwhile.
+	protected string Play(params string[] commands)
+	{
+		m_Out.GetStringBuilder().Clear();
+		foreach (string c in commands.Append("screen")) m_Host.Command(c);
+		return m_Out.ToString();
 	}
 
 	public void Dispose()

@@ -6,22 +6,12 @@ using Xunit;
 
 public class OrderTests : GameTest
 {
-	readonly StringWriter m_Out = new StringWriter();
-	readonly Host m_Host;
 
 	public OrderTests()
 	{
 		m_Host = new Host(m_Out);
 		m_Host.Start();
-		Play("tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn");
-	}
-
-	// Runs the commands, then "screen"; gives all that the player printed meanwhile.
-	string Play(params string[] commands)
-	{
-		m_Out.GetStringBuilder().Clear();
-		foreach (string c in commands.Append("screen")) m_Host.Command(c);
-		return m_Out.ToString();
+		Play(ToTheWorld);
 	}
 
 	static GoodsItems Waits()

@@ -10,8 +10,6 @@ using Xunit;
 
 public class RankingSeasonTests : GameTest
 {
-	readonly StringWriter m_Out = new StringWriter();
-	readonly Host m_Host;
 
 	// A steak plate, with the side that the goods which Customer_0 waits for holds.
 	static readonly Dictionary<GoodsItems, string> Sides = new Dictionary<GoodsItems, string>
@@ -22,13 +20,6 @@ public class RankingSeasonTests : GameTest
 	public RankingSeasonTests()
 	{
 		m_Host = new Host(m_Out);
-	}
-
-	string Play(params string[] commands)
-	{
-		m_Out.GetStringBuilder().Clear();
-		foreach (string c in commands.Append("screen")) m_Host.Command(c);
-		return m_Out.ToString();
 	}
 
 	// The new player's start to the world, from a server state where the player is registered in the running season
@@ -43,7 +34,7 @@ public class RankingSeasonTests : GameTest
 		Directory.CreateDirectory(Hosts.Game.StateFolder);
 		File.WriteAllText(Hosts.Game.StateFile, state.ToJsonString());
 		m_Host.Start();
-		Play("tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn");
+		Play(ToTheWorld);
 	}
 
 	// Ten guests served the dish each waits for, then the stage's time runs out; gives what the player printed meanwhile.

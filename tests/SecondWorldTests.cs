@@ -7,8 +7,6 @@ using Xunit;
 
 public class SecondWorldTests : GameTest
 {
-	readonly StringWriter m_Out = new StringWriter();
-	readonly Host m_Host;
 
 	public SecondWorldTests()
 	{
@@ -16,15 +14,7 @@ public class SecondWorldTests : GameTest
 		m_Host = new Host(m_Out);
 		Environment.SetEnvironmentVariable("SERVERUSER", null);
 		m_Host.Start();
-		Play("tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn", "frames 100", "tap Limousine(Clone)", "frames 300");
-	}
-
-	// Runs the commands, then "screen"; gives all that the player printed meanwhile.
-	string Play(params string[] commands)
-	{
-		m_Out.GetStringBuilder().Clear();
-		foreach (string c in commands.Append("screen")) m_Host.Command(c);
-		return m_Out.ToString();
+		Play(ToTheWorld.Concat(new[] { "frames 100", "tap Limousine(Clone)", "frames 300" }).ToArray());
 	}
 
 	// Buys the area at its coin price from the world map; its stage menu opens.

@@ -6,18 +6,8 @@ using Xunit;
 
 public class StartTests : GameTest
 {
-	readonly StringWriter m_Out = new StringWriter();
-	readonly Host m_Host;
 
 	public StartTests() { m_Host = new Host(m_Out); }
-
-	// Runs the commands, then "screen"; gives all that the player printed meanwhile.
-	string Play(params string[] commands)
-	{
-		m_Out.GetStringBuilder().Clear();
-		foreach (string c in commands.Append("screen")) m_Host.Command(c);
-		return m_Out.ToString();
-	}
 
 	static readonly string[] GuestSignIn = { "tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn" };
 

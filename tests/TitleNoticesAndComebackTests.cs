@@ -8,18 +8,8 @@ using Xunit;
 
 public class TitleNoticesAndComebackTests : GameTest
 {
-	readonly StringWriter m_Out = new StringWriter();
-	Host m_Host;
 
 	public TitleNoticesAndComebackTests() { m_Host = new Host(m_Out); }
-
-	// Runs the commands, then "screen"; gives all that the player printed meanwhile.
-	string Play(params string[] commands)
-	{
-		m_Out.GetStringBuilder().Clear();
-		foreach (string c in commands.Append("screen")) m_Host.Command(c);
-		return m_Out.ToString();
-	}
 
 	// A new start of the player with the same data folder.
 	string Restart(params string[] commands)
@@ -30,8 +20,6 @@ public class TitleNoticesAndComebackTests : GameTest
 		string started = m_Out.ToString();
 		return started + Play(commands);
 	}
-
-	static readonly string[] ToTheWorld = { "tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn" };
 
 	static JsonObject Notice(string id, string viewType, bool today)
 	{

@@ -6,30 +6,12 @@ using Xunit;
 
 public class WorldAndStageTests : GameTest
 {
-	readonly StringWriter m_Out = new StringWriter();
-	readonly Host m_Host;
 
 	public WorldAndStageTests()
 	{
 		m_Host = new Host(m_Out);
 		m_Host.Start();
-		Play("tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn");
-	}
-
-	// Runs the commands, then "screen"; gives all that the player printed meanwhile.
-	string Play(params string[] commands)
-	{
-		m_Out.GetStringBuilder().Clear();
-		foreach (string c in commands.Append("screen")) m_Host.Command(c);
-		return m_Out.ToString();
-	}
-
-	static readonly string[] ServeOne = { "tap UI_B_3001", "drag UI_S_3001 B_3001", "drag B_3001 Customer_0", "tap Cash_0" };
-
-	// A new player's first stage starts with its tutorial: the taps it asks for, the dish dropped on drop.
-	static string[] Tutorial(string drop)
-	{
-		return new[] { "tap Ment", "tap Ment", "tap UI_B_3001", "tap Ment", "drag UI_S_3001 B_3001", "tap Ment", "drag B_3001 " + drop, "tap Ment" };
+		Play(ToTheWorld);
 	}
 
 	[Fact]
