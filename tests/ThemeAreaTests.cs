@@ -7,9 +7,6 @@ using Xunit;
 
 public class ThemeAreaTests : GameTest
 {
-	readonly StringWriter m_Out = new StringWriter();
-	Host m_Host;
-
 	// A new player's start, with a server user whose areas before `area` have three stars each and `area` bought.
 	void StartWith(int area)
 	{
@@ -24,14 +21,7 @@ public class ThemeAreaTests : GameTest
 		Directory.CreateDirectory(Servers.Hosts.Game.StateFolder);
 		File.WriteAllText(Servers.Hosts.Game.StateFile, user.ToJsonString());
 		m_Host.Start();
-		Play("tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel", "tap SkipBtn", "frames 100", "tap CloseBtn");
-	}
-
-	string Play(params string[] commands)
-	{
-		m_Out.GetStringBuilder().Clear();
-		foreach (string c in commands.Append("screen")) m_Host.Command(c);
-		return m_Out.ToString();
+		Play(ToTheWorld.Concat(new[] { "frames 100", "tap CloseBtn" }).ToArray());
 	}
 
 	[Fact]
