@@ -1,7 +1,10 @@
 // The daily TV ads watched to the end, and real-money purchases that the store stand-in pays only at a test's own call: paid at once, paid later (pending), unpaid.
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using Servers;
+using UnityEngine;
 using Xunit;
 
 public class AdsAndPurchaseTests : GameTest
@@ -54,6 +57,17 @@ public class AdsAndPurchaseTests : GameTest
 		string again = Play(BackToTheWorld);
 		Assert.Equal(checks + 1, InventoryChecks);
 		Assert.DoesNotContain("shopv2/buy/android", again);
+		Assert.Equal(30, ModelManager.Instance.GetUserData().Gem);
+
+		// The same order sent again is refused, and gives nothing.
+		var order = Hosts.Game.State["orders"].AsObject().Single(o => (string)o.Value["status"] == "paid");
+		var request = new GameObject("Request").AddComponent<Request>();
+		request.JsonInsertString(ModelManager.Instance.GetSessionKey(), "session_key");
+		request.JsonInsertString("", "signature");
+		request.JsonInsertString(new JsonObject { ["orderId"] = "GPA.again", ["productId"] = (string)order.Value["product_id"], ["developerPayload"] = order.Key }.ToJsonString(), "purchase");
+		request.m_nCmd = Cmds.SHOP_ANDROID;
+		VirtualServer.Instance.PushPacket(request);
+		Assert.Contains("shopv2/buy/android -> 200 result " + (int)Errors.ALREADY_BUY, Play("frames 60"));
 		Assert.Equal(30, ModelManager.Instance.GetUserData().Gem);
 	}
 
