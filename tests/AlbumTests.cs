@@ -70,7 +70,7 @@ public class AlbumTests : GameTest
 		Assert.Contains("user/scenario/reward -> 200 result " + (int)Errors.ALREADY_BUY, again);
 		Assert.True(ScenarioEventCutPlayer.GetClass() == null);
 		string mail = Play("tap CloseBtn", "frames 60", "tap MailBtn", "frames 60");
-		Assert.Single(mail.Split('\n').Where(l => l == "label HeadlineLabel: A Hungry Builder"));
+		Assert.Single(mail.Split('\n'), l => l == "label HeadlineLabel: A Hungry Builder");
 	}
 
 	[Fact]

@@ -1,4 +1,4 @@
-// The second world's restaurants, reached by the limousine from a user who holds the first world's last area and those before the bakery (tests/SecondWorldUser.json): each area bought and a stage played on its own machines; the bakery's level-up through the server.
+// The second world's restaurants, reached by the limousine from a user who holds the first world's last area and those before the bakery (stubs/Servers/user_second_world.json): each area bought and a stage played on its own machines; the bakery's level-up through the server.
 using System;
 using System.IO;
 using System.Linq;
@@ -10,7 +10,7 @@ public class SecondWorldTests : GameTest
 
 	public SecondWorldTests()
 	{
-		Environment.SetEnvironmentVariable("SERVERUSER", Path.Combine(Resources.FindUp("tests"), "SecondWorldUser.json"));
+		Environment.SetEnvironmentVariable("SERVERUSER", Path.Combine(Resources.FindUp(Path.Combine("stubs", "Servers")), "user_second_world.json"));
 		m_Host = new Host(m_Out);
 		Environment.SetEnvironmentVariable("SERVERUSER", null);
 		m_Host.Start();
