@@ -6,8 +6,8 @@ using SimpleJSON;
 /// <summary>
 /// The saved options and login state of this install (setting.dat), the notices already seen
 /// (gamenotice.dat), the current world and the build version. It is loaded when first used; a
-/// missing setting file means a new player (IsNew). GoTitleScene destroys it, so the next use
-/// reads the file again.
+/// player is new (IsNew) until a login has gone ahead (ReleaseCheck(true)) in an earlier start.
+/// GoTitleScene destroys it, so the next use reads the file again.
 /// </summary>
 public class GameSetting : MonoBehaviour
 {
@@ -57,7 +57,7 @@ public class GameSetting : MonoBehaviour
 	private bool m_ShowFirstTutorial = false;
 	private bool m_ShowSecondTutorial = false;
 	private bool m_ShowSecondIntro = false;
-	private bool m_ReleaseCheck = false;
+	private bool m_LoggedIn = false;
 	private int m_Music = 1;
 	private int m_Sound = 1;
 	private WORLD m_CurWorld = WORLD.FIRST_WORLD;
@@ -151,7 +151,8 @@ public class GameSetting : MonoBehaviour
 		m_ShowFirstTutorial = json["show_first_tutorial"].AsBool;
 		m_ShowSecondTutorial = json["show_second_tutorial"].AsBool;
 		m_ShowSecondIntro = json["show_second_intro"].AsBool;
-		m_ReleaseCheck = json["release_check"].AsBool;
+		m_LoggedIn = json["logged_in"].AsBool;
+		m_IsNew = !m_LoggedIn;
 		m_Music = json["music"].AsInt;
 		m_Sound = json["sound"].AsInt;
 		if (Enum.IsDefined(typeof(WORLD), json["cur_world"].Value))
@@ -177,7 +178,7 @@ public class GameSetting : MonoBehaviour
 		json["show_first_tutorial"] = m_ShowFirstTutorial.ToString();
 		json["show_second_tutorial"] = m_ShowSecondTutorial.ToString();
 		json["show_second_intro"] = m_ShowSecondIntro.ToString();
-		json["release_check"] = m_ReleaseCheck.ToString();
+		json["logged_in"] = m_LoggedIn.ToString();
 		json["music"] = m_Music.ToString();
 		json["sound"] = m_Sound.ToString();
 		json["cur_world"] = m_CurWorld.ToString();
@@ -211,7 +212,7 @@ public class GameSetting : MonoBehaviour
 		m_ShowFirstTutorial = false;
 		m_ShowSecondTutorial = false;
 		m_ShowSecondIntro = false;
-		m_ReleaseCheck = false;
+		m_LoggedIn = false;
 		m_Music = 1;
 		m_Sound = 1;
 		m_CurWorld = WORLD.FIRST_WORLD;
@@ -336,9 +337,16 @@ public class GameSetting : MonoBehaviour
 		get { return m_TestServer; }
 	}
 
+	/// <summary>
+	/// true once a login has gone ahead: terms and privacy are agreed and the player is no longer
+	/// new at the next start. false when the player leaves the account: the title asks again.
+	/// </summary>
 	public void ReleaseCheck(bool check)
 	{
-		m_ReleaseCheck = check;
+		m_CheckTerms = check;
+		m_CheckPrivacy = check;
+		if (check)
+			m_LoggedIn = true;
 		SaveSetting();
 	}
 

@@ -115,7 +115,15 @@ public class FriendsAndSignInTests : GameTest
 		string loggedOut = Play("tap OptionBtn", "tap ObnenixLogoutBtn", "tap YesBtn", "frames 100");
 		Assert.Contains("scene ObnenixTitle", loggedOut);
 		Assert.False(ObnenixSDKManager.Instance.Login);
-		Assert.DoesNotContain("v1/api/talk/profile", Restart("frames 100"));
+		// The title offers the login again, at once and at a later start, and it opens the account's world without the intro.
+		Assert.Contains("button obnenixLogin", loggedOut);
+		string title = Restart("frames 100");
+		Assert.DoesNotContain("v1/api/talk/profile", title);
+		Assert.Contains("button obnenixLogin", title);
+		string world = Play("tap obnenixLogin", "frames 100", "tap TouchLabel");
+		Assert.True(ObnenixSDKManager.Instance.Login);
+		Assert.Contains("scene FirstWorld", world);
+		Assert.DoesNotContain("FirstIntro", world);
 	}
 
 	[Fact]

@@ -53,6 +53,11 @@ public class TitleNoticesAndComebackTests : GameTest
 		Assert.Contains("button guestLogin", again);
 		Assert.DoesNotContain("/login", again);
 		Assert.False(GameSetting.Instance.CheckTerms);
+		// Still a new player: the boxes are unticked, so a bare guestLogin is refused, and the start plays the first intro.
+		string bare = Play("tap guestLogin");
+		Assert.Contains("popup SystemPopup", bare);
+		Assert.DoesNotContain("/login", bare);
+		Assert.Contains("scene FirstIntro", Play("tap YesBtn", "tap TermsCheck", "tap PrivacyCheck", "tap guestLogin", "tap YesBtn", "tap TouchLabel"));
 	}
 
 	[Fact]
