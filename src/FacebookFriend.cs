@@ -14,7 +14,8 @@ public class FacebookFriend
 	public bool ME = false;
 	public int Gift = 0;
 	public bool INVITE = false;
-	public int SEND_TICKET = 0;
+	// 1 can be ticked for a gift (none sent today), 2 ticked, 3 sent today.
+	public int SEND_TICKET = 1;
 	public string _InviteTempID = string.Empty;
 
 	private Dictionary<AreaItems, Dictionary<int, int>> m_dicScore = new Dictionary<AreaItems, Dictionary<int, int>>();
