@@ -53,7 +53,10 @@ public class SecondWorldTests : GameTest
 		Assert.Contains("label ReceiptsScore: 75", result);
 		string level = Play("tap OKBtn", "frames 300", "tap OkBtn", "frames 300");
 		Assert.Contains("user/restaurant_levelup -> 200 result 0", level);
-		Assert.Contains("Bakery is now grade 1!", level);
+		Assert.Contains("Bakery is now grade 2!", level);
+		string closed = Play("tap CloseBtn", "tap CloseBtn", "tap YesBtn", "tap Stage_1");
+		Assert.DoesNotContain("Bakery is now grade", closed);
+		Assert.Contains("popup StartPopup", closed);
 	}
 
 	[Fact]
