@@ -69,8 +69,10 @@ public class Referee : MonoBehaviour
 			m_Ani.state.AddAnimation(0, "wait", true, 0.0f);
 		}
 
+		// The stage stops here: the time not played pays no bonus.
 		if (miss_cnt > m_AcceptMiss)
 		{
+			GameManager.Instance.ZeroTimeBonus();
 			GameManager.Instance.TimeOver();
 		}
 	}

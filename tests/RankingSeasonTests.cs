@@ -37,16 +37,15 @@ public class RankingSeasonTests : GameTest
 		Play(ToTheWorld);
 	}
 
-	// Ten guests served the dish each waits for, then the stage's time runs out; gives what the player printed meanwhile.
+	// The guests who wait served the dish each waits for next (their money is taken at the end) until the stage ends (the
+	// referee stops it once guests leave unserved); gives what the player printed meanwhile.
 	string PlayStage()
 	{
 		string printed = "";
-		for (int i = 0; i < 10; i++)
+		for (int i = 0; i < 300 && !GameManager.Instance.m_bGameOver; i++)
 		{
-			printed += Play("tap UI_B_3001", "drag UI_S_3001 B_3001");
-			for (int f = 0; f < Host.WaitFrames && GameObject.Find("Customer_0") == null; f++) m_Host.Frames(1);
-			Customer customer = GameObject.Find("Customer_0")?.GetComponent<Customer>();
-			printed += Play(customer == null ? "frames 1" : Sides[customer.NextGoods], "drag B_3001 Customer_0", "tap Cash_0");
+			Customer customer = UnityEngine.Object.FindObjectsOfType<Customer>().FirstOrDefault(c => c.IsWaiting);
+			printed += customer == null ? Play("frames 10") : Play("tap UI_B_3001", "drag UI_S_3001 B_3001", Sides[customer.NextGoods], "drag B_3001 " + customer.name);
 		}
 		return printed + Play("frames 2000");
 	}
