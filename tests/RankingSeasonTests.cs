@@ -73,6 +73,18 @@ public class RankingSeasonTests : GameTest
 	}
 
 	[Fact]
+	public void ARunAboveTheKingsBestWithoutAMedalOnTheFifthStageLeavesTheKing()
+	{
+		StartRegistered(new JsonObject { ["area"] = Stages(80, 80, 80, 80) });
+		Play("tap RankingBoard(Clone)", "frames 100", "tap RankingStageSlot_4", "tap btn_start", "frames 200");
+		Assert.Contains("ranking/stage/end -> 200 result 0", Play("frames 2000"));
+		string lobby = Play("tap btn_ok", "frames 100");
+		Assert.Contains("scene RankingLobby", lobby);
+		Assert.Contains("label Label_Stage_Num: Mina", lobby);
+		Assert.Equal("Mina", RankingEvent.Instance.GetRankingWinnerHistory(AreaItems.A_0003).m_strNickName);
+	}
+
+	[Fact]
 	public void AStageThatReachesAMedalMissionStepPaysItAndOpensTheMedalMission()
 	{
 		StartRegistered(new JsonObject());

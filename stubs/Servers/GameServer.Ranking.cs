@@ -217,10 +217,11 @@ namespace Servers
 				best[id] = Math.Max(Int(best[id]), run);
 				foreach (JsonObject reward in RankingSeason.Event()["area_clear_reward"]?[id]?.AsArray().OfType<JsonObject>() ?? Enumerable.Empty<JsonObject>())
 					Give(Str(reward["type"]), Int(reward["value"]), adds);
-				// A run above every other player's best crowns the player (newest first), unless already king.
+				// A run above every other player's best whose fifth stage won a medal crowns the player (newest first), unless
+				// already king.
 				JsonArray kings = Kings(entry, id);
 				bool king = kings.Count > 0 && Str(kings[0]?["nickname"]) == Str(entry["nickname"]) && Int(kings[0]?["photo"]) == Int(entry["photo"]);
-				if (!king && run > Others().Max(o => (int?)Int(o["best"]?[id])).GetValueOrDefault())
+				if (!king && medals > 0 && run > Others().Max(o => (int?)Int(o["best"]?[id])).GetValueOrDefault())
 					kings.Insert(0, new JsonObject { ["nickname"] = Str(entry["nickname"]), ["photo"] = Int(entry["photo"]) });
 			}
 
