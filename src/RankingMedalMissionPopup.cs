@@ -75,13 +75,13 @@ public class RankingMedalMissionPopup : MonoBehaviour
 		}
 		m_labelMedalCount.text = Extern.GetByTheThousands(medal);
 
-		// The steps reached by the last ranking stage; none when opened from the lobby button.
+		// The last (highest) step reached by the last ranking stage; none when opened from the lobby button.
 		m_labelNewStep = transform.Find("BasePanel/Label_NewStep").gameObject.GetComponent<UILabel>();
 		m_labelNewStep.trueTypeFont = Config.Instance.FONT;
 		int newStep = 0;
-		if (Extern.m_CurScene == SCENE.GAME && RankingEvent.Instance.m_listNowMedalMissionStepInfo != null)
+		if (Extern.m_CurScene == SCENE.GAME && RankingEvent.Instance.m_listNowMedalMissionStepInfo != null && RankingEvent.Instance.m_listNowMedalMissionStepInfo.Count > 0)
 		{
-			newStep = RankingEvent.Instance.m_listNowMedalMissionStepInfo.Count;
+			newStep = RankingEvent.Instance.m_listNowMedalMissionStepInfo[RankingEvent.Instance.m_listNowMedalMissionStepInfo.Count - 1];
 		}
 		m_labelNewStep.text = newStep > 0 ? string.Format(Extern.GetMsg("RANKING_MEDAL_MISSION_MENT3"), newStep) : string.Empty;
 
