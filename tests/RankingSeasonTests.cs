@@ -37,16 +37,15 @@ public class RankingSeasonTests : GameTest
 		Play(ToTheWorld);
 	}
 
-	// Ten guests served the dish each waits for, then the stage's time runs out; gives what the player printed meanwhile.
+	// The guests who wait served the dish each waits for next (their money is taken at the end) until the stage ends (the
+	// referee stops it once guests leave unserved); gives what the player printed meanwhile.
 	string PlayStage()
 	{
 		string printed = "";
-		for (int i = 0; i < 10; i++)
+		for (int i = 0; i < 300 && !GameManager.Instance.m_bGameOver; i++)
 		{
-			printed += Play("tap UI_B_3001", "drag UI_S_3001 B_3001");
-			for (int f = 0; f < Host.WaitFrames && GameObject.Find("Customer_0") == null; f++) m_Host.Frames(1);
-			Customer customer = GameObject.Find("Customer_0")?.GetComponent<Customer>();
-			printed += Play(customer == null ? "frames 1" : Sides[customer.NextGoods], "drag B_3001 Customer_0", "tap Cash_0");
+			Customer customer = UnityEngine.Object.FindObjectsOfType<Customer>().FirstOrDefault(c => c.IsWaiting);
+			printed += customer == null ? Play("frames 10") : Play("tap UI_B_3001", "drag UI_S_3001 B_3001", Sides[customer.NextGoods], "drag B_3001 " + customer.name);
 		}
 		return printed + Play("frames 2000");
 	}
@@ -71,6 +70,18 @@ public class RankingSeasonTests : GameTest
 		Assert.Contains("label Label_Stage_Num: Mina", king);
 		Assert.Contains("label Label_Stage_Num: Chef", king);
 		Assert.Equal("Chef", RankingEvent.Instance.GetRankingWinnerHistory(AreaItems.A_0003).m_strNickName);
+	}
+
+	[Fact]
+	public void ARunAboveTheKingsBestWithoutAMedalOnTheFifthStageLeavesTheKing()
+	{
+		StartRegistered(new JsonObject { ["area"] = Stages(80, 80, 80, 80) });
+		Play("tap RankingBoard(Clone)", "frames 100", "tap RankingStageSlot_4", "tap btn_start", "frames 200");
+		Assert.Contains("ranking/stage/end -> 200 result 0", Play("frames 2000"));
+		string lobby = Play("tap btn_ok", "frames 100");
+		Assert.Contains("scene RankingLobby", lobby);
+		Assert.Contains("label Label_Stage_Num: Mina", lobby);
+		Assert.Equal("Mina", RankingEvent.Instance.GetRankingWinnerHistory(AreaItems.A_0003).m_strNickName);
 	}
 
 	[Fact]
