@@ -154,8 +154,8 @@ public class BakeryTea : MonoBehaviour
                 break;
 
             case BAKERY_TEA_MOTION.PLAY:
-                // This handle is not kept in m_Sound, so StopSound does not stop this instance.
-                Sound.Play(SND.BAKERY_TEA_SND);
+                // This handle is kept in m_Sound, so StopSound stops this instance.
+                m_Sound = Sound.Play(SND.BAKERY_TEA_SND);
                 // The pour steam starts shortly after the play animation begins.
                 Invoke("PourTea", 0.05f);
                 m_Ani.state.SetAnimation(0, "3_play", false);
