@@ -118,6 +118,7 @@ public class Chair : MonoBehaviour
 			m_VitaminList[i].CollisionVitamin();
 		}
 		m_VitaminList.Clear();
+		Money = false;
 	}
 
 
