@@ -296,7 +296,7 @@ public class DailyAdsPopup : MonoBehaviour
     private void SendTvAdsPacket()
     {
         // Blocks closing until the server replies; RecvTvAdsPacket clears it on success or on
-        // WATCH_TV_LIMIT, and any other error leaves it set.
+        // any error.
         isWaitServerResponse = true;
 
         Request req = new GameObject("Request").AddComponent<Request>();
@@ -390,6 +390,10 @@ public class DailyAdsPopup : MonoBehaviour
                 break;
 
             case Errors.WATCH_TV_LIMIT:
+                isWaitServerResponse = false;
+                break;
+
+            default:
                 isWaitServerResponse = false;
                 break;
         }
