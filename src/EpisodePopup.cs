@@ -42,6 +42,7 @@ public class EpisodePopup : MonoBehaviour {
 	private UIGrid m_UIGridForMain;
     private UIPanel m_ScrollViewUIPanelForMain;
     private List<EpisodeMainSlot> m_listEpisodeMainList = new List<EpisodeMainSlot>();
+    private Coroutine m_coMainSlots = null;
     private int m_nNowSelectEpisodeSlotIndex = -1;
     public EpisodeStruct m_nowSelectEpisodeData;
 
@@ -50,6 +51,7 @@ public class EpisodePopup : MonoBehaviour {
     private UIGrid m_UIGridForSub;
     private UIPanel m_ScrollViewUIPanelForSub;
     private List<EpisodeSubSlot> m_listEpisodeSubList = new List<EpisodeSubSlot>();
+    private Coroutine m_coSubSlots = null;
 
 	// 에피소드 인별 스토리 설명 팝업
 	private EpisodeHintMsg m_hintMsg = null;
@@ -315,7 +317,10 @@ public class EpisodePopup : MonoBehaviour {
    
 	private void CompleteBookOpen()
 	{
-        StartCoroutine(CreateAllEpisodeMainSlots());
+        CancelInvoke("CompleteBookOpen");
+        if (m_coMainSlots != null)
+            StopCoroutine(m_coMainSlots);
+        m_coMainSlots = StartCoroutine(CreateAllEpisodeMainSlots());
     }
 
 	// Update is called once per frame
@@ -369,7 +374,8 @@ public class EpisodePopup : MonoBehaviour {
 
         for (int ii = 0; ii < m_listEpisodeMainList.Count; ++ii)
         {
-            GameObject.Destroy(m_listEpisodeMainList[ii].gameObject);
+            if (m_listEpisodeMainList[ii] != null)
+                GameObject.Destroy(m_listEpisodeMainList[ii].gameObject);
 
             m_UIGridForMain.Reposition();
             m_ScrollViewUIPanelForMain.Refresh();
@@ -427,7 +433,9 @@ public class EpisodePopup : MonoBehaviour {
         // created in episode order.
         m_nowSelectEpisodeData = m_listEpisodeMainList[nSlotIndex].m_episodeData;
 
-        StartCoroutine(CreateAllEpisodeSubSlots(m_nNowSelectEpisodeSlotIndex));
+        if (m_coSubSlots != null)
+            StopCoroutine(m_coSubSlots);
+        m_coSubSlots = StartCoroutine(CreateAllEpisodeSubSlots(m_nNowSelectEpisodeSlotIndex));
     }
 
     //==============================================================================================
@@ -439,7 +447,8 @@ public class EpisodePopup : MonoBehaviour {
 
         for(int ii = 0; ii < m_listEpisodeSubList.Count; ++ii)
         {
-            GameObject.Destroy(m_listEpisodeSubList[ii].gameObject);
+            if (m_listEpisodeSubList[ii] != null)
+                GameObject.Destroy(m_listEpisodeSubList[ii].gameObject);
 
             m_UIGridForSub.Reposition();
             m_ScrollViewUIPanelForSub.Refresh();
