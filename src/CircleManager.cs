@@ -129,14 +129,14 @@ public class CircleManager : MonoBehaviour
             return;
         if (Input.GetMouseButtonDown(0))
         {
-            // Used only to measure how far the pointer moved between press and release; the same
-            // conversion is applied at release, so the distance is comparable.
-            m_ClickPos = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            // Used only to measure how far the pointer moved between press and release, in screen
+            // positions at both ends.
+            m_ClickPos = Input.mousePosition;
         }
 
         if (Input.GetMouseButtonUp(0))
         {
-            Vector3 temp = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            Vector3 temp = Input.mousePosition;
             Vector2 pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             RaycastHit2D hitInfo = Physics2D.Raycast(pos, Vector2.zero);
             if (hitInfo.collider != null)

@@ -27,11 +27,11 @@ public class FacebookBench : MonoBehaviour
         // The press position is kept so the release can tell a tap from a drag.
         if (Input.GetMouseButtonDown(0))
         {
-            m_ClickPos = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            m_ClickPos = Input.mousePosition;
         }
         if (Input.GetMouseButtonUp(0))
         {
-            Vector3 mousePosition = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            Vector3 mousePosition = Input.mousePosition;
             Vector3 worldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             RaycastHit2D hit_2d = Physics2D.Raycast(worldPos, Vector2.zero);
             // A zero-direction 2D ray returns the collider under the point; only this object's own

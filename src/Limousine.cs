@@ -33,11 +33,11 @@ public class Limousine : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             // The press position is kept so the release can tell a tap from a drag.
-            m_ClickPos = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            m_ClickPos = Input.mousePosition;
         }
         if (Input.GetMouseButtonUp(0))
         {
-            Vector3 mousePosition = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            Vector3 mousePosition = Input.mousePosition;
             Vector3 worldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             RaycastHit2D hit_2d = Physics2D.Raycast(worldPos, Vector2.zero);
             if (hit_2d.collider != null && gameObject == hit_2d.collider.gameObject)

@@ -43,12 +43,12 @@ public class RankingBoard : MonoBehaviour
         // taken as a tap.
         if (Input.GetMouseButtonDown(0))
         {
-            m_ClickPos = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            m_ClickPos = Input.mousePosition;
         }
 
         if (Input.GetMouseButtonUp(0))
         {
-            Vector3 pos = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            Vector3 pos = Input.mousePosition;
             Vector3 screenPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
             // A zero-direction 2D raycast returns the collider under the pointer's world position.

@@ -36,14 +36,14 @@ public class Sign : MonoBehaviour
 
         if (Input.GetMouseButtonDown(0))
         {
-            // Press and release points pass through the same conversion, so only their distance is
-            // used as a tap test.
-            m_ClickPos = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            // Press and release points are both screen positions, so only their distance is used
+            // as a tap test.
+            m_ClickPos = Input.mousePosition;
         }
 
         if (Input.GetMouseButtonUp(0))
         {
-            Vector3 clickEndPos = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            Vector3 clickEndPos = Input.mousePosition;
 
             Vector3 vec = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             RaycastHit2D hit = Physics2D.Raycast(vec, Vector2.zero);

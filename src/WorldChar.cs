@@ -43,12 +43,12 @@ public class WorldChar : MonoBehaviour
 
         if (Input.GetMouseButtonDown(0))
         {
-            m_ClickPos = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            m_ClickPos = Input.mousePosition;
         }
 
         if (Input.GetMouseButtonUp(0))
         {
-            Vector3 clickEndPos = Camera.main.WorldToScreenPoint(Input.mousePosition);
+            Vector3 clickEndPos = Input.mousePosition;
 
             Vector3 vec = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             RaycastHit2D hit = Physics2D.Raycast(vec, Vector2.zero);
