@@ -587,8 +587,9 @@ public class FriendsGiftSendPopup : MonoBehaviour {
 			
 			if(giftFriendsList[iDataIndex].SEND_TICKET == 3)
 			{
-				CELL_INFO curCell = dicCellList[giftFriendsList[iDataIndex].ObnenixID];
-				if(curCell.sprCheck.gameObject.activeSelf)
+				CELL_INFO curCell = null;
+				dicCellList.TryGetValue(giftFriendsList[iDataIndex].ObnenixID, out curCell);
+				if(curCell != null && curCell.sprCheck.gameObject.activeSelf)
 				{
 					UIButton objBtn = curCell.sprBack.gameObject.GetComponentInChildren<UIButton>();
 					objBtn.GetComponent<UIButtonScale>().enabled = false;
