@@ -371,7 +371,7 @@ public class FriendsInviteSendPopup : MonoBehaviour
 	//---------------------------------------------------------
 	private void ClickNextPage()
 	{
-		if(isWaitServerResponse) return;
+		if(isWaitServerResponse || !isOpenCompleted) return;
 		isWaitServerResponse = true;
 		
 		// Resets the scroll position before the new page replaces the cells.
@@ -381,7 +381,7 @@ public class FriendsInviteSendPopup : MonoBehaviour
 	
 	private void ClickPreviousPage()
 	{
-		if(isWaitServerResponse) return;
+		if(isWaitServerResponse || !isOpenCompleted) return;
 		isWaitServerResponse = true;
 		
 		_UIScrollBar.value = 0.0f;
