@@ -1391,7 +1391,7 @@ public class GameManager : MonoBehaviour
 			break;
 		default:
 			string strLog = string.Format("Error: {0},{1},{2}", ModelManager.Instance.GetUserData().UserID, GameSetting.VERSION, error);
-			GameExtern.OkBox(strLog);
+			GameExtern.OkBox(strLog, GoTitleScene);
 			break;
 		}
 	}
@@ -1483,7 +1483,7 @@ public class GameManager : MonoBehaviour
 			break;
 		default:
 			string strLog = string.Format("Error: {0},{1},{2}", ModelManager.Instance.GetUserData().UserID, GameSetting.VERSION, error);
-			GameExtern.OkBox(strLog);
+			GameExtern.OkBox(strLog, GoTitleScene);
 			break;
 		}
 	}
@@ -1543,6 +1543,9 @@ public class GameManager : MonoBehaviour
 					"WorldChef", "Medal", star);
 			}
 			break;
+		case Errors.UNSTABLE_NETWORK:
+			GameExtern.ConfirmBox(Extern.GetMsg("RETRY_RESULT_PACKET"), ReSendStageClearPacket, GoToRankingScene);
+			break;
 		case Errors.RANKING_CLOSE:
 			GameExtern.OkBox(Extern.GetMsg("RANKING_CLOSE"), GoTitleScene);
 			break;
@@ -1563,6 +1566,10 @@ public class GameManager : MonoBehaviour
 			break;
 		case Errors.MISMATCH_TRY_STAGE:
 			GameExtern.OkBox(Extern.GetMsg("MISMATCH_TRY_STAGE"), GoTitleScene);
+			break;
+		default:
+			string strLog = string.Format("Error: {0},{1},{2}", ModelManager.Instance.GetUserData().UserID, GameSetting.VERSION, error);
+			GameExtern.OkBox(strLog, GoTitleScene);
 			break;
 		}
 	}
