@@ -92,10 +92,19 @@ public class LoadMyAssetBundle : MonoBehaviour
 			Network.Instance.AssetLoading();
 			m_bCachedAsset = true;
 		}
-		// Only one callback is held, so a second Load before the first finishes replaces the first
-		// callback.
+		// Each download keeps its own callback, flag and overlay, restored before LoadDone runs.
 		m_Func = func;
-		StartCoroutine(m_AssetBundle.DownloadAssetBundle(bundle_name, LoadDone));
+		bool cached = m_bCachedAsset;
+		Loading loading = m_Loading;
+		StartCoroutine(m_AssetBundle.DownloadAssetBundle(bundle_name, () =>
+		{
+			Loading current = m_Loading;
+			m_bCachedAsset = cached;
+			m_Func = func;
+			m_Loading = loading;
+			LoadDone();
+			if (current != loading) m_Loading = current;
+		}));
 
 	}
 
