@@ -46,9 +46,15 @@ public class MailDetailPopup : MonoBehaviour {
 		
 		PopupUIManager.Instance.AddPopup (this.gameObject);
 		
-		// Find returns null when no mail has this id; CreatePopup still reads _OperaterMail's
-		// fields.
+		// Find returns null when no mail has this id; the popup is then removed and nothing is
+		// built.
 		_OperaterMail = OperaterMailManager.Instance.m_OperaterMail.Find(item => item.post_id.Equals(ID));
+		
+		if(_OperaterMail == null){
+			PopupUIManager.Instance.RemoveObject (this.gameObject);
+			Destroy (this.gameObject);
+			return;
+		}
 		
 		if(_OperaterMail != null){
 			OperaterMailManager.Instance.ReadMail(ID, _OperaterMail.expire_date);
