@@ -104,7 +104,7 @@ public class MailPopup : MonoBehaviour
     /// </summary>
     public void Init(int TapKind)
     {
-        isOpenCompleted = true;
+        isOpenCompleted = false;
         isWaitServerResponse = false;
         iCurTapKind = TapKind;
 
