@@ -106,6 +106,7 @@ public class MasterStageObj : MonoBehaviour
 					ani.skeleton.SetSkin("master");
 					target.transform.parent = this.gameObject.transform;
 					target.transform.localPosition = new Vector3(0f, 80f, 0);	
+					target.transform.localScale = Vector3.one;
 				}
 			}
 		}

@@ -105,6 +105,7 @@ public class NormalStageObj : MonoBehaviour
 					ani.skeleton.SetSkin("normal");
 					target.transform.parent = this.gameObject.transform;
 					target.transform.localPosition = new Vector3(0f, 80f, 0);
+					target.transform.localScale = Vector3.one;
 				}
 				break;
 		}
