@@ -74,6 +74,12 @@ public class MessageDetailPopup : MonoBehaviour
         {
 			ModelManager.Instance.GetMailManager().ReadLocalMail(_MailData.ID);
         }
+		else
+		{
+			PopupUIManager.Instance.RemoveObject(gameObject);
+			Destroy(gameObject);
+			return;
+		}
 
 		// The mail's Icon is used as the sender ID, which picks the character shown and how it is
 		// removed on close.
