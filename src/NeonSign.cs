@@ -151,7 +151,7 @@ public class NeonSign : MonoBehaviour
                 break;
             case NEONSIGN_MOTION.TOUCH:
                 {
-
+                    SetNeonSignMotion(m_ID == 0 ? NEONSIGN_MOTION.WAIT_VITAMIN : NEONSIGN_MOTION.WAIT);
                 }
                 break;
         }
