@@ -13,7 +13,7 @@ public enum COMPILE{
 
 /// <summary>
 /// Singleton that drains a single main queue of requests, one at a time, from Update; the friend
-/// queue is only served while the main queue is empty.
+/// queue is served while the main queue is empty, and a friend request in flight is finished first.
 /// </summary>
 public class Network : MonoBehaviour{
     private static Network _instance = null;
@@ -303,7 +303,7 @@ public class Network : MonoBehaviour{
 	/// </summary>
 	void CheckSendList()
 	{
-		if(m_SendList.Count <= 0)
+		if(m_SendList.Count <= 0 || (m_Req != null && m_FriendSendList.Contains(m_Req)))
 		{
 			CheckFriendSendList();
 			return;
@@ -365,7 +365,8 @@ public class Network : MonoBehaviour{
 			return;
         }
 
-        // Shares m_Req with the main queue; this is only reached when the main queue is empty.
+        // Shares m_Req with the main queue; reached when the main queue is empty or m_Req is this
+        // queue's head.
         m_Req = m_FriendSendList[0];		
 
         switch ((NETWORK_STATE)m_Req.GetState())
@@ -421,6 +422,7 @@ public class Network : MonoBehaviour{
 
 				if(string.IsNullOrEmpty(www.error))
 				{
+					m_ErrorCnt = 0;
 					if(www.text != null)
 					{
 						if(www.text.Length <= 0)
@@ -431,14 +433,15 @@ public class Network : MonoBehaviour{
 						else
 						{
 							// Exceptions from decoding or from the response callback are
-							// swallowed. The request then stays in SEND, because RecvData sets
-							// RECV only after RecvFun returns.
+							// caught, and the request is then marked RECV here, because RecvData
+							// sets RECV only after RecvFun returns.
 							try
 							{
 								m_Req.RecvData(www.text);
 							}
 							catch
 							{
+								m_Req.SetState((int)NETWORK_STATE.RECV);
 							}
 						}
 					}
