@@ -137,7 +137,7 @@ public class ObnenixTermsManager : MonoBehaviour
 		// unchecked for everyone.
 		if(GameSetting.Instance.IsNew == false)
 		{
-			for(int i=0; i<sprCheck.Length; ++i)
+			for(int i=0; i<2; ++i)
 			{
 				sprCheck[i].gameObject.SetActive(false);
 				check[i] = true;
