@@ -63,7 +63,7 @@ public class QuestPopup : MonoBehaviour
     private SkeletonAnimation saComplete = null;
     /// <summary>
     /// Two slots, filled by index from the reward prefab names. A quest with all three reward types
-    /// would index past them when the labels are filled.
+    /// shows only the first two when the labels are filled.
     /// </summary>
     private UISprite[] sprRewardIcon = new UISprite[2] { null, null };
     private UILabel[] labelRewardCount = new UILabel[2] { null, null };
@@ -320,7 +320,7 @@ public class QuestPopup : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < questRewardList.Count; ++i)
+        for (int i = 0; i < questRewardList.Count && i < labelRewardCount.Length; ++i)
             switch (questRewardList[i].m_Type)
             {
             case MoneyTypes.Gem:
@@ -417,10 +417,9 @@ public class QuestPopup : MonoBehaviour
     {
         // On error both flags are left so that bSendPacket resets but bNotExit stays true, keeping
         // the popup from closing.
-        bSendPacket = false;
-
         if (error != Errors.OK)
         {
+            bSendPacket = false;
             return;
         }
 
