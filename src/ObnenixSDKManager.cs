@@ -341,6 +341,8 @@ public class ObnenixSDKManager : MonoBehaviour
 		}
 		
 		GameExtern.Instance.m_ObnenixFriend = new ObnenixFriendMap();
+		if (GetObnenixMyInfo() == null)
+			return;
 
 		LocalData localData = LocalData.Instance;
 
@@ -353,8 +355,6 @@ public class ObnenixSDKManager : MonoBehaviour
 			
 			JSONNode stage = localData.Load(areaItem, HashItems.STAGES);
 			if (stage.Count > 0){
-				// This is null if the player's own entry is missing, and the call on it would then
-				// throw.
 				ObnenixFriend kf = GetObnenixMyInfo();
 				// The map number is the first value of the last saved stage entry.
 				kf.SetMap(areaItem, stage[stage.Count-1][0].AsInt);

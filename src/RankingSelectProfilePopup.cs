@@ -177,7 +177,7 @@ public class RankingSelectProfilePopup : MonoBehaviour {
 		// game's own user ID is used.
 		if( ObnenixSDKManager.Instance.Login == true ) {
 			ObnenixFriend friend     = ObnenixSDKManager.Instance.GetObnenixMyInfo();
-			userID = friend.UserName;
+			userID = ( friend != null && friend.UserName != null ) ? friend.UserName : string.Empty;
 		}
 		
 		// 카카오 연결 안된 경우 그냥 보낸다.
