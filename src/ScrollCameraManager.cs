@@ -324,11 +324,13 @@ public class ScrollCameraManager : MonoBehaviour
         if (pos.x <= GetLeft() - DUMMY_X / 2)
         {
             pos.x = GetLeft() - DUMMY_X / 2;
+            gameObject.transform.position = pos;
             DoneScroll();
         }
         if (pos.x >= GetRight() + DUMMY_X / 2)
         {
             pos.x = GetRight() + DUMMY_X / 2;
+            gameObject.transform.position = pos;
             DoneScroll();
         }
 
