@@ -219,9 +219,16 @@ public class JsonParse : MonoBehaviour
         }
 
         string json = Extern.LoadFile(filePath);
-        // Convert.FromBase64String throws FormatException when the file content is not valid
-        // base64.
-        byte[] bytes = Convert.FromBase64String(json);
+        // Content that is not valid base64 also returns an empty object.
+        byte[] bytes;
+        try
+        {
+            bytes = Convert.FromBase64String(json);
+        }
+        catch (FormatException)
+        {
+            return new BSONObject();
+        }
         BSONObject ret = SimpleBSON.Load(bytes);
 
         return ret;

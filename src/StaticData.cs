@@ -67,7 +67,16 @@ public class StaticData : MonoBehaviour {
 				//다르면 리스트에 넣는다.
 				data = Extern.LoadFile(filepath);
 
-				byte[] data2 = System.Convert.FromBase64String (data);
+				byte[] data2;
+				try
+				{
+					data2 = System.Convert.FromBase64String (data);
+				}
+				catch(FormatException)
+				{//읽을 수 없으면 다시 받는다.
+					m_DownloadList.Add(download_bson[name] as BSONObject);
+					continue;
+				}
 				System.Security.Cryptography.SHA1 sha1 = new System.Security.Cryptography.SHA1CryptoServiceProvider ();
 				byte[] hash = sha1.ComputeHash (data2);
 
