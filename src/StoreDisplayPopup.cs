@@ -237,6 +237,7 @@ public class StoreDisplayPopup : MonoBehaviour
 	
 	public void DisableEventButton(int Index)
 	{
+		btnGoods[Index] = objPrefab[(int)StoreTapKind.Event].GetComponentsInChildren<UIButton>(true).First(b => b.name == "Goods_" + Index);
 		btnGoods[Index].enabled = false;
 		
 		btnGoods[Index].gameObject.GetComponent<BoxCollider>().enabled = false;
