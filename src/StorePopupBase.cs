@@ -44,6 +44,8 @@ public class StorePopupBase : MonoBehaviour
 	private Spine.Unity.SkeletonAnimation skelaniBg;
 	private Spine.Unity.SkeletonAnimation skelaniNpc;
 
+	private float nextIdleTime;
+
 	void OnDestroy()
 	{
 		// StopCoroutine with a fresh enumerator does not match the running one; destroying the
@@ -62,6 +64,9 @@ public class StorePopupBase : MonoBehaviour
 	{
 		while(true)
 		{
+			while (Time.time < nextIdleTime)
+				yield return null;
+
 			string[] action = {"1_wait", "1_wait1", "1_wait2", "1_wait3", "1_wait4"};
 			// Random.Range with int bounds excludes the upper bound, so this picks index 1 to 4
 			// and never plays "1_wait" at index 0 from here.
@@ -211,6 +216,8 @@ public class StorePopupBase : MonoBehaviour
 
 	void SetNpcAnimation(string Action)
 	{
+		nextIdleTime = Time.time + 6f;
+
 		if (skelaniBg != null) 
 		{
 			// Resetting to the setup pose first keeps bones or slots keyed by the previous clip
