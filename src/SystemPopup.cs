@@ -36,6 +36,13 @@ public class SystemPopup : MonoBehaviour
 	//-----------------------------------------------
 	public void Init(string Message, PopupCallBackFunc CallBack = null)
 	{
+		// An earlier popup still open on this instance is replaced by the new one.
+		if (objPrefab != null)
+		{
+			PopupUIManager.Instance.RemoveObject(this.gameObject);
+			Destroy(objPrefab);
+		}
+
 		// A null callback is allowed; closing then only removes the popup.
 		_CallBackFunc = CallBack;
 		
