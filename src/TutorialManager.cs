@@ -264,6 +264,12 @@ public class TutorialManager : MonoBehaviour
 			Destroy(m_Balloon);
 		}
 
+		if (m_Hand)
+		{
+			Destroy(m_Hand);
+			m_Hand = null;
+		}
+
 		Destroy(this.gameObject);
 	}
 
