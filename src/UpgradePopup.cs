@@ -589,6 +589,8 @@ public class UpgradePopup : MonoBehaviour
 		_UIGrid[1].gameObject.SetActive(false);
 		
 		if(_UIGrid[0].GetChildList().Count < 1) {
+			btnKitchenTap.enabled = false;
+			btnInteriorTap.enabled = false;
 			curCellCount = 0;
 			maxCellCount = _UpgradeList[iCurTapKind].Count;
 			StartCoroutine("CreateScroll");
@@ -615,6 +617,8 @@ public class UpgradePopup : MonoBehaviour
 		_UIGrid[0].gameObject.SetActive(false);
 		
 		if(_UIGrid[1].GetChildList().Count < 1) {
+			btnKitchenTap.enabled = false;
+			btnInteriorTap.enabled = false;
 			curCellCount = 0;
 			maxCellCount = _UpgradeList[iCurTapKind].Count;
 			StartCoroutine("CreateScroll");
