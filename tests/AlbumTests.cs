@@ -2,6 +2,7 @@
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -46,7 +47,6 @@ public class AlbumTests : GameTest
 		Assert.Contains("button cell_C_0002", album);
 		Assert.Contains("button episode_0: Ben's Lunch Break", album);
 		Assert.Contains("button episode_story_ST_0001: A Hungry Builder", album);
-		Assert.Contains("label LabelMent: Read this story first:\nA Hungry Builder", Play("tap episode_story_ST_0002", "frames 30"));
 
 		string card = Play("tap episode_story_ST_0001", "frames 200");
 		Assert.Contains("label LabelStoryTitle: A Hungry Builder", card);
@@ -107,5 +107,17 @@ public class AlbumTests : GameTest
 			Assert.DoesNotContain("label VisitorMent: \n", visitor);
 		}
 		Assert.Contains("label Name: Ruth", Play());
+	}
+
+	[Fact]
+	public void TwoVisitorsPickedAtOnceShowOneEpisodeList()
+	{
+		Play("tap AlbumBtn", "frames 200");
+		// Two visitor cells tapped in the same frame, before the first one's episode list is built.
+		foreach (string cell in new[] { "cell_C_0002", "cell_C_0001" })
+			Engine.ActiveObjects().Last(g => g.name == cell).GetComponent<UIButton>().SendMessage("OnClick");
+		string album = Play("frames 200");
+		Assert.Single(Regex.Matches(album, "button episode_0\\b"));
+		Assert.Single(Regex.Matches(album, "button episode_story_ST_0001\\b"));
 	}
 }

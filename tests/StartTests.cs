@@ -129,6 +129,19 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void ADataFileThatIsNoLongerBase64IsFetchedAgain()
+	{
+		m_Host.Start();
+		Play(GuestSignIn);
+		File.WriteAllText(Extern.GetBsonDataFilePath("MySource_setting.txt"), "abc");
+		m_Host = new Host(m_Out);
+		m_Host.Start();
+		string again = Play("frames 300");
+		Assert.Contains("static/40100/MySource_setting.txt -> 200", again);
+		Assert.Contains("label TouchLabel", again);
+	}
+
+	[Fact]
 	public void ALostSessionIsTheGamesOwnInvalidSessionMessage()
 	{
 		m_Host.Start();

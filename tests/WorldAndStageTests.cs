@@ -181,6 +181,34 @@ public class WorldAndStageTests : GameTest
 	}
 
 	[Fact]
+	public void ATouchedNeonSignGoesBackToItsIdleMotion()
+	{
+		NeonSign sign = Object.FindObjectsOfType<NeonSign>().First(s => s.name.StartsWith("NeonSign_1"));
+		var ani = sign.GetComponentInChildren<Spine.Unity.SkeletonAnimation>();
+		Play("tap " + sign.name, "frames 60");
+		Assert.Equal("neon_1_wait", ani.state.GetCurrent(0).Animation.Name);
+	}
+
+	[Fact]
+	public void AFlingPastTheMapsEdgeSpringsBack()
+	{
+		// The camera near the right edge, as a drag leaves it; the arrow's fling carries it past.
+		ScrollCameraManager.Instance.SetDirectPos(2570, 2800);
+		Play("tap RightArrow", "frames 60");
+		Assert.Equal(2600f, ScrollCameraManager.Instance.transform.position.x);
+	}
+
+	[Fact]
+	public void ASecondMessageBoxReplacesTheFirstAndOneOkClosesIt()
+	{
+		GameExtern.OkBox("first");
+		GameExtern.OkBox("second");
+		string closed = Play("tap YesBtn");
+		Assert.DoesNotContain("label MsgLabel", closed);
+		Assert.DoesNotContain("button YesBtn", closed);
+	}
+
+	[Fact]
 	public void AMailsGiftIsClaimedOnce()
 	{
 		string box = Play("tap MailBtn");
