@@ -455,7 +455,7 @@ public class CircleManager : MonoBehaviour
     {
         GameObject prefab = Resources.Load("Prefabs/CircleStage/CircleSlot") as GameObject;
         // The front of the oval at (0, -RADIUS_Y). Scale is measured from this point.
-        m_ScalePoint[(int)GameMode.NORMAL] = new Vector3(0, -370f, 0);
+        m_ScalePoint[(int)GameMode.NORMAL] = new Vector3(0, -RADIUS_Y, 0);
 
         for (int i = 0; i < MAX_POINT; ++i)
         {
@@ -472,7 +472,7 @@ public class CircleManager : MonoBehaviour
     public void InitMasterStageCycle()
     {
         GameObject prefab = Resources.Load("Prefabs/CircleStage/CircleSlot") as GameObject;
-        m_ScalePoint[(int)GameMode.MASTER] = new Vector3(0, -370f, 0);
+        m_ScalePoint[(int)GameMode.MASTER] = new Vector3(0, -RADIUS_Y, 0);
 
         for (int i = 0; i < MAX_POINT; ++i)
         {

@@ -33,11 +33,11 @@ public class LevelUpPopup : MonoBehaviour {
     private const int MIN_GRADE = 1;
     private const int MAX_GRADE = 5;
 
-    private UISprite[] sprStar = new UISprite[5];
-    private UILabel[] labelStarMoney = new UILabel[5];
-    private UILabel[] labelStarGrade = new UILabel[5];
+    private UISprite[] sprStar = new UISprite[MAX_GRADE];
+    private UILabel[] labelStarMoney = new UILabel[MAX_GRADE];
+    private UILabel[] labelStarGrade = new UILabel[MAX_GRADE];
 
-    private UISprite[] sprStamp = new UISprite[5];
+    private UISprite[] sprStamp = new UISprite[MAX_GRADE];
 
     GameObject objPrefab = null;
     UILabel labelExplain = null;

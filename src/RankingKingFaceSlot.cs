@@ -53,7 +53,7 @@ public class RankingKingFaceSlot : MonoBehaviour
 		if (strName != null)
 		{
 			// A null name becomes empty instead of being escaped.
-			strName = Extern.EscapeUnicode(strName); // FIX JIRA 1622 - because of Nunito Font specifics
+			strName = Extern.EscapeUnicode(strName); // because of Nunito Font specifics
 		}
 		
 		else
@@ -95,7 +95,7 @@ public class RankingKingFaceSlot : MonoBehaviour
 
 	void FixedUpdate()
 	{
-		// FIX JIRA 1622 - because of Nunito Font specifics
+		// Because of Nunito Font specifics
 		if (m_labelName != null)
 		{
 			

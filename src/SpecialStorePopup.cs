@@ -444,7 +444,7 @@ public class SpecialStorePopup : MonoBehaviour
 		{
 			int cnt = 0;
 			
-			for(int i = 0 ; i < 3 ; i++)
+			for(int i = 0 ; i < MAX_SPECIAL_ITEM_COUNT ; i++)
 			{
 				if(listInGameItemShop[i].IsSale == SaleState.SoldOut)
 				{

@@ -267,10 +267,10 @@ public class WorldObjectManager : MonoBehaviour {
 
 		int maxChar = 0;
 		if(GameSetting.Instance.CurWorld == WORLD.FIRST_WORLD) {
-			maxChar = 12;
+			maxChar = MAX_FIRST_WORLD_CHAR;
 		} 
 		else if(GameSetting.Instance.CurWorld == WORLD.SECOND_WORLD) {
-			maxChar = 10;
+			maxChar = MAX_SECOND_WORLD_CHAR;
 		}
 
         int remainChar = maxChar - m_QuestCharDic.Count;

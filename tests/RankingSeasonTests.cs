@@ -119,7 +119,7 @@ public class RankingSeasonTests : GameTest
 		request.JsonInsertString(RankingEvent.Instance.EventCode, "event_code");
 		request.m_nCmd = Cmds.RANKING_GET_REWARD;
 		VirtualServer.Instance.PushPacket(request);
-		Assert.Contains("ranking/reward -> 200 result 27", Play("frames 60"));
+		Assert.Contains("ranking/reward -> 200 result " + (int)Errors.RANKING_REWARD_COMPETED, Play("frames 60"));
 		Assert.Equal(40, ModelManager.Instance.GetUserData().Gem);
 	}
 }
