@@ -192,8 +192,7 @@ public class AffogatoCoffee : MonoBehaviour
 
         int priceLv = ModelManager.Instance.GetItemData().GetPriceLv(StuffItems.S_18021.ToString());
         string skinName = string.Format("{0}_{1}_{2}", info.ID, priceLv, "on");
-        string image = skinName;
-        stuffInfo.InitStuffWithImageName(info, new Vector3(-9.703125f, -47.952f, -1), skinName, image);
+        stuffInfo.InitStuffWithImageName(info, new Vector3(-9.703125f, -47.952f, -1), skinName, skinName);
 
         // Blocks further brews until the cup's callback reports "success".
         m_bEmpty = false;

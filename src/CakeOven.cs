@@ -277,9 +277,8 @@ public class CakeOven : MonoBehaviour
         Stuff stuffObj = resget.AddComponent<Stuff>();
         int priceLv = ModelManager.Instance.GetItemData().GetPriceLv(StuffItems.S_16022.ToString());
         string str = string.Format("{0}_{1}_{2}", info.ID, priceLv, "on");
-        string str2 = str;
 
-        stuffObj.InitStuffWithImageName(info, new Vector3(-60.99432f, -67.39989f, -1f), str, str2);
+        stuffObj.InitStuffWithImageName(info, new Vector3(-60.99432f, -67.39989f, -1f), str, str);
         // Only the finished cake is picked up automatically when the oven opens.
         if (info.ID == StuffItems.S_16002)
         {

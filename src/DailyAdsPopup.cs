@@ -189,7 +189,7 @@ public class DailyAdsPopup : MonoBehaviour
         //버튼 텍스트
         for (int i = 0; i < MAX_DAILY_ADS; i++)
         {
-            if (i < (int)iWatchingCompleted)
+            if (i < iWatchingCompleted)
             {
                 btnWatching[i].normalSprite = "ad_btn_2_ko";
                 btnWatching[i].enabled = false;
@@ -197,7 +197,7 @@ public class DailyAdsPopup : MonoBehaviour
                 // too to stop clicks reaching it.
                 btnWatching[i].GetComponent<Collider>().enabled = false;
             }
-            else if (i == (int)iWatchingCompleted)
+            else if (i == iWatchingCompleted)
             {
                 btnWatching[i].enabled = true;
                 btnWatching[i].GetComponent<Collider>().enabled = true;
@@ -212,7 +212,7 @@ public class DailyAdsPopup : MonoBehaviour
         //버튼 위의 아이콘
         for (int i = 0; i < MAX_DAILY_ADS; i++)
         {
-            if (i < (int)iWatchingCompleted)
+            if (i < iWatchingCompleted)
             {
                 // Example: slot 2 already watched shows "ad_3_1", while the current or a later
                 // slot shows "ad_3_0".
@@ -220,7 +220,7 @@ public class DailyAdsPopup : MonoBehaviour
                 sprIcon[i].color = new Color(1f, 1f, 1f, 1f);
                 sprIcon[i].gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
             }
-            else if (i == (int)iWatchingCompleted)
+            else if (i == iWatchingCompleted)
             {
                 sprIcon[i].spriteName = "ad_" + (i + 1) + "_0";
                 sprIcon[i].color = new Color(1f, 1f, 1f, 1f);

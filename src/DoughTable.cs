@@ -31,7 +31,7 @@ public class DoughTable : MonoBehaviour
         gameObject.transform.position = pos;
         gameObject.transform.localScale = scale;
         // Cached for SetEmpty; SetEmpty before InitTables would hit a null collider.
-        m_Collider = gameObject.GetComponent<BoxCollider2D>() as BoxCollider2D;
+        m_Collider = gameObject.GetComponent<BoxCollider2D>();
     }
 
     /// <summary>

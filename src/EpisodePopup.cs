@@ -105,14 +105,14 @@ public class EpisodePopup : MonoBehaviour {
 	{
 		// 캐릭터 정렬 작업 
 		// 빨간색 -> 흰색 순서로 정렬 한다
-		for(int i = 0; i < ( int )ModelManager.Instance.GetScenarioData().GetChars().Count; ++i)
+		for(int i = 0; i < ModelManager.Instance.GetScenarioData().GetChars().Count; ++i)
 		{
 			// Two passes keep the characters' data order inside each group: first those with a new
 			// story, then the rest.
 			if(ModelManager.Instance.GetScenarioData().CheckNewStoryForChar(ModelManager.Instance.GetScenarioData().GetChars()[i]))
 				m_listCharsForSort.Add( ModelManager.Instance.GetScenarioData().GetChars()[i] );
 		}
-		for(int i = 0; i < ( int )ModelManager.Instance.GetScenarioData().GetChars().Count; ++i)
+		for(int i = 0; i < ModelManager.Instance.GetScenarioData().GetChars().Count; ++i)
 		{
 			if(!ModelManager.Instance.GetScenarioData().CheckNewStoryForChar(ModelManager.Instance.GetScenarioData().GetChars()[i]))
 				m_listCharsForSort.Add( ModelManager.Instance.GetScenarioData().GetChars()[i] );
@@ -128,7 +128,7 @@ public class EpisodePopup : MonoBehaviour {
 		objVisitorCell = Resources.Load("Over100/StageUI/EpisodeVisitorSlot") as GameObject;
 		curCellCount = 0;
 		// Must be set after sorting, because CreateScroll stops at maxCellCount - 1.
-		maxCellCount = ( int )m_listCharsForSort.Count;
+		maxCellCount = m_listCharsForSort.Count;
 
         m_objPrefabEpisodeMainSlot = Resources.Load("Over100/StageUI/EpisodeMainSlot");
         m_objPrefabEpisodeSubSlot = Resources.Load("Over100/StageUI/EpisodeSubSlot");

@@ -47,14 +47,14 @@ public class FirstIntro : MonoBehaviour {
         GameObject go = GameObject.Find("UI Root");
 
         // ƒlپ[ƒ€ƒhDOINGƒIƒuƒWƒFƒNƒg‚ًژو“¾
-        m_labelMent = go.GetComponentInChildren<UILabel>() as UILabel;
+        m_labelMent = go.GetComponentInChildren<UILabel>();
         // The label shows the typed text; TypingString is added here so it exists before the first
         // cut sets text.
         m_labelMent.trueTypeFont = Config.Instance.FONT;
         m_TypingStr = m_labelMent.gameObject.AddComponent(typeof(TypingString)) as TypingString;
 
         // ƒqƒbƒgƒIƒuƒWƒFƒNƒg‚ًژو“¾
-        UIButton btn = go.GetComponentInChildren<UIButton>() as UIButton;
+        UIButton btn = go.GetComponentInChildren<UIButton>();
         // Skip jumps straight to the world scene without the retention event sent on normal
         // completion.
         btn.onClick.Add(new EventDelegate(ClickSkip));
@@ -106,7 +106,7 @@ public class FirstIntro : MonoBehaviour {
 
         GameObject main = Resources.Load("World/Toon_" + m_Step) as GameObject;
         m_ToonObj = GameObject.Instantiate(main) as GameObject;
-        m_ToonAni = m_ToonObj.GetComponent<Spine.Unity.SkeletonAnimation>() as Spine.Unity.SkeletonAnimation;
+        m_ToonAni = m_ToonObj.GetComponent<Spine.Unity.SkeletonAnimation>();
         // Completion of each cut's animation drives step advance in EndToonMotion.
         m_ToonAni.state.Complete += EndToonMotion;
 

@@ -349,7 +349,7 @@ public class StoreDisplayPopup : MonoBehaviour
 		Sound.Play(SND.SELECT_BT_SND);
 		
 		GameObject obj = new GameObject("Request");
-		Request req = obj.AddComponent<Request>() as Request;
+		Request req = obj.AddComponent<Request>();
 		
 		req.JsonInsertString(ModelManager.Instance.GetSessionKey(), "session_key");
 		req.JsonInsertString(product_id, "product_id");
@@ -434,7 +434,7 @@ public class StoreDisplayPopup : MonoBehaviour
 		Sound.Play(SND.SELECT_BT_SND);
 		
 		GameObject obj = new GameObject("Request");
-		Request req = obj.AddComponent<Request>() as Request;
+		Request req = obj.AddComponent<Request>();
 		
 		req.JsonInsertString(ModelManager.Instance.GetSessionKey(), "session_key");
 		req.JsonInsertString(m_CurShop.ProductId, "product_id");
@@ -583,7 +583,7 @@ public class StoreDisplayPopup : MonoBehaviour
 		ModelManager mManager = ModelManager.Instance;
 		
 		GameObject obj = new GameObject("Request");
-		Request req = obj.AddComponent<Request>() as Request;
+		Request req = obj.AddComponent<Request>();
 		
 		req.JsonInsertString(mManager.GetSessionKey(), "session_key");
 		req.JsonInsertString(payload, "payload");

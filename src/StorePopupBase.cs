@@ -279,7 +279,7 @@ public class StorePopupBase : MonoBehaviour
 	{
 		// A new TweenScale is added on every click and never removed, so repeated clicks stack
 		// components on the button.
-		TweenScale scale = btnTap [(int)ClickTap].gameObject.AddComponent<TweenScale> () as TweenScale;
+		TweenScale scale = btnTap [(int)ClickTap].gameObject.AddComponent<TweenScale> ();
 		scale.from = new Vector3 (1.1f, 1.1f, 1);
 		scale.to = new Vector3 (1.0f, 1.0f, 1);
 		scale.delay = 0;

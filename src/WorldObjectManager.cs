@@ -725,20 +725,20 @@ public class WorldObjectManager : MonoBehaviour {
 
 			dic.Clear ();
 			dic.Add ("LogNo", "30109");
-			dic.Add ("UseCoin", (int)0);
-			dic.Add ("GainCoin", (int)coin);
-			dic.Add ("GainpCoin", (int)0);
-			dic.Add ("UseGem", (int)0);
-			dic.Add ("GainGem", (int)0);
-			dic.Add ("GainpGem", (int)0);
+			dic.Add ("UseCoin", 0);
+			dic.Add ("GainCoin", coin);
+			dic.Add ("GainpCoin", 0);
+			dic.Add ("UseGem", 0);
+			dic.Add ("GainGem", 0);
+			dic.Add ("GainpGem", 0);
 			dic.Add ("UseVitamin", "0");
-			dic.Add ("GainVitamin", (int)0);
-			dic.Add ("GainpVitamin", (int)0);
-			dic.Add ("GainTiara", (int)0);
-			dic.Add ("GainpTiara", (int)0);
-			dic.Add ("UseTiara", (int)0);
-			dic.Add ("GainTicket", (int)0);
-			dic.Add ("UseTicket", (int)0);
+			dic.Add ("GainVitamin", 0);
+			dic.Add ("GainpVitamin", 0);
+			dic.Add ("GainTiara", 0);
+			dic.Add ("GainpTiara", 0);
+			dic.Add ("UseTiara", 0);
+			dic.Add ("GainTicket", 0);
+			dic.Add ("UseTicket", 0);
 			dic.Add ("BeforeHair", "");
 			dic.Add ("BeforeEye", "");
 			dic.Add ("BeforeBody", "");
@@ -747,7 +747,7 @@ public class WorldObjectManager : MonoBehaviour {
 			dic.Add ("MailMessage", "");
 			dic.Add ("Content", KochavaManager.Instance.GetContentName(m_IncomeArea) );
 			dic.Add ("Product_ID", "");
-			dic.Add ("Result", (int)0);
+			dic.Add ("Result", 0);
 			dic.Add ("ETC", "");
 			
 			KochavaManager.Instance.SendEvent ("Get Stage Revenue", dic);
