@@ -985,10 +985,9 @@ public class PowerBallManager : MonoBehaviour
 
                 // The log's Ranking inverts the match count, so 4 matches give rank 1 and 0
                 // matches give rank 5.
-                int depot = response["spin"]["match"].AsInt;
                 logParams.Clear();
                 logParams.Add("SpinType", spinKind.ToString());
-                logParams.Add("Ranking", 5 - depot);
+                logParams.Add("Ranking", 5 - match);
                 GameLog.Instance.LogEvent("LuckBall", logParams);
 
                 Dictionary<string, object> LogData = new Dictionary<string, object>();
@@ -1030,7 +1029,7 @@ public class PowerBallManager : MonoBehaviour
                 // G is the heart points gained this spin, T is the stored heart total.
                 LogData.Add("Content", string.Format("G:{0}, T:{1}", addHeartPoint, ModelManager.Instance.GetUserData().Heart));
                 LogData.Add("Product_ID", string.Empty);
-                LogData.Add("Result", depot);
+                LogData.Add("Result", match);
 
                 LogData.Add("ETC", spinKind.ToString());
                 KochavaManager.Instance.SendEvent("Lucky Ball", LogData);
